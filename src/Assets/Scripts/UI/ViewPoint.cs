@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ViewPoint
+{
+    public Vector2 Position;
+    public string Message;
+}
