@@ -98,7 +98,7 @@ public class World
         Towns = new List<Town>();
 
         Point center = new Point(Terrain.Width / 2, Terrain.Height / 2);
-        if (settings.WorldSize >= WorldSize.Huge)
+        if (settings.WorldSize >= GameWorldSize.Huge)
         {
             Point island = WorldGenerator.islands[settings.Id % WorldGenerator.islands.Length];
             center = new Point(island.X, island.Y);

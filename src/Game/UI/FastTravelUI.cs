@@ -77,13 +77,13 @@ public class FastTravelUI : BuildingDialogUI
 
 		for(int p = 0; p < m_parties.Count; ++p)
 		{
-			float x = rcParty.x + GameUI.ButtonSpacing + p * (GameUI.ProfileWidth + GameUI.ButtonSpacing);
-			float y = rcParty.y;
+			float px = rcParty.x + GameUI.ButtonSpacing + p * (GameUI.ProfileWidth + GameUI.ButtonSpacing);
+			float py = rcParty.y;
 			WorldParty wparty = m_parties[p];
 			GameUI.ProfileButtonMode mode = GameUI.ProfileButtonMode.Normal;
 			if(p != m_selectedParty)
 				mode = GameUI.ProfileButtonMode.NormalDark;
-			if(GameUI.DrawProfile(wparty.Party.Leader as Character, x, y, mode | GameUI.ProfileButtonMode.NoText, true, wparty.BackgroundImage))
+			if(GameUI.DrawProfile(wparty.Party.Leader as Character, px, py, mode | GameUI.ProfileButtonMode.NoText, true, wparty.BackgroundImage))
 			{
 				m_selectedParty = p;
 				return;

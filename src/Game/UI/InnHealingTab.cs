@@ -50,7 +50,7 @@ public class InnHealingTab : BuildingTab
 		int hpMissing = 0;
 		foreach(Character hero in m_party.ActiveMembers)
 		{
-			if(hero.Status != CharacterStatus.Normal || hero.Stats.HP < hero.Stats.MaxHP || hero.Stats.MP < hero.Stats.MaxMP)
+			if(hero.Status != CreatureStatus.Alive || hero.Stats.HP < hero.Stats.MaxHP || hero.Stats.MP < hero.Stats.MaxMP)
 			{
 				mpMissing += hero.Stats.MaxMP - hero.Stats.MP;
 				hpMissing += hero.Stats.MaxHP - hero.Stats.HP;

@@ -981,7 +981,7 @@ public class WorldUI : MonoBehaviour
                         {
                             AnimatedTextureAtlas atlas = (AnimatedTextureAtlas)m_renderer.TileSet;
                             TextureAtlasEntry entry = wp.Icon;
-                            if(Game.World.Terrain[wp.Position] == TerrainType.Ocean)
+                            if((TerrainType)Game.World.Terrain[wp.Position] == TerrainType.Water)
                             {
                                 entry = wp.BoatIcon;
                             }

@@ -2,7 +2,7 @@ using System;
 
 
 
-public class SaveLoadVersion : Attribute
+public class SaveLoadVersion : System.Attribute
 {
 	public int Version;
 	
@@ -12,7 +12,7 @@ public class SaveLoadVersion : Attribute
 	}
 }
 
-public class SaveLoadDeprecated : Attribute
+public class SaveLoadDeprecated : System.Attribute
 {
 	public int Version;	
 	
@@ -22,7 +22,7 @@ public class SaveLoadDeprecated : Attribute
 	}
 }
 
-public class SaveLoadSkipRead : Attribute
+public class SaveLoadSkipRead : System.Attribute
 {
 	public SaveLoadSkipRead()
 	{

@@ -211,9 +211,9 @@ public class WorldMapUI : UIDialog
 		{
 			if (Input.GetMouseButton(1))
 			{
-				Vector2 pos = GameUI.MousePosition - new Vector2(textRect.x, textRect.y);
-				Vector2 delta = m_dragPos - pos;
-				m_dragPos = pos;
+				Vector2 dragPos = GameUI.MousePosition - new Vector2(textRect.x, textRect.y);
+				Vector2 delta = m_dragPos - dragPos;
+				m_dragPos = dragPos;
 
 				float dragScale = 4;
 

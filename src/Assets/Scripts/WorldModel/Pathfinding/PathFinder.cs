@@ -196,7 +196,7 @@ public class PathFinder
 			}
 		}
 		
-		if (dist1[u] == int.MaxValue)
+		if (dist1[end] == int.MaxValue)
 		{
 			return null;
 		}

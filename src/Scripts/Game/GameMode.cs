@@ -1,0 +1,7 @@
+public enum GameMode
+{
+    MainMenu,
+    Intro,
+    World,
+    Adventure
+}

@@ -1,0 +1,10 @@
+public enum GameWorldSize
+{
+    Tiny,
+    Small,
+    Normal,
+    Large,
+    Huge,
+    Enormous,
+    Standard = Normal
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class RecruitEventChoice
+{
+    public bool Recruit;
+    public bool Volunteer;
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Statistics kept for one wizard in the universe file (FlowController.UniverseData); XML-serialized.
+/// </summary>
+public class StatsDB
+{
+}

@@ -1,0 +1,5 @@
+public enum WorldEventPriority
+{
+    Normal,
+    High
+}

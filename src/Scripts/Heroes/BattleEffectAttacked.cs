@@ -1,0 +1,7 @@
+/// <summary>
+/// The creature was attacked: hit or missed.
+/// </summary>
+public class BattleEffectAttacked : BattleEffect
+{
+    public bool Hit;
+}

@@ -1,0 +1,5 @@
+public enum CreatureStatus
+{
+    Alive,
+    Dead
+}

@@ -1,0 +1,4 @@
+public class PortraitParts
+{
+    public string Race;
+}

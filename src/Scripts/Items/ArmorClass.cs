@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A kind of armour (Light, Heavy), found by its asset name.
+/// </summary>
+public class ArmorClass : ScriptableObject
+{
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Kind of equipment; Head is 0 (the head row of PlayerInventoryHud leaves it at 0).
+/// </summary>
+public enum EquipmentType
+{
+    Head = 0,
+    Weapon,
+    Torso,
+    Hands,
+    Feet,
+    Accessory,
+}

@@ -1,0 +1,6 @@
+public enum AdventureResult
+{
+    Completed,
+    PartyDestroyed,
+    PartyDestroyedBoss
+}

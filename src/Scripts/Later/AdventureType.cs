@@ -1,0 +1,6 @@
+public enum AdventureType
+{
+    Town,
+    World,
+    SoloDungeonWorld
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Hides the automap within Range cells while enabled.
+/// </summary>
+public class Jammer : MonoBehaviour
+{
+    public int Range;
+}

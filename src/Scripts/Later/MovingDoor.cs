@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MovingDoor : MonoBehaviour
+{
+    public bool IsSecret;
+    public bool IsOpen;
+}

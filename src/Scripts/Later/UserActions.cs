@@ -1,0 +1,6 @@
+public enum UserActions
+{
+    Move,
+    Idle,
+    Turn
+}

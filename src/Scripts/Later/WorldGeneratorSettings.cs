@@ -1,0 +1,10 @@
+public class WorldGeneratorSettings
+{
+    public GameWorldSize Size;
+    public int Seed;
+
+    public WorldGeneratorSettings(GameWorldSize size)
+    {
+        Size = size;
+    }
+}

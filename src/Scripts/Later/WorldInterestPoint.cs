@@ -1,0 +1,5 @@
+public class WorldInterestPoint
+{
+    public WorldInterestPointType Type;
+    public Point Location;
+}

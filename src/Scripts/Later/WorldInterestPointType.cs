@@ -1,0 +1,11 @@
+public enum WorldInterestPointType
+{
+    Town,
+    Outpost,
+    Tower,
+    Pillar,
+    Forge,
+    Mine,
+    Interest,
+    Treasure
+}

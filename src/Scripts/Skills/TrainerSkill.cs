@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// A skill that a trainer teaches, and its price in gold.
+/// </summary>
+[Serializable]
+public class TrainerSkill
+{
+    public Skill Skill;
+    public int Cost;
+}

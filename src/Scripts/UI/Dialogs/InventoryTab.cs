@@ -1,0 +1,10 @@
+/// <summary>
+/// The tabs of the character sheet (PlayerInventoryHud)
+/// </summary>
+public enum InventoryTab
+{
+    Equip,
+    Inventory,
+    Skills,
+    Info
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// The tabs of the recruit dialog
+/// </summary>
+public enum PlayerRecruitTabs
+{
+    Stats,
+    Skills
+}

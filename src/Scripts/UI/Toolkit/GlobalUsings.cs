@@ -1,0 +1,2 @@
+// IconTypes is nested in GameUI; this makes the bare name resolve everywhere.
+global using static GameUI;

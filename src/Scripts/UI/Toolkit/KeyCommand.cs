@@ -1,0 +1,31 @@
+// Commands that keys are bound to (GameUI.KeyBindings).
+public enum KeyCommand
+{
+    None,
+    Ok,
+    Cancel,
+    Save,
+    Load,
+    Settings,
+    ShowHelp,
+    QuestLog,
+    ShowWorldMap,
+    ShowMap,
+    MovePlayers,
+    EndTurn,
+    NextParty,
+    SelectNextParty,
+    MoveParty,
+    ArrangeParty,
+    Wait,
+    TurnLeft,
+    TurnRight,
+    MoveForward,
+    MoveBackward,
+    MoveLeft,
+    MoveRight,
+    ScrollMapLeft,
+    ScrollMapRight,
+    ScrollMapUp,
+    ScrollMapDown
+}

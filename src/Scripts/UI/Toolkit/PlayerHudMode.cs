@@ -1,0 +1,11 @@
+public enum PlayerHudMode
+{
+    Default,
+    Hide,
+    Target,
+    Inventory,
+    SelectPlayer,
+    Skill,
+    Item,
+    Disable
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// An empty lot.
+/// </summary>
+public class BuildingEmpty : Building
+{
+}

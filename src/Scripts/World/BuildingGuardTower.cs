@@ -1,0 +1,6 @@
+/// <summary>
+/// A guard tower: sieges of its town last longer and do less harm.
+/// </summary>
+public class BuildingGuardTower : Building
+{
+}

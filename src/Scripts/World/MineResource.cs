@@ -1,0 +1,8 @@
+/// <summary>
+/// What a mine yields.
+/// </summary>
+public enum MineResource
+{
+    Gold,
+    Crystal
+}

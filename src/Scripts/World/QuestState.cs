@@ -1,0 +1,10 @@
+/// <summary>
+/// The state of a quest giver.
+/// </summary>
+public enum QuestState
+{
+    Idle,
+    HasMission,
+    HasQuest,
+    Completed
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// What a shop sells.
+/// </summary>
+public enum StoreItemType
+{
+    Armor,
+    Weapon,
+    Accessories,
+    Any
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Kinds of world notification; alerts last one turn.
+/// </summary>
+public enum WorldNotificationType
+{
+    Alert
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+
+/// <summary>
+/// Stand-in for the game's Steam stats and achievements (Steamworks): they are kept in PlayerPrefs.
+/// </summary>
+public static class SteamStats
+{
+    public enum Stat
+    {
+        ClearMonster
+    }
+
+    public enum Achievement
+    {
+        PromoteClass,
+        PromoteGolem
+    }
+
+    public static void IncrementStat(Stat stat)
+    {
+        string key = "Stat." + stat;
+        PlayerPrefs.SetInt(key, PlayerPrefs.GetInt(key) + 1);
+    }
+
+    public static void UnlockAchievement(Achievement achievement)
+    {
+        PlayerPrefs.SetInt("Achievement." + achievement, 1);
+    }
+}
