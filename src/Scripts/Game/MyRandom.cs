@@ -1,12 +1,12 @@
 /// <summary>
-/// The game's random numbers. With Game.FixedRandom the sequence restarts from the world's seed
-/// and turn, so reloading a turn gives the same results.
+/// The game's random numbers: the engine's (seeded with the world), or with Game.FixedRandom the sequence restarts from the world's seed
+/// and turn (and for each new or loaded World), so reloading a turn gives the same results.
 /// </summary>
 public static class MyRandom
 {
-    private static System.Random s_random = new System.Random();
     private static System.Random s_fixed;
     private static long s_fixedKey;
+    private static World s_fixedWorld;
 
     private static System.Random Source
     {
@@ -15,12 +15,13 @@ public static class MyRandom
             World world = Game.World;
             if (!Game.FixedRandom || null == world || null == world.GenerationSettings)
             {
-                return s_random;
+                return null;
             }
             long key = world.GenerationSettings.Id * 7919L + world.Turn;
-            if (null == s_fixed || key != s_fixedKey)
+            if (null == s_fixed || key != s_fixedKey || world != s_fixedWorld)
             {
                 s_fixedKey = key;
+                s_fixedWorld = world;
                 s_fixed = new System.Random((int)(key ^ (key >> 32)));
             }
             return s_fixed;
@@ -32,7 +33,12 @@ public static class MyRandom
     /// </summary>
     public static int Range(int min, int max)
     {
-        return max <= min ? min : Source.Next(min, max);
+        if (max <= min)
+        {
+            return min;
+        }
+        System.Random source = Source;
+        return null == source ? UnityEngine.Random.Range(min, max) : source.Next(min, max);
     }
 
     /// <summary>
@@ -40,6 +46,10 @@ public static class MyRandom
     /// </summary>
     public static float Value
     {
-        get { return (float)Source.NextDouble(); }
+        get
+        {
+            System.Random source = Source;
+            return null == source ? UnityEngine.Random.value : (float)source.NextDouble();
+        }
     }
 }
