@@ -4,13 +4,14 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using UnityEngine;
 
 public static class Program
 {
     public static int Main(string[] args)
     {
-        Player.SceneLoader = LoadScene;
+        Player.SceneLoader = Scenes.Load;
         Player.Reset();
         Player.LoadScene("Main");
         Player.RunFrame();
@@ -32,22 +33,6 @@ public static class Program
             }
         }
         return 0;
-    }
-
-    // Scenes are not files: each creates the root objects the scene would hold.
-    public static void LoadScene(string name)
-    {
-        switch (name)
-        {
-            case "Main":
-                // FlowController, UIManager, ToolTipUI, MessageLog, TutorialManager, main menu: once the game classes build.
-                break;
-            case "Intro":
-                // World Renderer, WorldUI, Dungeon, AdventureManager, UIManager, MessageLog, ToolTipUI, start: once the game classes build.
-                break;
-            default:
-                throw new ArgumentException("No scene " + name);
-        }
     }
 
     static void Run(string line)
@@ -78,6 +63,24 @@ public static class Program
     static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
     static Vector2 At(string[] w) { return new Vector2(F(w[1]), F(w[2])); }
 
+    static TextureAtlas[] s_atlases;
+
+    // The atlas entry a drawn sprite shows: the game's atlases (Resources files whose root is an atlas type) by texture and uv.
+    static string Sprite(GUIControl c)
+    {
+        if (s_atlases == null)
+        {
+            string root = Path.Combine(AppContext.BaseDirectory, "Resources");
+            s_atlases = Directory.GetFiles(root, "*.xml", SearchOption.AllDirectories).Where(f =>
+            {
+                using XmlReader r = XmlReader.Create(f);
+                return r.MoveToContent() == XmlNodeType.Element && r.LocalName.EndsWith("TextureAtlas");
+            }).Select(f => Resources.Load<TextureAtlas>(Path.ChangeExtension(Path.GetRelativePath(root, f), null).Replace('\\', '/'))).ToArray();
+        }
+        return s_atlases.Where(a => a != null && a.Texture != null && a.Texture.name == c.TextureName && a.Entries != null)
+            .SelectMany(a => a.Entries).FirstOrDefault(e => e.UvRect == c.UV)?.Name;
+    }
+
     // The texts of the last frame, one a line with its rect; with all, every control.
     static void Print(bool all)
     {
@@ -88,7 +91,7 @@ public static class Program
             Rect r = c.Rect;
             string s = string.Format(CultureInfo.InvariantCulture, "  {0,-12} [{1} {2} {3} {4}] {5}", c.Kind, r.x, r.y, r.width, r.height, c.Text?.Replace("\n", "\\n"));
             if (!string.IsNullOrEmpty(c.Tooltip)) s += " (" + c.Tooltip + ")";
-            if (all && c.TextureName != null) s += string.Format(CultureInfo.InvariantCulture, " texture {0} uv [{1} {2} {3} {4}]", c.TextureName, c.UV.x, c.UV.y, c.UV.width, c.UV.height);
+            if (all && c.TextureName != null) s += Sprite(c) is string e ? " sprite " + e : string.Format(CultureInfo.InvariantCulture, " texture {0} uv [{1} {2} {3} {4}]", c.TextureName, c.UV.x, c.UV.y, c.UV.width, c.UV.height);
             if (all && (c.Kind == GUIControlKind.Toggle || c.Kind >= GUIControlKind.HorizontalSlider && c.Kind <= GUIControlKind.HorizontalScrollbar)) s += " = " + c.Value.ToString(CultureInfo.InvariantCulture);
             Console.WriteLine(s);
         }

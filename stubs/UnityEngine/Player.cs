@@ -147,11 +147,11 @@ namespace UnityEngine
             Flush();
         }
 
-        // The nth control (1-based) whose text or tooltip is text (case-insensitive), else the nth starting with it.
+        // The nth control (1-based) whose text or tooltip is text (case-insensitive, outer spaces ignored), else the nth starting with it.
         public static GUIControl Find(string text, int n = 1)
         {
-            Func<string, bool> exact = s => string.Equals(s, text, StringComparison.OrdinalIgnoreCase);
-            Func<string, bool> prefix = s => !string.IsNullOrEmpty(s) && s.StartsWith(text, StringComparison.OrdinalIgnoreCase);
+            Func<string, bool> exact = s => string.Equals(s?.Trim(), text, StringComparison.OrdinalIgnoreCase);
+            Func<string, bool> prefix = s => !string.IsNullOrEmpty(s) && s.TrimStart().StartsWith(text, StringComparison.OrdinalIgnoreCase);
             return s_controls.Where(c => exact(c.Text) || exact(c.Tooltip)).ElementAtOrDefault(n - 1)
                 ?? s_controls.Where(c => prefix(c.Text) || prefix(c.Tooltip)).ElementAtOrDefault(n - 1);
         }

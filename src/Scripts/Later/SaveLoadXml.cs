@@ -20,9 +20,9 @@ public static class SaveLoadXml
         throw new NotImplementedException("Save and load");
     }
 
+    // End Turn calls it; until "Save and load" it saves nothing.
     public static void AutoSaveGame(int slot)
     {
-        throw new NotImplementedException("Save and load");
     }
 
     public static void LoadAutoSaveGame(int slot)
