@@ -1,37 +1,15 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // Starting the program as a player does: scene "Main" (the host's scenes), the main menu and world creation.
 public class StartTests
 {
-    static void StartMain()
-    {
-        Player.SceneLoader = Scenes.Load;
-        Player.Reset(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
-        Player.LoadScene("Main");
-        Player.RunFrame();
-    }
-
-    static void Click(string text)
-    {
-        Player.ClickControl(Player.Find(text));
-    }
-
     // The example script's path: New Game, a Tiny world, the intro and four recruits, End Turn.
     [Fact]
     public void NewGameReachesTheWorldWithAParty()
     {
-        StartMain();
-        Click("New Game");
-        Player.SetSlider(1, 0);
-        Click("Create World");
-        for (int i = 0; i < 5; i++)
-        {
-            Click("Ok");
-            Player.RunFor(0.1f);
-        }
-        Click("End Turn");
+        Play.NewWorld();
+        Play.Click("End Turn");
         Player.RunFor(2);
         Assert.NotNull(Player.Find("Day 2"));
         Assert.Equal(GameWorldSize.Tiny, FlowController.Instance.WorldSettings.WorldSize);
@@ -43,15 +21,15 @@ public class StartTests
     [Fact]
     public void CustomizedDifficultyReachesTheGame()
     {
-        StartMain();
+        Play.StartMain();
         Game.FixedRandom = false;
-        Click("New Game");
-        Click("Customize");
+        Play.Click("New Game");
+        Play.Click("Customize");
         Player.SetSlider(2, 0);
-        Click("Fixed Random");
-        Click("Ok");
+        Play.Click("Fixed Random");
+        Play.Click("Ok");
         Player.SetSlider(1, 0);
-        Click("Create World");
+        Play.Click("Create World");
         Assert.Equal("Custom", Game.DifficultyPresets.Name);
         Assert.Equal(0, Game.DifficultyPresets.XpRate);
         Assert.Equal(Resources.Load<DifficultySettings>("DifficultySettings/DifficultyPresets").XpRates[0], Game.Difficulty.XpRate);
@@ -62,11 +40,11 @@ public class StartTests
     [Fact]
     public void CancelReturnsToTheMenuAndQuitEnds()
     {
-        StartMain();
-        Click("New Game");
-        Click("Cancel");
+        Play.StartMain();
+        Play.Click("New Game");
+        Play.Click("Cancel");
         Assert.False(FlowController.Instance.LoadGame);
-        Click("Quit");
+        Play.Click("Quit");
         Assert.True(Player.QuitRequested);
     }
 }
