@@ -8,6 +8,7 @@ public static class Play
     {
         Player.SceneLoader = Scenes.Load;
         Player.Reset(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+        Game.FixedRandom = false;
         Player.LoadScene("Main");
         Player.RunFrame();
     }

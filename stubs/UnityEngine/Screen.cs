@@ -13,7 +13,8 @@ namespace UnityEngine
         public static int width { get { return s_width; } }
         public static int height { get { return s_height; } }
         public static bool fullScreen { get; set; }
-        public static Resolution currentResolution { get { return new Resolution { width = s_width, height = s_height, refreshRate = 60 }; } }
+        // In a window: the desktop's resolution (the largest of resolutions), as in Unity.
+        public static Resolution currentResolution { get { return fullScreen ? new Resolution { width = s_width, height = s_height, refreshRate = 60 } : resolutions[3]; } }
         public static Resolution[] resolutions
         {
             get

@@ -251,7 +251,7 @@ public class GameMenuUI : UIDialog
             break;
         }
       }
-      buttonX += GameUI.ButtonHeight + GameUI.ButtonSpacing;
+      buttonX += GameUI.ButtonWidth + GameUI.ButtonSpacing;
     }
     if (GameUI.Button(insideRect.width - GameUI.ButtonWidth - GameUI.ButtonSpacing,
                      insideRect.height - GameUI.ButtonHeight - GameUI.ButtonSpacing, Buttons[Buttons.Length-1]) ||

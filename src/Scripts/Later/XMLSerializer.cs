@@ -1,15 +1,18 @@
-using System;
 using System.IO;
+using System.Xml.Serialization;
 
+/// <summary>
+/// XmlSerializer in one call (FlowController's universe file).
+/// </summary>
 public static class XMLSerializer
 {
     public static void SerializeObject(Stream stream, object value)
     {
-        throw new NotImplementedException("Save and load");
+        new XmlSerializer(value.GetType()).Serialize(stream, value);
     }
 
     public static T DeserializeObject<T>(string xml)
     {
-        throw new NotImplementedException("Save and load");
+        return (T)new XmlSerializer(typeof(T)).Deserialize(new StringReader(xml));
     }
 }

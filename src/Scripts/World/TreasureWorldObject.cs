@@ -69,6 +69,7 @@ public class TreasureWorldObject : WorldObject
         ui.OnChoice = delegate
         {
             m_interacting = false;
+            WorldUI.Instance.enabled = true;
         };
         m_interacting = true;
     }

@@ -1499,6 +1499,7 @@ public class WorldUI : MonoBehaviour
             }
             else
             {
+                m_multiselectedIcons = null;
                 SelectEntities(m_multiselectedTile);
             }
             enabled = true;

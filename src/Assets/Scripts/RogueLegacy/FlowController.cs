@@ -315,8 +315,6 @@ public class FlowController : MonoBehaviour
             {
                 Debug.Log("SONG " + m_currentSource + " DONE");
                 ChooseNextSong();
-                int song = (DateTime.Now.Millisecond / 10) % m_songs.Count;
-                ChangeSong(m_songs[song]);
             }
         }
     }

@@ -91,7 +91,7 @@ public class ManagePartyUI : UIDialog
 		for (int i = 0; i < party.Party.NumMembers; i++)
 		{
 			Character c = i < party.Party.Members.Count ? party.Party.Members[i] as Character : null;
-			float profileY = partyY + (i / 2) * (GameUI.ProfileWidth + GameUI.ProfilePadding);
+			float profileY = partyY + (i / 2) * (GameUI.ProfileHeight + GameUI.ProfilePadding);
 			float profileX = partyX + (i % 2) * (GameUI.ProfileWidth + GameUI.ProfilePadding);
 
 			if(m_mode == UIMode.Default)

@@ -150,6 +150,7 @@ public class WorldMapUI : UIDialog
 			else if (result == WorldObjectButton.ButtonState.Selected)
 			{
 				WorldUI.Instance.SetView(m_townButton.Selected.Position);
+				OnDone();
 				Destroy(gameObject);
 			}
 		}
@@ -164,6 +165,7 @@ public class WorldMapUI : UIDialog
 			else if (result == WorldObjectButton.ButtonState.Selected)
 			{
 				WorldUI.Instance.SetView(m_dungeonButton.Selected.Position);
+				OnDone();
 				Destroy(gameObject);
 			}
 		}
@@ -178,6 +180,7 @@ public class WorldMapUI : UIDialog
 			else if (result == WorldObjectButton.ButtonState.Selected)
 			{
 				WorldUI.Instance.SetView(m_miscButton.Selected.Position);
+				OnDone();
 				Destroy(gameObject);
 			}
 		}

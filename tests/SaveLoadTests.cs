@@ -1,0 +1,102 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Xml;
+using UnityEngine;
+using Xunit;
+
+public class SaveLoadTests
+{
+    // The save file without the play time, which runs on between saves.
+    static string Saved(int slot)
+    {
+        return Regex.Replace(File.ReadAllText(SaveLoadXml.GetFile("save", slot)), "<TimePlayed>.*", "");
+    }
+
+    static void Click(string text)
+    {
+        Play.Click(text);
+        Player.RunFor(0.1f);
+    }
+
+    // Saved from the settings menu, changed, quick loaded: a quick save writes the same file.
+    [Fact]
+    public void SavedWorldLoadsTheSame()
+    {
+        Play.NewWorld();
+        DifficultyPreset custom = Game.DifficultyPresets.Clone();
+        custom.Name = "Custom";
+        custom.XpRate = 0;
+        Game.DifficultyPresets = custom;
+        TutorialManager.SetState("PartySelected", true);
+        WorldDB.SetValue("Idle", 3);
+        string[] sites = { "Inn", "Armorsmith", "Thieves Guild", "Goblins", "Void" };
+        for (int i = 0; i < sites.Length; i++)
+        {
+            Game.World.Objects.Add(WorldObject.CreateObject(WorldObjectType.FindType(sites[i]), new Point(i, 0)));
+        }
+        typeof(MonsterWorldObject).GetField("m_dungeonState", BindingFlags.NonPublic | BindingFlags.Instance)
+            .SetValue(Game.World.Objects.OfType<MonsterWorldObject>().First(), "<Dungeon />");
+        Game.World.Events.Add(new NotificationWorldEvent(new Point(1, 2), WorldNotificationType.Alert, "Hi"));
+        Click("Settings");
+        Click("Save Game");
+        Click("Slot 1");
+        string saved = Saved(0);
+
+        Game.World.Turn = 7;
+        Game.World.Resources.Gold++;
+        Game.World.Terrain[0, 0]++;
+        Game.World.TileState[0]++;
+        Game.World.Objects.OfType<DungeonWorldObject>().First().Cleared = true;
+        Character hero = (Character)Game.World.Parties[0].Party.Members[0];
+        hero.Stats.HP = 1;
+        hero.Equipment = new EquipmentSet();
+        hero.Skills.Clear();
+        QuestManager.Instance.Quests[0].Completed = true;
+        Game.World.Events.Clear();
+        Game.Inventory.Add(ItemGenerator.GenerateItem("Healing Vial"));
+        Game.DifficultyPresets = DifficultyPreset.GetDefaultPreset();
+        TutorialManager.SetState("PartySelected", false);
+        WorldDB.SetValue("Idle", 0);
+        Player.Key(KeyCode.F9);
+
+        Assert.NotNull(Player.Find("Game Loaded"));
+        Player.Key(KeyCode.F5);
+        Assert.Equal(saved, Saved(0));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // A version 21 preset lacks the fields of versions 22-26: the reader skips them and stops at its end.
+    [Fact]
+    public void OlderSaveSkipsNewerFields()
+    {
+        XmlReader reader = XmlReader.Create(new StringReader("<r><DifficultyPreset><Name>Custom</Name><Description>Old</Description><StartingResources>1</StartingResources>" +
+            "<DungeonDistanceFactor>0</DungeonDistanceFactor><MonsterLevelScale>1</MonsterLevelScale><MonsterScale>0</MonsterScale><XpRate>1</XpRate>" +
+            "<ItemQuality>0</ItemQuality></DifficultyPreset><int>5</int></r>"));
+        reader.ReadStartElement();
+        DifficultyPreset preset = ScriptableObject.CreateInstance<DifficultyPreset>();
+        SaveLoadXml.CurrentLoadingVersion = 21;
+        preset.ReadXml(reader);
+        SaveLoadXml.CurrentLoadingVersion = SaveData.Version;
+        Assert.Equal("Old 1 0 1 0 1 0 2 3", string.Join(" ", preset.Description, preset.StartingResources, preset.DungeonDistanceFactor,
+            preset.MonsterLevelScale, preset.MonsterScale, preset.XpRate, preset.ItemQuality, preset.GoldRate, preset.MonsterQuantity));
+        Assert.Equal(5, XmlReaderEx.Read<int>(reader));
+    }
+
+    // End Turn autosaves Day 1; the main menu loads it into the world screen.
+    [Fact]
+    public void AutosaveLoadsFromMainMenu()
+    {
+        Play.NewWorld();
+        Click("End Turn");
+        Player.RunFor(3);
+        Click("Settings");
+        Click("Exit to Main Menu");
+        Click("Ok");
+        Click("Load Game");
+        Click("Auto: Quick");
+        Assert.Equal("Day 1", Player.Find("Day ").Text);
+        Assert.Empty(Player.Exceptions);
+    }
+}
