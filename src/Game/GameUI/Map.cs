@@ -605,7 +605,7 @@ public class MapUI : MonoBehaviour
 
             if (m_currentPath != null)
             {
-                start = new Point(start.X, mapHeight - 1 - start.Y);
+                start = new Point(start.X, mapHeight - start.Y);
                 for (int i = 0; i < m_currentPath.Path.Count; i++)
                 {
                     m_currentPath.Path[i] = new Point(m_currentPath.Path[i].X, mapHeight - m_currentPath.Path[i].Y);

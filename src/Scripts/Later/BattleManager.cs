@@ -16,6 +16,14 @@ public class BattleManager : MonoBehaviour
         Instance = this;
     }
 
+    /// <summary>
+    /// A dungeon party meets a monster; when done, TurnManager's Mode goes back to Idle.
+    /// </summary>
+    public void StartBattle(Transform player, Transform monster)
+    {
+        throw new NotImplementedException("Battles");
+    }
+
     public static Creature SelectDefaultTarget(Creature self, List<Creature> enemies)
     {
         throw new NotImplementedException("Battles");

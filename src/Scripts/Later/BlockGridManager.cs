@@ -1,5 +1,5 @@
-using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -7,13 +7,27 @@ using UnityEngine;
 /// </summary>
 public class BlockGridManager : MonoBehaviour
 {
+    public HashSet<Point> Visited = new HashSet<Point>();
+
+    /// <summary>
+    /// The item piles by global cell.
+    /// </summary>
+    public Dictionary<Point, List<Item>> Items = new Dictionary<Point, List<Item>>();
+
     public bool HasVisited(Point global)
     {
-        throw new NotImplementedException("Dungeons");
+        return Visited.Contains(global);
     }
 
     public ICollection FindObjects(Point global, int layerMask)
     {
-        throw new NotImplementedException("Dungeons");
+        List<Item> items;
+        return (layerMask & GameManager.Layers.AnyItemMask) != 0 && Items.TryGetValue(global, out items) ? items : new List<Item>();
+    }
+
+    public void Clear()
+    {
+        Visited.Clear();
+        Items.Clear();
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -19,9 +18,25 @@ public class PlayerController : MonoBehaviour
         m_actions = actions;
     }
 
+    /// <summary>
+    /// Runs the next queued action.
+    /// </summary>
+    public void ActNext()
+    {
+        UserAction action = m_actions[0];
+        m_actions.RemoveAt(0);
+        if (action.action == UserActions.Turn)
+        {
+            ActTurn(action.rotation);
+        }
+        else if (action.action == UserActions.Move && !Dungeon.Instance.MovePlayer(transform, GetComponent<GridTransform>().Direction))
+        {
+            SetActions(null);
+        }
+    }
+
     public void ActIdle()
     {
-        throw new NotImplementedException("Dungeons");
     }
 
     /// <summary>
@@ -29,7 +44,8 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     public void ActTurn(int dir)
     {
-        throw new NotImplementedException("Dungeons");
+        GridTransform gt = GetComponent<GridTransform>();
+        gt.Direction = (GridDirection)(((int)gt.Direction + dir + 4) % 4);
     }
 
     /// <summary>
@@ -37,6 +53,6 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     public void ActMove(GridDirection dir)
     {
-        throw new NotImplementedException("Dungeons");
+        Dungeon.Instance.MovePlayer(transform, (GridDirection)(((int)GetComponent<GridTransform>().Direction + (int)dir) % 4));
     }
 }

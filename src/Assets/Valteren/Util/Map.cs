@@ -7,6 +7,7 @@ namespace DungeonGenerator
     {
         private Cell[,] m_cells;
         public List<SpecialCell> SpecialCells = new List<SpecialCell>();
+        public List<LockedDoor> LockedDoors = new List<LockedDoor>();
 
         public Map(int width, int height)
         {

@@ -613,8 +613,8 @@ public class PlayerHud : MonoBehaviour
                                 break;
 
                             case "Right":
-                                controller.ActTurn(-1);
                                 controller.ActMove(GridDirection.East);
+                                TurnManager.Instance.UserActed();
                                 break;
 
 

@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DungeonGenerator;
+using UnityEngine;
+using Xunit;
+
+// Dungeons played through the stand-in's player API: enter the tutorial cave, walk it with the HUD's pad, the automap.
+public class DungeonTests
+{
+    static readonly Point Cave = new Point(25, 25);
+
+    // From the world map: the party walks onto the cave and enters.
+    static Dungeon EnterCave()
+    {
+        Play.NewWorld();
+        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Game.World.Parties[0].Position));
+        for (int i = 0; i < 2; i++)
+        {
+            Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Cave));
+        }
+        Player.RunFor(2);
+        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Cave));
+        Play.Click("Tutorial Cave");
+        Play.Click("Ok");
+        Player.RunFor(0.1f);
+        return Dungeon.Instance;
+    }
+
+    static GridTransform Me
+    {
+        get { return TurnManager.Instance.FocusPlayer.GetComponent<GridTransform>(); }
+    }
+
+    // Where a step from p goes (stairs and teleporters included), or p when it cannot.
+    static Point Step(Dungeon d, Point p, GridDirection g)
+    {
+        Direction side = (Direction)(((int)g + 2) % 4);
+        Cell cell = d.GetFloor(p)[d.WorldToFloor(p)];
+        Point q = p + GridTransform.DirectionToPoint(g);
+        if (cell.HasWall(side) && !(cell.HasDoor(side) && !d.FindDoor(p, q).IsLocked))
+        {
+            return p;
+        }
+        int t = d.GetTowerIndex(q), f = d.GetFloorIndex(q);
+        foreach (SpecialCell sc in d.GetFloor(q).SpecialCells.Where(c => c.Location == d.WorldToFloor(q)))
+        {
+            if (sc.Type == SpecialCellType.Exit || (sc.Type == SpecialCellType.Entrance && f > 0))
+            {
+                return d.FloorToWorld(t, sc.Type == SpecialCellType.Exit ? f + 1 : f - 1, sc.Location);
+            }
+            if (sc.Type == SpecialCellType.Teleporter)
+            {
+                return d.FloorToWorld(t, f, sc.Location2);
+            }
+        }
+        return q;
+    }
+
+    // Walks with the pad (turns, then Move Forward) along a shortest route to a goal cell; false when none.
+    static bool WalkTo(Func<Point, bool> goal)
+    {
+        Dungeon d = Dungeon.Instance;
+        for (int n = 0; n < 300 && !goal(Me.Position); n++)
+        {
+            Dictionary<Point, GridDirection> first = new Dictionary<Point, GridDirection>();
+            Queue<Point> open = new Queue<Point>();
+            open.Enqueue(Me.Position);
+            first[Me.Position] = Me.Direction;
+            Point end = Me.Position;
+            while (open.Count > 0 && !goal(end = open.Dequeue()))
+            {
+                for (GridDirection g = GridDirection.North; g <= GridDirection.East; g++)
+                {
+                    Point q = Step(d, end, g);
+                    if (q != end && !first.ContainsKey(q))
+                    {
+                        first[q] = end == Me.Position ? g : first[end];
+                        open.Enqueue(q);
+                    }
+                }
+            }
+            if (!goal(end))
+            {
+                return false;
+            }
+            while (Me.Direction != first[end])
+            {
+                Play.Click((int)first[end] == ((int)Me.Direction + 1) % 4 ? "Turn Left" : "Turn Right");
+            }
+            Play.Click("Move Forward");
+            Player.RunFor(0.1f);
+        }
+        return goal(Me.Position);
+    }
+
+    // The tutorial cave: walk the pad over its floors to the treasure, then Exit Dungeon from the map; the cave is cleared.
+    [Fact]
+    public void TutorialCaveIsClearedByFindingItsTreasure()
+    {
+        Dungeon d = EnterCave();
+        Assert.Equal(GameMode.Adventure, Game.CurrentMode);
+        Map last = d.GetFloor(0, d.NumFloors - 1);
+        Point treasure = d.FloorToWorld(0, d.NumFloors - 1, last.SpecialCells.Find(c => c.Type == SpecialCellType.Treasure).Location);
+        if (!WalkTo(p => p == treasure))
+        {
+            Switch s = d.DynamicObjects.SelectMany(o => o.GetComponentsInChildren<Switch>()).First(w => !w.State);
+            Assert.True(WalkTo(p => p.X == (int)s.transform.position.x && p.Y == (int)s.transform.position.z));
+            Play.Click("Wait");
+            Assert.True(WalkTo(p => p == treasure));
+        }
+        Play.Click("Show Map");
+        Player.RunFor(0.1f);
+        Assert.NotNull(Player.Find("Mission complete!\nFind the treasure on the last floor"));
+        Play.Click("Exit Dungeon");
+        Player.RunFor(0.1f);
+        Assert.Equal(GameMode.World, Game.CurrentMode);
+        Assert.NotNull(Player.Find("Victory!"));
+        Assert.True(Game.World.Objects.OfType<DungeonWorldObject>().Single(o => o.Position == Cave).Cleared);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // The automap shows the explored cells and the player; Auto Move to a clicked explored cell walks the party there.
+    [Fact]
+    public void AutoMoveWalksBackToTheEntrance()
+    {
+        Dungeon d = EnterCave();
+        Point start = Me.Position;
+        Assert.True(WalkTo(p => Math.Abs(p.X - start.X) + Math.Abs(p.Y - start.Y) >= 3 && d.GetFloorIndex(p) == 0));
+        Play.Click("Show Map");
+        Player.RunFor(0.1f);
+        MapUI map = Me.GetComponent<MapUI>();
+        Assert.Contains(Player.Controls, c => c.Kind == GUIControlKind.DrawTextureWithTexCoords && c.Rect.width == 10);
+        Play.Click("Auto Move");
+        Point local = d.WorldToFloor(start);
+        Vector2 offset = new Vector2((16 - d.Width) * 5f, (16 - d.Height) * 5f);
+        Player.Click(new Vector2(map.MapRect.x + offset.x + local.X * 10 + 5, map.MapRect.y + offset.y + local.Y * 10 + 5));
+        Player.RunFor(3);
+        Assert.Equal(start, Me.Position);
+        Assert.False(map.enabled);
+        Assert.Empty(Player.Exceptions);
+    }
+}
