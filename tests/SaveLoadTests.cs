@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -97,6 +98,101 @@ public class SaveLoadTests
         Click("Load Game");
         Click("Auto: Quick");
         Assert.Equal("Day 1", Player.Find("Day ").Text);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // Enters the tutorial cave as tests/DungeonTests.cs does and walks a few steps with the pad.
+    static void EnterCaveAndWalk()
+    {
+        Play.NewWorld();
+        Point cave = new Point(25, 25);
+        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Game.World.Parties[0].Position));
+        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(cave));
+        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(cave));
+        Player.RunFor(2);
+        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(cave));
+        Play.Click("Tutorial Cave");
+        Click("Ok");
+        Point start = Me.Position;
+        for (int i = 0; i < 6; i++)
+        {
+            Point p = Me.Position;
+            Click("Move Forward");
+            if (p == Me.Position)
+            {
+                Play.Click("Turn Right");
+            }
+        }
+        Assert.NotEqual(start, Me.Position);
+    }
+
+    static GridTransform Me
+    {
+        get { return TurnManager.Instance.FocusPlayer.GetComponent<GridTransform>(); }
+    }
+
+    // Saved in the tutorial cave from the settings menu, loaded from the main menu: the party stands where it stood, the explored cells are kept.
+    [Fact]
+    public void SavedInDungeonLoadsBackIntoIt()
+    {
+        EnterCaveAndWalk();
+        Point at = Me.Position;
+        GridDirection facing = Me.Direction;
+        HashSet<Point> visited = new HashSet<Point>(Dungeon.Instance.GetComponent<BlockGridManager>().Visited);
+        Click("Main Menu");
+        Click("Save Game");
+        Click("Slot 1");
+        Click("Main Menu");
+        Click("Exit to Main Menu");
+        Click("Ok");
+        Click("Load Game");
+        Click("Slot 1");
+        Assert.Equal(GameMode.Adventure, Game.CurrentMode);
+        Assert.Equal(at, Me.Position);
+        Assert.Equal(facing, Me.Direction);
+        Assert.True(visited.SetEquals(Dungeon.Instance.GetComponent<BlockGridManager>().Visited));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // F5 in the cave, a step back, F9: the party stands where it stood.
+    [Fact]
+    public void QuickSaveAndLoadInDungeon()
+    {
+        EnterCaveAndWalk();
+        Point at = Me.Position;
+        Player.Key(KeyCode.F5);
+        Play.Click("Turn Right");
+        Play.Click("Turn Right");
+        Click("Move Forward");
+        Assert.NotEqual(at, Me.Position);
+        Player.Key(KeyCode.F9);
+        Assert.Equal(at, Me.Position);
+        Assert.NotNull(Player.Find("Game Loaded"));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // A monster's mini dungeon (entered by its own calls): the quick save key is refused; lost (as a battle ends it), the monster keeps
+    // the dungeon's state (SaveDungeonState) and the next visit loads it (LoadDungeon). Fleeing and losing need battles (issue 12).
+    [Fact]
+    public void MonsterKeepsItsDungeonState()
+    {
+        Play.NewWorld();
+        WorldParty party = Game.World.Parties[0];
+        MonsterWorldObject monster = new MonsterWorldObject(WorldObjectType.FindType("Goblins"), party.Position);
+        monster.BeginInteraction(party);
+        Player.RunFrame();
+        Click("Ok");
+        Player.Key(KeyCode.F5);
+        Assert.False(File.Exists(SaveLoadXml.GetFile("save", 0)));
+        Play.Click("Turn Right");
+        GridDirection facing = Me.Direction;
+        TurnManager.Instance.EndAdventure(AdventureResult.PartyDestroyed);
+        Player.RunFrame();
+        Click("Ok");
+        monster.BeginInteraction(party);
+        Player.RunFrame();
+        Click("Ok");
+        Assert.Equal(facing, Me.Direction);
         Assert.Empty(Player.Exceptions);
     }
 }

@@ -128,8 +128,9 @@ public class WorldMoveTests
         Player.ClickControl(Player.Find("Town"), 1);
         Assert.Equal(Renderer.TileToWorld(Game.World.Towns[0].Position), WorldUI.Instance.View);
         Play.Click("Town");
-        // the town screen is issue "Towns"
-        Assert.Equal("Towns", Assert.Single(Player.Exceptions).Message);
+        Player.RunFrame();
+        Assert.IsType<TownUI>(UIManager.CurrentDialog);
+        Assert.Empty(Player.Exceptions);
     }
 
     // The pop-up on a tile of several entities: Move Here, Select Party, the object's action, Manage Parties, View Party.

@@ -83,7 +83,7 @@ public class TrainerTab : BuildingTab
         for (int i = 0; i < InteractingParty.NumMembers; i++)
         {
             Character member = i < InteractingParty.Members.Count ? InteractingParty.Members[i] as Character : null;
-            float y = partyY + (i / 2) * (GameUI.ProfileWidth + GameUI.ProfilePadding);
+            float y = partyY + (i / 2) * (GameUI.ProfileHeight + GameUI.ProfilePadding);
             float x = partyX + (i % 2) * (GameUI.ProfileWidth + GameUI.ProfilePadding);
             GameUI.ProfileButtonMode options = GameUI.ProfileButtonMode.Both;
             bool enable = member != null && CanLearn(member, Skills[m_selectedItem].Skill);

@@ -72,6 +72,9 @@ public class TreasureTab : BuildingTab
                 quality = quality*quality;
                 quality = MyRandom.Range(1,quality);
                 CreateTreasureHunt(m_worldObject.Position,quality);
+                m_worldObject.Cleared = true; // closed for a while
+                m_worldObject.TurnCleared = Game.World.Turn;
+                m_worldObject.Icon = 1;
                 transform.parent.GetComponent<TabbedWorldUI>().CloseUI();
         });
     }

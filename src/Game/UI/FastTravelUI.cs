@@ -111,7 +111,7 @@ public class FastTravelUI : BuildingDialogUI
 			Rect rect = new Rect(x + GameUI.ButtonSpacing, y, GameUI.ButtonWidth, GameUI.ButtonHeight);
 
 			int cost = CalculateCost(TownUI.Town, m_towns[t]);
-			bool canTravel = cost <= Game.World.Resources.Gold;
+			bool canTravel = cost <= Game.World.Resources.Gold && m_parties.Count > 0;
 			if(GameUI.Button(rect, m_townButtons[t], canTravel ? GameUI.ButtonOptions.Normal : GameUI.ButtonOptions.Disabled))
 			{
 				Game.World.Resources.Gold -= cost;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using DungeonGenerator;
 using UnityEngine;
@@ -421,16 +422,86 @@ public class Dungeon : MonoBehaviour
     }
 
     /// <summary>
-    /// The dungeon's state is not kept: a caller whose load fails builds it again from the seed.
+    /// What play changed in a dungeon built from its seed, style and level (the caller sets those).
+    /// </summary>
+    public class State
+    {
+        public int NumTowers;
+        public List<Point> Players;
+        public List<GridDirection> Facing;
+        public List<Point> Visited;
+        public List<bool> OpenDoors;
+        public List<bool> Switches;
+        public List<Point> Items;
+        public List<Point> Used;
+        public List<Point> Monsters;
+        public bool TreasureFound;
+    }
+
+    private List<Switch> Switches
+    {
+        get { return DynamicObjects.SelectMany(o => o.GetComponentsInChildren<Switch>()).ToList(); }
+    }
+
+    /// <summary>
+    /// Builds the dungeon again and puts back the state SaveDungeon wrote.
     /// </summary>
     public bool LoadDungeon(XmlReader reader)
     {
-        return false;
+        State s = XmlReaderEx.Read<State>(reader);
+        BuildDungeon(s.NumTowers);
+        for (int i = 0; i < Players.Count; i++)
+        {
+            Place(Players[i].GetComponent<GridTransform>(), s.Players[i]);
+            Players[i].GetComponent<GridTransform>().Direction = s.Facing[i];
+        }
+        BlockGridManager grid = GetComponent<BlockGridManager>();
+        grid.Visited.UnionWith(s.Visited);
+        for (int i = 0; i < Doors.Count; i++)
+        {
+            Doors[i].GetComponent<MovingDoor>().IsOpen = s.OpenDoors[i];
+        }
+        List<Switch> switches = Switches;
+        for (int i = 0; i < switches.Count; i++)
+        {
+            switches[i].State = s.Switches[i];
+            switches[i].Door.IsLocked &= !s.Switches[i];
+        }
+        foreach (Point p in grid.Items.Keys.Except(s.Items).ToList())
+        {
+            grid.Items.Remove(p);
+        }
+        m_used.UnionWith(s.Used);
+        foreach (Transform m in Monsters.SelectMany(m => m.Cast<Transform>()))
+        {
+            if (!s.Monsters.Contains(m.GetComponent<GridTransform>().Position))
+            {
+                Destroy(m.gameObject);
+            }
+        }
+        TreasureFound = s.TreasureFound;
+        return true;
     }
 
+    /// <summary>
+    /// Writes the dungeon's State (the maps come again from the seed).
+    /// </summary>
     public void SaveDungeon(XmlWriter writer, bool saveStateOnly)
     {
-        writer.WriteElementString("Seed", Seed.ToString());
+        BlockGridManager grid = GetComponent<BlockGridManager>();
+        XmlWriterEx.Write(writer, new State
+        {
+            NumTowers = NumTowers,
+            Players = Players.ConvertAll(p => p.GetComponent<GridTransform>().Position),
+            Facing = Players.ConvertAll(p => p.GetComponent<GridTransform>().Direction),
+            Visited = grid.Visited.ToList(),
+            OpenDoors = Doors.ConvertAll(d => d.GetComponent<MovingDoor>().IsOpen),
+            Switches = Switches.ConvertAll(w => w.State),
+            Items = grid.Items.Keys.ToList(),
+            Used = m_used.ToList(),
+            Monsters = Monsters.SelectMany(m => m.Cast<Transform>()).Select(m => m.GetComponent<GridTransform>().Position).ToList(),
+            TreasureFound = TreasureFound
+        });
     }
 
     public void DestroyDungeon()

@@ -16,7 +16,7 @@ public class TurnManager : MonoBehaviour
     public static TurnManager Instance { get; private set; }
 
     public bool Paused;
-    public TurnModes Mode { get; private set; }
+    public TurnModes Mode { get; set; }
     public AdventureType AdventureType;
     public Action<AdventureResult> OnEndAdventure;
     public int MaxDemoLevel = 10;
@@ -71,7 +71,7 @@ public class TurnManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A party meets a monster: the battle is BattleManager's (issue "Battles"); it sets Mode back when done.
+    /// A party meets a monster: BattleManager runs the battle and sets Mode back when done.
     /// </summary>
     public void StartBattle(Transform player, Transform monster)
     {

@@ -15,6 +15,11 @@ public class BuildingType : ScriptableObject
     /// </summary>
     public string WorldIconName;
 
+    public string Description;
+
+    /// <summary>
+    /// To build it, and to raise each level up to MaxLevel.
+    /// </summary>
     public TownResources Cost;
     public int MaxLevel;
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml;
 using UnityEngine;
@@ -29,6 +30,7 @@ public class DungeonWorldObject : WorldObject
     private bool m_interacting;
     private Dungeon m_dungeon;
     private List<WorldParty> m_parties;
+    private string m_state;
 
     public DungeonWorldObject()
     {
@@ -146,7 +148,11 @@ public class DungeonWorldObject : WorldObject
         m_dungeon.Style = DungeonType.DungeonStyle;
         m_dungeon.Mission = Mission ?? DungeonType.DungeonStyle.DefaultMission;
         m_dungeon.WorldPosition = Position;
-        m_dungeon.BuildDungeon(parties.Count);
+        if (null == m_state || !m_dungeon.LoadDungeon(XmlReader.Create(new StringReader(m_state))))
+        {
+            m_dungeon.BuildDungeon(parties.Count);
+        }
+        m_state = null;
         for (int i = 0; i < parties.Count; i++)
         {
             Transform player = m_dungeon.Players[i];
@@ -203,6 +209,7 @@ public class DungeonWorldObject : WorldObject
                 foreach (Creature member in wp.Party.ActiveMembers)
                 {
                     member.Stats.HP = Mathf.Max(member.Stats.HP, 1);
+                    member.Status = CreatureStatus.Alive;
                 }
             }
             MessageLog.AddMessage("Party defeated!", Color.red);
@@ -263,6 +270,7 @@ public class DungeonWorldObject : WorldObject
         DestroyOnExit = XmlReaderEx.Read<bool>(reader);
         int mission = XmlReaderEx.Read<int>(reader);
         Mission = mission < 0 ? null : new DungeonMission { Mission = (MissionType)mission };
+        m_state = XmlReaderEx.Read<bool>(reader) ? reader.ReadOuterXml() : null;
     }
 
     public override void WriteXml(XmlWriter writer)
@@ -273,5 +281,11 @@ public class DungeonWorldObject : WorldObject
         XmlWriterEx.Write(writer, SpawnCount);
         XmlWriterEx.Write(writer, DestroyOnExit);
         XmlWriterEx.Write(writer, Mission == null ? -1 : (int)Mission.Mission);
+        // Saved inside it: the dungeon's state.
+        XmlWriterEx.Write(writer, null != m_dungeon);
+        if (null != m_dungeon)
+        {
+            m_dungeon.SaveDungeon(writer, true);
+        }
     }
 }

@@ -26,8 +26,6 @@ public class WorldObjectType : ScriptableObject
     /// </summary>
     public Transform UI;
 
-    private static WorldObjectType[] s_types;
-
     public string Name
     {
         get { return name; }
@@ -35,14 +33,7 @@ public class WorldObjectType : ScriptableObject
 
     private static WorldObjectType[] Types
     {
-        get
-        {
-            if (s_types == null)
-            {
-                s_types = Array.ConvertAll(Resources.LoadAll("World/WorldObjects", typeof(WorldObjectType)), o => (WorldObjectType)o);
-            }
-            return s_types;
-        }
+        get { return Array.ConvertAll(Resources.LoadAll("World/WorldObjects", typeof(WorldObjectType)), o => (WorldObjectType)o); }
     }
 
     public static WorldObjectType FindType(string name)

@@ -39,8 +39,6 @@ public class RecruitWorldEventUI : WorldEventUI
 		int index = System.Array.IndexOf(EventType.Choices, choice);
 		RecruitEventChoice recruitChoice = eventType.RecruitChoices[index];
 
-		ApplyChoice(choice);
-
 		if(recruitChoice.Recruit)
 		{
 			PlayerRecruitUI recruitDialog = UIManager.ShowDialog(eventType.RecruitUI) as PlayerRecruitUI;

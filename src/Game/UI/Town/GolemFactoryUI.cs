@@ -125,7 +125,7 @@ public class GolemFactoryUI : BuildingDialogUI
 			this.m_originalLevel = golem.Level;
 			this.m_originalXp = golem.XP;
 			this.m_originalSkills = new List<Skill>(golem.Skills);
-			this.m_originalAttributes = golem.BaseAttributes;
+			this.m_originalAttributes = golem.BaseAttributes.Clone();
 			this.m_originalStatus = golem.BaseStats;
 			IsEditMode = true;
 			BaseCost = 0;
@@ -531,7 +531,6 @@ public class GolemFactoryUI : BuildingDialogUI
 			if (IsEditMode)
 			{
 				Character.SkillList.Skills = new List<Skill>(m_originalSkills);
-				if (Character.Level != m_originalLevel)
 				{
 					Character.Level = m_originalLevel;
 					Character.XP = m_originalXp;

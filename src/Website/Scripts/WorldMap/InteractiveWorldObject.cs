@@ -35,6 +35,7 @@ public class InteractiveWorldObject : WorldObject
 			{
 				if ("Ok" == result)
 				{
+					WorldUI.Instance.enabled = true;
 					m_interacting = false;
 				}
 			};

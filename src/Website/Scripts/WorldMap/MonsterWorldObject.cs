@@ -60,7 +60,7 @@ public class MonsterWorldObject : WorldObject
 
 	public string GetDangerLevel(Party party)
 	{
-		int e = party.ActiveMembers.Sum((Creature c) => c.TotalLevel) / 4;
+		int e = party.ActiveMembers.Sum((Creature c) => c.TotalLevel) / party.NumActiveMembers;
 		return GetDangerLevel(Level, e);
 	}
 
@@ -146,6 +146,7 @@ public class MonsterWorldObject : WorldObject
 			else
 			{
 				m_interacting = false;
+				WorldUI.Instance.enabled = true;
 			}
 		};
 		if (InteractingParty != null && m_enoughHeroes)
@@ -505,10 +506,10 @@ public class MonsterWorldObject : WorldObject
 			xmlTextWriter.Formatting = Formatting.Indented;
 			xmlTextWriter.IndentChar = ' ';
 			xmlTextWriter.Indentation = 3;
-			xmlTextWriter.Settings.Indent = true;
-			xmlTextWriter.Settings.NewLineChars = "\n\r";
-			xmlTextWriter.Settings.NewLineHandling = NewLineHandling.Replace;
-			xmlTextWriter.Settings.NewLineOnAttributes = true;
+			xmlTextWriter.Settings?.Indent = true;
+			xmlTextWriter.Settings?.NewLineChars = "\n\r";
+			xmlTextWriter.Settings?.NewLineHandling = NewLineHandling.Replace;
+			xmlTextWriter.Settings?.NewLineOnAttributes = true;
 			m_dungeon.SaveDungeon(xmlTextWriter, saveStateOnly);
 			xmlTextWriter.Flush();
 			byte[] bytes = memoryStream.ToArray();

@@ -40,6 +40,7 @@ public class QuestWorldObject : WorldObject
 		worldObjectUI.OnChoice = delegate(string result)
 		{
 			m_interacting = false;
+			WorldUI.Instance.enabled = true;
 			if (party != null)
 			{
 				HandleQuestReply(result);
@@ -105,7 +106,7 @@ public class QuestWorldObject : WorldObject
 			{
 				m_state = QuestState.HasQuest;
 				float num = InteractingParty.Party.ActiveMembers.Sum((Creature c) => c.TotalLevel);
-				float b = Mathf.Max(1f, InteractingParty.Party.NumActiveMembers - 1);
+				float b = Mathf.Max(1f, InteractingParty.Party.NumActiveMembers);
 				int num2 = Mathf.CeilToInt(num / b);
 				UnityEngine.Debug.Log("AVG PARTY LEVEL " + num2);
 				int num3 = Mathf.Clamp((num2 - 1) / 2, 0, 4);

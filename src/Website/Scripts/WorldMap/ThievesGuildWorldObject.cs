@@ -11,6 +11,11 @@ public class ThievesGuildWorldObject : InteractiveWorldObject
 	{
 	}
 
+	public override void BeginInteraction(WorldParty party)
+	{
+		base.BeginInteraction(Cleared ? null : party);
+	}
+
 	public override void NextTurn()
 	{
 		base.NextTurn();

@@ -1,0 +1,199 @@
+using System.Collections.Generic;
+using System.Linq;
+using DungeonGenerator;
+using UnityEngine;
+using Xunit;
+
+// Battles played through the stand-in's player API: the party meets the tutorial cave's boss (its mission made KillCreature).
+public class BattleTests
+{
+    static readonly Point Cave = new Point(25, 25);
+
+    // Enters the cave from the world map, stands next to the boss and steps into it with the pad.
+    static Creature MeetBoss()
+    {
+        Play.NewWorld();
+        Game.World.Objects.OfType<DungeonWorldObject>().Single(o => o.Position == Cave).Mission = new DungeonMission { Mission = MissionType.KillCreature };
+        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Game.World.Parties[0].Position));
+        for (int i = 0; i < 2; i++)
+        {
+            Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Cave));
+        }
+        Player.RunFor(2);
+        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Cave));
+        Play.Click("Tutorial Cave");
+        Play.Click("Ok");
+        Player.RunFor(0.1f);
+        Dungeon d = Dungeon.Instance;
+        Point b = d.Monsters.SelectMany(m => m.Cast<Transform>()).Single(m => m.name == "Boss").GetComponent<GridTransform>().Position;
+        GridTransform me = TurnManager.Instance.FocusPlayer.GetComponent<GridTransform>();
+        GridDirection g = GridDirection.North;
+        while (d.GetFloor(b)[d.WorldToFloor(b)].HasWall((Direction)(((int)g + 2) % 4)))
+        {
+            g++;
+        }
+        d.Place(me, b + GridTransform.DirectionToPoint(g));
+        me.Direction = (GridDirection)(((int)g + 2) % 4);
+        Play.Click("Move Forward");
+        Player.RunFor(0.1f);
+        return BattleManager.Instance.Monsters.Single();
+    }
+
+    // Heroes attack the monster (clicking its button) until the round is over.
+    static void Round(Creature m)
+    {
+        BattleManager b = BattleManager.Instance;
+        Player.RunFrame();
+        for (int s = b.Stage; b.Stage == s && b.enabled; )
+        {
+            if (b.Current is Character)
+            {
+                Play.Click(m.Name + " " + m.Stats.HP + "/" + m.Stats.MaxHP);
+            }
+            else
+            {
+                Player.RunFor(0.1f);
+            }
+        }
+    }
+
+    static List<string> Log
+    {
+        get { return Dungeon.Instance.History.Messages.Select(m => m.Text).ToList(); }
+    }
+
+    // A hero's turn through the menus: Skill, a double click on the skill, then the target's button.
+    static void UseSkill(string skill, string target)
+    {
+        Character h = (Character)BattleManager.Instance.Current;
+        if (!h.Skills.Exists(s => s.Name == skill))
+        {
+            h.Skills.Add(Resources.Load<Skill>("Skills/" + skill));
+        }
+        h.Stats.MP = h.Stats.MaxMP = 20;
+        Play.Click("Skill");
+        Player.DoubleClick(Player.Find(skill).Rect.center);
+        Assert.NotNull(Player.Find(skill + ": Choose Target"));
+        Play.Click(target);
+        Assert.Equal(20 - Resources.Load<Skill>("Skills/" + skill).MpCost, h.Stats.MP);
+    }
+
+    // The first hero heals the last one through the HUD's target mode, the next casts Fire Bolt, then attacks win;
+    // the living heroes share the XP (one levels up), an item joins the dungeon's treasure, the boss's object goes: mission complete.
+    [Fact]
+    public void BattleAgainstTheBossIsWon()
+    {
+        Creature ogre = MeetBoss();
+        Assert.Equal(TurnManager.TurnModes.Battle, TurnManager.Instance.Mode);
+        List<Creature> heroes = Game.World.Parties[0].Party.ActiveMembers;
+        Character last = (Character)heroes.Last();
+        last.Stats.HP = 5;
+        UseSkill("Heal", last.Name);
+        Assert.True(last.Stats.HP > 5);
+        Player.RunFor(0.1f);
+        UseSkill("Fire Bolt", "Ogre 61/61");
+        Assert.True(ogre.Stats.HP < 61);
+        Character c = (Character)heroes[0];
+        c.XP = c.NextLevelXP - 1;
+        int level = c.Level;
+        long[] xp = heroes.Select(h => ((Character)h).XP).ToArray();
+        while (BattleManager.Instance.enabled)
+        {
+            Round(ogre);
+        }
+        Assert.Equal(TurnManager.TurnModes.Idle, TurnManager.Instance.Mode);
+        for (int i = 0; i < heroes.Count; i++)
+        {
+            Assert.Equal(xp[i] + Game.Difficulty.AdjustXp(60) / 4, ((Character)heroes[i]).XP);
+        }
+        Assert.Equal(level + 1, c.Level);
+        Assert.Single(Dungeon.Instance.Treasure.Items);
+        Assert.Empty(Dungeon.Instance.Monsters.SelectMany(m => m.Cast<Transform>()));
+        Assert.True(TurnManager.Instance.GetComponent<MissionManager>().m_missionComplete);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // One hero left with 1 HP: the boss kills it, the adventure ends (PartyDestroyedBoss) with the defeat dialog on the world map;
+    // the heroes escape alive.
+    [Fact]
+    public void BattleAgainstTheBossIsLost()
+    {
+        Creature ogre = MeetBoss();
+        List<Creature> heroes = Game.World.Parties[0].Party.ActiveMembers;
+        foreach (Creature h in heroes)
+        {
+            h.Stats.HP = h == heroes[0] ? 1 : 0;
+            h.Status = h == heroes[0] ? CreatureStatus.Alive : CreatureStatus.Dead;
+        }
+        AdventureResult result = AdventureResult.Completed;
+        System.Action<AdventureResult> exit = TurnManager.Instance.OnEndAdventure;
+        TurnManager.Instance.OnEndAdventure = r => exit(result = r);
+        while (BattleManager.Instance.enabled)
+        {
+            Round(ogre);
+        }
+        Player.RunFor(0.1f);
+        Assert.Equal(AdventureResult.PartyDestroyedBoss, result);
+        Assert.Equal(GameMode.World, Game.CurrentMode);
+        Assert.NotNull(Player.Find("Defeat"));
+        Assert.All(heroes, h => Assert.True(h.Stats.HP >= 1 && h.Status == CreatureStatus.Alive));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    static MonsterBehaviour Behaviour(string skill, BehaviourConditionTargets who = BehaviourConditionTargets.Self,
+        BehaviourConditionRequirement what = BehaviourConditionRequirement.Always)
+    {
+        MonsterBehaviour b = ScriptableObject.CreateInstance<MonsterBehaviour>();
+        b.Skill = skill == null ? null : Resources.Load<Skill>("Skills/" + skill);
+        b.Conditions = new List<BehaviourCondition> { new BehaviourCondition { Who = who, What = what } };
+        return b;
+    }
+
+    // What the boss did in a round of hero attacks.
+    static string BossRound(Creature ogre)
+    {
+        int n = Log.Count;
+        Round(ogre);
+        return Log.Skip(n).Single(l => l.Contains("Ogre used"));
+    }
+
+    // Each round one behaviour's conditions hold: a buff once (not again while it lasts), one by stage, by HP, by MP,
+    // and an attack once heroes are dead, at the living one.
+    [Fact]
+    public void BossFollowsItsBehaviourConditions()
+    {
+        Creature ogre = MeetBoss();
+        ogre.BaseStats.MaxHP = 1000;
+        ogre.BaseStats.MaxMP = 10;
+        ogre.UpdateStats();
+        ogre.Heal();
+        MonsterBehaviourSet set = ScriptableObject.CreateInstance<MonsterBehaviourSet>();
+        set.Behaviours = new List<MonsterBehaviour>
+        {
+            Behaviour("Protect"),
+            Behaviour("Bezerk", BehaviourConditionTargets.Self, BehaviourConditionRequirement.BattleStage1),
+            Behaviour("Heal", BehaviourConditionTargets.Self, BehaviourConditionRequirement.HealthHalf),
+            Behaviour("Restore Magic", BehaviourConditionTargets.Self, BehaviourConditionRequirement.MagicQuarter),
+            Behaviour(null, BehaviourConditionTargets.Enemy, BehaviourConditionRequirement.Dead)
+        };
+        ((MonsterType)ogre.Class).Behaviour = set;
+        Assert.Contains("Ogre used Protect on Ogre", BossRound(ogre));
+        Assert.Contains("Ogre used Bezerk on Ogre", BossRound(ogre));
+        Assert.True(ogre.HasBuff(set.Behaviours[0].Skill) && ogre.HasBuff(set.Behaviours[1].Skill));
+        ogre.Stats.HP = 400;
+        Assert.Contains("Ogre used Heal on Ogre", BossRound(ogre));
+        ogre.Stats.HP = 1000;
+        ogre.Stats.MP = 0;
+        Assert.Contains("Ogre used Restore Magic on Ogre", BossRound(ogre));
+        set.Behaviours.RemoveAt(0);
+        List<Creature> heroes = Game.World.Parties[0].Party.ActiveMembers;
+        foreach (Creature h in heroes.Skip(1))
+        {
+            h.Stats.HP = 0;
+            h.Status = CreatureStatus.Dead;
+        }
+        heroes[0].Stats.HP = heroes[0].Stats.MaxHP = 500;
+        Assert.Contains("Ogre used Attack on " + heroes[0].Name, BossRound(ogre));
+        Assert.Empty(Player.Exceptions);
+    }
+}

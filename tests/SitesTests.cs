@@ -1,0 +1,207 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// World sites with a tabbed UI, visited by the party on the world map.
+public class SitesTests
+{
+    static void ClickTile(Point p)
+    {
+        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(p));
+    }
+
+    // The generated site of that type, or (not on the Tiny world) one placed two tiles east of the party, as generation would.
+    static WorldObject Site(string type)
+    {
+        WorldObject site = Game.World.Objects.FirstOrDefault(o => o.Name == type);
+        return site ?? Game.World.AddObject(WorldObject.CreateObject(WorldObjectType.FindType(type), new Point(27, 24)));
+    }
+
+    // The party is set beside the tile (World.MoveTo), then the player routes it onto the tile (after End Turn when tired).
+    static void Walk(Point p)
+    {
+        World w = Game.World;
+        WorldParty wp = w.Parties[0];
+        if (wp.MovementPoints < 6)
+        {
+            Player.Hover(new Vector2(160, 120));
+            Player.Key(KeyCode.Space);
+            Player.RunFor(0.5f);
+        }
+        Point next = w.Terrain.Neighbours(p).OrderBy(q => w.Terrain[q] == 0).First(q => w.Terrain[q] < 7 && w.FindObject(q) == null);
+        w.MoveTo(wp, next);
+        WorldUI.Instance.SetView(next);
+        ClickTile(next);
+        ClickTile(p);
+        ClickTile(p);
+        Player.RunFor(1);
+        Assert.Equal(p, wp.Position);
+    }
+
+    // Walks onto the site and clicks it.
+    static void Visit(WorldObject site)
+    {
+        Walk(site.Position);
+        ClickTile(site.Position);
+        Player.RunFrame();
+    }
+
+    static void Use(string row)
+    {
+        Player.DoubleClick(Player.Find(row).Rect.center);
+    }
+
+    // The Inn: Rest pays 2 G a missing HP and 3 G a missing MP and heals the party; a recruit hired joins the party.
+    [Fact]
+    public void InnRestsAndHires()
+    {
+        Play.NewWorld();
+        InnWorldObject inn = (InnWorldObject)Site("Inn");
+        Party party = Game.World.Parties[0].Party;
+        Creature hurt = party.Members[0], tired = party.Members[2];
+        hurt.Stats.HP -= 5;
+        tired.Stats.MP -= 2;
+        Visit(inn);
+        Assert.NotNull(Player.Find("Will you rest at this Inn?"));
+        Play.Click("Rest\n16 G");
+        Assert.Equal(2000 - 16, Game.World.Resources.Gold);
+        Assert.Equal(hurt.Stats.MaxHP, hurt.Stats.HP);
+        Assert.Equal(tired.Stats.MaxMP, tired.Stats.MP);
+        Play.Click("Recruit");
+        Character recruit = inn.Recruits[0];
+        Game.World.Resources.Gold = 10000;
+        Play.Click(recruit.Name);
+        Play.Click("Ok");
+        Assert.Same(recruit, party.Members[4]);
+        Assert.DoesNotContain(recruit, inn.Recruits);
+        Assert.Equal(10000 - 750 * recruit.TotalLevel, Game.World.Resources.Gold);
+        Player.RunFor(0.1f);
+        Play.Click("Ok");
+        Assert.True(WorldUI.Instance.enabled);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // A store: Buy takes the item from the stock into the inventory for its price, Sell gives half of it back;
+    // in Equip mode a bought item goes onto the chosen hero.
+    [Fact]
+    public void StoreBuysSellsAndEquips()
+    {
+        Play.NewWorld();
+        StoreWorldObject store = (StoreWorldObject)Site("Armorsmith");
+        Visit(store);
+        Item item = store.Inventory.First(i => i.Price > 1);
+        Player.Click(Player.Controls.First(c => c.Text == GameUIEx.FormatItemName(item)).Rect.center);
+        Play.Click("Buy");
+        Assert.DoesNotContain(item, store.Inventory);
+        Assert.Contains(item, Game.Inventory.Items);
+        Assert.Equal(2000 - item.Price, Game.World.Resources.Gold);
+        Play.Click("Scroll Down", 2);
+        Player.Click(Player.Controls.Last(c => c.Text == GameUIEx.FormatItemName(item)).Rect.center);
+        Play.Click("Sell");
+        Assert.DoesNotContain(item, Game.Inventory.Items);
+        Assert.Equal(2000 - item.Price + item.Price / 2, Game.World.Resources.Gold);
+        Play.Click("Equip");
+        Character cedric = (Character)Game.World.Parties[0].Party.Members[0];
+        EquippableItem wear = store.Inventory.OfType<EquippableItem>().First(i => i.CanEquip(cedric, i.GetSlot()));
+        EquippableItem worn = cedric.Equipment.GetItem(wear.GetSlot());
+        Play.Click(GameUIEx.FormatItemName(wear));
+        Play.Click("Buy");
+        Assert.Same(wear, cedric.Equipment.GetItem(wear.GetSlot()));
+        Assert.True(worn == null || Game.Inventory.Items.Contains(worn));
+        Assert.DoesNotContain(wear, Game.Inventory.Items);
+        Play.Click("Ok");
+        Assert.True(WorldUI.Instance.enabled);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // A school: a skill learned by a hero who can, for its cost; a hero who knows it cannot learn it again.
+    [Fact]
+    public void TrainerTeachesASkill()
+    {
+        Play.NewWorld();
+        Visit(Site("School of Stone"));
+        Use("Stone Spike");
+        Assert.NotNull(Player.Find("Who will learn?"));
+        Play.Click("Edwin");
+        Character edwin = (Character)Game.World.Parties[0].Party.Members[2];
+        Assert.Contains(edwin.Skills, s => s.Name == "Stone Spike");
+        Assert.Equal(2000 - 400, Game.World.Resources.Gold);
+        Use("Stone Spike");
+        Assert.Equal(Player.Find("Cedric").Rect.yMax + GameUI.ProfilePadding, Player.Find("Edwin").Rect.y);
+        Play.Click("Edwin");
+        Assert.Equal(2000 - 400, Game.World.Resources.Gold);
+        Play.Click("Dara");
+        Assert.Contains(Game.World.Parties[0].Party.Members[3].Skills, s => s.Name == "Stone Spike");
+        Assert.Equal(2000 - 800, Game.World.Resources.Gold);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // The Thieves' Guild: a map bought logs a treasure hunt; walking its stages puts a treasure at the last one.
+    // The guild is then closed: its generic dialog says so, Ok gives the world screen back.
+    [Fact]
+    public void ThievesGuildSellsATreasureHunt()
+    {
+        Play.NewWorld();
+        WorldObject guild = Site("Thieves Guild");
+        Visit(guild);
+        Use("Buy a map for 500 Gold");
+        Assert.Equal(1500, Game.World.Resources.Gold);
+        MultiStageQuest hunt = (MultiStageQuest)QuestManager.Instance.Quests.Last();
+        Assert.Equal("Find the buried treasure.", hunt.Description);
+        Assert.Equal(3, hunt.Stages.Count);
+        Assert.True(WorldUI.Instance.enabled);
+        Visit(guild);
+        Assert.NotNull(Player.Find("The guild is closed. Come back later."));
+        Play.Click("Ok");
+        Player.RunFrame();
+        Assert.True(WorldUI.Instance.enabled);
+        foreach (Quest stage in hunt.Stages)
+        {
+            Walk(stage.End);
+        }
+        Assert.True(hunt.Completed);
+        Assert.NotNull(Player.Find("You found the treasure!"));
+        Assert.NotNull(Player.Find("A treasure chest."));
+        Play.Click("Ok");
+        Player.RunFrame();
+        Assert.True(WorldUI.Instance.enabled);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // A full party sends the hired recruit to the home town.
+    [Fact]
+    public void InnSendsARecruitHomeWhenThePartyIsFull()
+    {
+        Play.NewWorld();
+        InnWorldObject inn = (InnWorldObject)Site("Inn");
+        Party party = Game.World.Parties[0].Party;
+        party.AddToParty(Character.CreatePlayer(ClassManager.Instance.BlankClass, 1, null, null), 4);
+        party.AddToParty(Character.CreatePlayer(ClassManager.Instance.BlankClass, 1, null, null), 5);
+        Visit(inn);
+        Play.Click("Recruit");
+        Character recruit = inn.Recruits[0];
+        Play.Click(recruit.Name);
+        Play.Click("Ok");
+        Assert.Contains(recruit, Game.World.Towns[0].Heroes);
+        Assert.DoesNotContain(recruit, party.Members);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // Recruits and stock are drawn anew within 15 turns.
+    [Fact]
+    public void InnAndStoreRefreshWithinFifteenTurns()
+    {
+        Play.NewWorld();
+        InnWorldObject inn = (InnWorldObject)Site("Inn");
+        StoreWorldObject store = (StoreWorldObject)Game.World.AddObject(WorldObject.CreateObject(WorldObjectType.FindType("Weaponsmith"), new Point(28, 24)));
+        var recruits = inn.Recruits;
+        var stock = store.Inventory;
+        for (int i = 0; i < 15; i++)
+        {
+            Game.World.NextTurn();
+        }
+        Assert.NotSame(recruits, inn.Recruits);
+        Assert.NotSame(stock, store.Inventory);
+        Assert.NotEmpty(store.Inventory);
+    }
+}

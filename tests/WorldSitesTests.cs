@@ -1,0 +1,263 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// World sites without a tabbed UI: treasure, quest givers, monsters, world events, outposts.
+public class WorldSitesTests
+{
+    static void ClickTile(Point p)
+    {
+        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(p));
+    }
+
+    static void EndTurn()
+    {
+        Player.Hover(new Vector2(160, 120));
+        Player.Key(KeyCode.Space);
+        Player.RunFor(0.5f);
+    }
+
+    // A site of that type two tiles east of the party.
+    static WorldObject Place(string type)
+    {
+        return Game.World.AddObject(WorldObject.CreateObject(WorldObjectType.FindType(type), new Point(27, 24)));
+    }
+
+    // The party is set beside the site, then the player routes it onto the site.
+    static void WalkOnto(WorldObject site, WorldParty wp = null)
+    {
+        World w = Game.World;
+        wp = wp ?? w.Parties[0];
+        Point next = w.Terrain.Neighbours(site.Position).First(q => w.Terrain[q] is > 0 and < 7 && w.FindObject(q) == null);
+        w.MoveTo(wp, next);
+        WorldUI.Instance.SetView(next);
+        ClickTile(next);
+        ClickTile(site.Position);
+        ClickTile(site.Position);
+        Player.RunFor(1);
+        Assert.Equal(site.Position, wp.Position);
+    }
+
+    // Walks onto the site and clicks it.
+    static void Visit(WorldObject site, WorldParty wp = null)
+    {
+        WalkOnto(site, wp);
+        ClickTile(site.Position);
+        Player.RunFrame();
+    }
+
+    // The cottage offers a quest: Ok logs it and places its cave; the cave cleared (as the map's Exit Dungeon ends it),
+    // the next turn completes the quest; back at the cottage the reward is paid; idle, it offers again after 12 to 24 turns.
+    [Fact]
+    public void QuestGiverGivesAQuestAndPaysTheReward()
+    {
+        Play.NewWorld();
+        Game.World.NextEvent = 100;
+        QuestWorldObject cottage = (QuestWorldObject)Place("Cottage");
+        Visit(cottage);
+        Assert.NotNull(Player.Find("We need help! Goblins raid us from a cave nearby. Will you clear it?"));
+        Play.Click("Ok");
+        Player.RunFor(0.1f);
+        Assert.True(WorldUI.Instance.enabled);
+        Quest quest = QuestManager.Instance.Quests.Last();
+        Assert.Equal("Clear the goblin cave.", quest.Description);
+        Assert.Equal(cottage.Position, quest.Start);
+        DungeonWorldObject cave = (DungeonWorldObject)Game.World.FindObject(quest.End);
+        Assert.Equal("Cave", cave.Name);
+        Assert.True(cave.DestroyOnExit);
+        Assert.Equal(1, cave.Level);    // the party's average level
+
+        Visit(cave);
+        Play.Click("Ok");
+        Player.RunFor(0.1f);
+        Assert.Equal(GameMode.Adventure, Game.CurrentMode);
+        TurnManager.Instance.EndAdventure(AdventureResult.Completed);
+        Player.RunFor(0.1f);
+        Play.Click("Ok");
+        Player.RunFor(0.1f);
+        Assert.True(cave.Cleared);
+        Assert.Null(Game.World.FindObject(quest.End));
+        EndTurn();
+        Assert.True(quest.Completed);
+        Assert.Equal("The cottagers wait to reward you.", cottage.Description);
+
+        int gold = Game.World.Resources.Gold, items = Game.Inventory.Count;
+        Visit(cottage);
+        Assert.NotNull(Player.Find("You saved us! Take this.", 1));
+        Play.Click("Ok");
+        Player.RunFor(0.1f);
+        Assert.Equal(gold + 200, Game.World.Resources.Gold);
+        Assert.Equal(items + 1, Game.Inventory.Count);
+        Assert.DoesNotContain(quest, QuestManager.Instance.Quests);
+        Assert.Equal(1, cottage.Icon);
+        Assert.Equal("Thank you again.", cottage.Description);
+        for (int i = 0; i < 12; i++)
+        {
+            Game.World.NextTurn();
+        }
+        Assert.Equal(1, cottage.Icon);
+        for (int i = 12; i < 26 && cottage.Icon == 1; i++)
+        {
+            Game.World.NextTurn();
+        }
+        Assert.Equal("The cottagers need help.", cottage.Description);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // A chest stopped on gives gold and an item, a crystal heap gives crystal; both are gone, Ok gives the map back.
+    [Fact]
+    public void TreasureAndCrystalArePickedUp()
+    {
+        Play.NewWorld();
+        World w = Game.World;
+        TreasureWorldObject chest = (TreasureWorldObject)Place("Treasure");
+        int gold = w.Resources.Gold, items = Game.Inventory.Count;
+        WalkOnto(chest);
+        Assert.NotNull(Player.Find("A treasure chest.\n\nYou found:", 1));
+        Assert.Equal(gold + 100 * (chest.Quality + 1), w.Resources.Gold);
+        Assert.Equal(items + 1, Game.Inventory.Count);
+        Assert.Equal(1, Game.Stats.TreasureFound);
+        Assert.Null(w.FindObject(chest.Position));
+        Play.Click("Ok");
+        Player.RunFor(0.1f);
+        Assert.True(WorldUI.Instance.enabled);
+
+        int crystal = w.Resources.Crystal;
+        TreasureWorldObject heap = (TreasureWorldObject)w.AddObject(WorldObject.CreateObject(WorldObjectType.FindType("Crystal"), new Point(29, 24)));
+        WalkOnto(heap);
+        Play.Click("Ok");
+        Player.RunFor(0.1f);
+        Assert.Equal(crystal + 1 + heap.Quality / 4, w.Resources.Crystal);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // Goblins walk to an allied outpost and besiege it: alerts, then gold is taken, the alliance falls to Friendly
+    // and the outpost is lost; the goblins leave the map.
+    [Fact]
+    public void MonstersBesiegeAnOutpost()
+    {
+        Play.NewWorld();
+        World w = Game.World;
+        w.NextEvent = 100;
+        CapturableTown outpost = w.Towns.OfType<CapturableTown>().First();
+        outpost.AdjustAllianceDirect(60);
+        Assert.True(outpost.Owned);
+        Point p = w.Terrain.TileLocations.First(q => q.Distance(outpost.Position) == 3 && w.Terrain[q] is > 0 and < 7 && w.FindObject(q) == null);
+        MonsterWorldObject goblins = (MonsterWorldObject)w.AddObject(WorldObject.CreateObject(WorldObjectType.FindType("Goblins"), p));
+        int gold = w.Resources.Gold;
+        var alerts = new System.Collections.Generic.List<string>();
+        for (int i = 0; i < 40 && goblins.Alive; i++)
+        {
+            w.NextTurn();
+            alerts.AddRange(w.Events.OfType<NotificationWorldEvent>().Select(e => e.Message));
+        }
+        Assert.False(goblins.Alive);
+        Assert.DoesNotContain(goblins, w.Objects);
+        Assert.Equal(new[] { "You are under attack!", "Defenses are weakening!", "Your defenses have been breached!" }, alerts.Distinct());
+        Assert.True(w.Resources.Gold < gold);
+        Assert.Equal(50, outpost.Alliance);
+        Assert.Equal(TownAllianceLevel.Friendly, CapturableTown.GetAllianceLevel(outpost.Alliance));
+        Assert.False(outpost.Owned);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // A party of two level-1 heroes: the tooltip and the goblins' dialog tell the same risk; Cancel gives the map back.
+    [Fact]
+    public void MonsterRiskIsTheSameInTooltipAndDialog()
+    {
+        Play.NewWorld();
+        World w = Game.World;
+        Party party = new Party(6);
+        party.AddToParty(Character.CreatePlayer(ClassManager.Instance.BlankClass, 1, null, null), 0);
+        party.AddToParty(Character.CreatePlayer(ClassManager.Instance.BlankClass, 1, null, null), 1);
+        WorldParty wp = w.AssembleParty(party, new Point(26, 23));
+        w.MoveTo(wp, wp.Position);
+        WorldObject goblins = Place("Goblins");
+        ClickTile(wp.Position);
+        Player.Hover(WorldUI.Instance.TileRenderer.TileCenterToScreen(goblins.Position));
+        Player.RunFor(1);
+        Assert.NotNull(Player.Find("Goblins\n Lv 1\n Risk: Moderate"));
+        Visit(goblins, wp);
+        Assert.Contains(Player.Controls, c => c.Text?.EndsWith("Risk   : Moderate") == true);
+        Play.Click("Cancel");
+        Player.RunFor(0.1f);
+        Assert.True(WorldUI.Instance.enabled);
+        Assert.True(goblins.Alive);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // As World.NextTurn opens a world event.
+    static void OpenEvent(string name)
+    {
+        WorldEventType.CreateEvent(WorldEventType.WorldEventTypes().First(e => e.name == name));
+        Player.RunFor(0.1f);
+    }
+
+    static void Choose(string row)
+    {
+        Player.DoubleClick(Player.Find(row).Rect.center);
+        Player.RunFor(0.1f);
+    }
+
+    // Two outposts quarrel: siding with the first raises it and lowers the others; the tooltip shows the new mood.
+    [Fact]
+    public void TownEventChangesAlliances()
+    {
+        Play.NewWorld();
+        World w = Game.World;
+        CapturableTown[] outposts = w.Towns.OfType<CapturableTown>().ToArray();
+        OpenEvent("Border Dispute");
+        Assert.NotNull(Player.Find(outposts[0].Name + " and " + outposts[1].Name + " both claim a spring between them and ask you to judge."));
+        Choose("Side with " + outposts[0].Name);
+        Assert.NotNull(Player.Find(outposts[0].Name + " cheers. " + outposts[1].Name + " will remember.", 1));
+        Play.Click("Ok");
+        Player.RunFor(0.1f);
+        Assert.Equal(20, outposts[0].Alliance);
+        Assert.All(outposts.Skip(1), t => Assert.Equal(-20, t.Alliance));
+        w.RemoveShroud(outposts[0].Position, 1, false);
+        WorldUI.Instance.SetView(outposts[0].Position);
+        Player.Hover(WorldUI.Instance.TileRenderer.TileCenterToScreen(outposts[0].Position));
+        Player.RunFor(1);
+        Assert.NotNull(Player.Find(outposts[0].Name + "\n Town is Friendly"));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // Hunting the bandits brings fame, places their cave away from the town and logs the quest to clear it.
+    [Fact]
+    public void QuestEventPlacesADungeonAndLogsItsQuest()
+    {
+        Play.NewWorld();
+        OpenEvent("Bandits");
+        Choose("Hunt them down");
+        Play.Click("Ok");
+        Player.RunFor(0.1f);
+        Assert.Null(UIManager.CurrentDialog);
+        Assert.Equal(5, Game.Fame);
+        Quest quest = QuestManager.Instance.Quests.Last();
+        Assert.Equal("Clear the bandits' cave.", quest.Description);
+        DungeonWorldObject cave = (DungeonWorldObject)Game.World.FindObject(quest.End);
+        Assert.Equal("Cave", cave.Name);
+        Assert.Equal(1, cave.Level);
+        Assert.True(cave.DestroyOnExit);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // Hiring the hooded stranger pays his price once and puts him in the home town.
+    [Fact]
+    public void RecruitEventHiresAndPaysOnce()
+    {
+        Play.NewWorld();
+        World w = Game.World;
+        OpenEvent("Stranger");
+        GUIControl row = Player.Find("Hire him (Gold: ");
+        int cost = int.Parse(row.Text.Split(": ")[1].TrimEnd(')'));
+        Choose(row.Text);
+        Assert.IsType<PlayerRecruitUI>(UIManager.CurrentDialog);
+        Play.Click("Ok");
+        Player.RunFor(0.1f);
+        Assert.Equal(2000 - cost, w.Resources.Gold);
+        Assert.Single(w.Towns[0].Heroes, h => h != null);
+        Assert.Null(UIManager.CurrentDialog);
+        Assert.Empty(Player.Exceptions);
+    }
+}
