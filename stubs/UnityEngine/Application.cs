@@ -7,11 +7,8 @@ namespace UnityEngine
     {
         internal static string s_level = "";
 
-        public static string loadedLevelName { get { return s_level; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
         public static string persistentDataPath { get { return Player.s_dataPath; } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static bool isEditor { get { return false; } }
 
         // Loads at the end of the frame, as Unity does.
         public static void LoadLevel(string name) { Player.s_pendingLevel = name; }

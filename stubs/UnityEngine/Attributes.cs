@@ -6,9 +6,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
-
     // AddComponent adds the required components first.
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute

@@ -16,12 +16,8 @@ namespace UnityEngine
         bool m_playing;
 
         public bool isPlaying { get { return m_playing && clip != null && (loop || Time.time - m_start < clip.length); } }
-        float m_paused = -1f;
 
-        // Play after Pause resumes.
-        public void Play() { m_playing = true; m_start = Time.time - (m_paused < 0f ? 0f : m_paused); m_paused = -1f; }
-        public void Stop() { m_playing = false; m_paused = -1f; }
-        public void Pause() { if (isPlaying) m_paused = Time.time - m_start; m_playing = false; }
+        public void Play() { m_playing = true; m_start = Time.time; }
     }
 
     public static class AudioListener

@@ -15,12 +15,9 @@ namespace UnityEngine
         public Renderer renderer { get { return GetComponent<Renderer>() ?? m_gameObject.AddComponent<Renderer>(); } }
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type t) { return m_gameObject.GetComponent(t); }
         public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
 
-        public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, options); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_gameObject.SendMessage(methodName, value, options); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, options); }
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_gameObject.BroadcastMessage(methodName, parameter, options); }
     }
@@ -62,9 +59,5 @@ namespace UnityEngine
             foreach (Coroutine c in Player.s_routines) if (ReferenceEquals(c.m_owner, this) && c.m_name == methodName) c.m_done = true;
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in Player.s_routines) if (ReferenceEquals(c.m_owner, this)) c.m_done = true;
-        }
     }
 }

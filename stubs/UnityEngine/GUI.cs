@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-    public enum GUIControlKind { Label, Box, Button, RepeatButton, Toggle, TextArea, TextField, HorizontalSlider, HorizontalScrollbar, DrawTexture, DrawTextureWithTexCoords }
+    public enum GUIControlKind { Label, Box, Button, RepeatButton, Toggle, TextArea, HorizontalSlider, HorizontalScrollbar, DrawTexture, DrawTextureWithTexCoords }
 
     // A control drawn in a frame. Rect is in screen coordinates (y down), after groups and GUI.matrix.
     public sealed class GUIControl
@@ -125,23 +125,15 @@ namespace UnityEngine
         public static void EndGroup() { if (s_groups.Count > 0) s_offset = s_groups.Pop(); }
 
         public static void Label(Rect position, string text) { Label(position, new GUIContent(text)); }
-        public static void Label(Rect position, string text, GUIStyle style) { Label(position, new GUIContent(text)); }
-        public static void Label(Rect position, GUIContent content, GUIStyle style) { Label(position, content); }
         public static void Label(Rect position, GUIContent content) { Record(GUIControlKind.Label, position, content); }
 
         public static void Box(Rect position, string text) { Box(position, new GUIContent(text)); }
-        public static void Box(Rect position, string text, GUIStyle style) { Box(position, new GUIContent(text)); }
-        public static void Box(Rect position, GUIContent content, GUIStyle style) { Box(position, content); }
         public static void Box(Rect position, GUIContent content) { Record(GUIControlKind.Box, position, content); }
 
         public static bool Button(Rect position, string text) { return Button(position, new GUIContent(text)); }
-        public static bool Button(Rect position, Texture image) { return Button(position, new GUIContent(image)); }
-        public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, new GUIContent(text)); }
-        public static bool Button(Rect position, Texture image, GUIStyle style) { return Button(position, new GUIContent(image)); }
         public static bool Button(Rect position, GUIContent content, GUIStyle style) { return Button(position, content); }
         public static bool Button(Rect position, GUIContent content) { return DoButton(position, content, GUIControlKind.Button); }
 
-        public static bool RepeatButton(Rect position, string text) { return RepeatButton(position, new GUIContent(text)); }
         public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) { return RepeatButton(position, content); }
         public static bool RepeatButton(Rect position, GUIContent content) { return DoButton(position, content, GUIControlKind.RepeatButton); }
 
@@ -161,8 +153,6 @@ namespace UnityEngine
         }
 
         public static bool Toggle(Rect position, bool value, string text) { return Toggle(position, value, new GUIContent(text)); }
-        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return Toggle(position, value, new GUIContent(text)); }
-        public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) { return Toggle(position, value, content); }
         public static bool Toggle(Rect position, bool value, GUIContent content)
         {
             GUIControl g = Record(GUIControlKind.Toggle, position, content);
@@ -175,15 +165,11 @@ namespace UnityEngine
             return value;
         }
 
-        public static string TextField(Rect position, string text) { return DoText(position, text, 0, false); }
-        public static string TextField(Rect position, string text, int maxLength) { return DoText(position, text, maxLength, false); }
-        public static string TextField(Rect position, string text, GUIStyle style) { return DoText(position, text, 0, false); }
-        public static string TextArea(Rect position, string text) { return DoText(position, text, 0, true); }
-        public static string TextArea(Rect position, string text, GUIStyle style) { return DoText(position, text, 0, true); }
+        public static string TextArea(Rect position, string text) { return DoText(position, text); }
 
         // A text control takes keys when focused (a mouse-down inside it); typed text (Player.Type)
         // goes to the last text control of the previous frame when none is focused.
-        static string DoText(Rect r, string text, int maxLength, bool multiline)
+        static string DoText(Rect r, string text)
         {
             text = text ?? "";
             var id = (s_owner, s_textIndex++);
@@ -193,12 +179,12 @@ namespace UnityEngine
             if (focused && Is(EventType.KeyDown))
             {
                 if (e.keyCode == KeyCode.Backspace) { if (text.Length > 0) text = text.Substring(0, text.Length - 1); }
-                else if (e.character != '\0' && (multiline || e.character != '\n') && (maxLength <= 0 || text.Length < maxLength)) text += e.character;
+                else if (e.character != '\0') text += e.character;
                 changed = true;
                 e.Use();
             }
             s_lastTextNow = id;
-            Record(multiline ? GUIControlKind.TextArea : GUIControlKind.TextField, r, new GUIContent(text));
+            Record(GUIControlKind.TextArea, r, new GUIContent(text));
             return text;
         }
 
@@ -237,8 +223,6 @@ namespace UnityEngine
         }
 
         public static void DrawTexture(Rect position, Texture image) { Record(GUIControlKind.DrawTexture, position, new GUIContent(image)).UV = new Rect(0f, 0f, 1f, 1f); }
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { DrawTexture(position, image); }
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { DrawTexture(position, image); }
 
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { Record(GUIControlKind.DrawTextureWithTexCoords, position, new GUIContent(image)).UV = texCoords; }
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend) { DrawTextureWithTexCoords(position, image, texCoords); }
@@ -252,7 +236,5 @@ namespace UnityEngine
         public GUIContent(string text) { this.text = text; }
         public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
         public GUIContent(Texture image) { this.image = image; }
-        public GUIContent(Texture image, string tooltip) { this.image = image; this.tooltip = tooltip; }
-        public GUIContent(string text, Texture image, string tooltip = null) { this.text = text; this.image = image; this.tooltip = tooltip; }
     }
 }

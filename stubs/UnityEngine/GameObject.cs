@@ -23,8 +23,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return m_transform; } }
-        public GameObject gameObject { get { return this; } }
-        public bool activeSelf { get { return m_active; } }
         public bool activeInHierarchy
         {
             get { return !m_prefab && !m_destroyed && m_active && (m_transform.m_parent == null || m_transform.m_parent.m_gameObject.activeInHierarchy); }
@@ -98,7 +96,6 @@ namespace UnityEngine
             foreach (Transform ch in go.m_transform.m_children) Collect(ch.m_gameObject, l, all);
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool got = activeInHierarchy && Player.Send(this, methodName, value);

@@ -7,8 +7,7 @@ namespace UnityEngine
     {
         internal static Vector2 s_mouse;   // GUI coordinates, y down
         static readonly bool[] s_held = new bool[3], s_down = new bool[3], s_up = new bool[3];
-        static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_keysDown = new HashSet<KeyCode>(), s_keysUp = new HashSet<KeyCode>(), s_taps = new HashSet<KeyCode>();
-        static string s_string = "";
+        static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_taps = new HashSet<KeyCode>();
         static float s_scroll;
 
         // Unity's convention: origin bottom-left, y up.
@@ -17,9 +16,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return s_down[button]; }
         public static bool GetMouseButtonUp(int button) { return s_up[button]; }
         public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
-        public static string inputString { get { return s_string; } }
         public static float GetAxis(string axisName) { return axisName == "Mouse ScrollWheel" ? s_scroll : 0f; }
 
         internal static void Reset()
@@ -34,11 +30,8 @@ namespace UnityEngine
         internal static void BeginFrame(Event e)
         {
             for (int i = 0; i < 3; ++i) s_down[i] = s_up[i] = false;
-            s_keysDown.Clear();
-            s_keysUp.Clear();
-            foreach (KeyCode k in s_taps) { s_keys.Remove(k); s_keysUp.Add(k); }
+            foreach (KeyCode k in s_taps) s_keys.Remove(k);
             s_taps.Clear();
-            s_string = "";
             s_scroll = 0f;
             if (e == null) return;
             if (e.isMouse) s_mouse = e.m_pos;
@@ -49,11 +42,9 @@ namespace UnityEngine
                 case EventType.ScrollWheel: s_scroll = -e.delta.y; break;
                 case EventType.KeyDown:
                     s_keys.Add(e.keyCode);
-                    s_keysDown.Add(e.keyCode);
                     if (e.m_typed) s_taps.Add(e.keyCode);
-                    if (e.character != '\0') s_string += e.character;
                     break;
-                case EventType.KeyUp: s_keys.Remove(e.keyCode); s_keysUp.Add(e.keyCode); break;
+                case EventType.KeyUp: s_keys.Remove(e.keyCode); break;
             }
         }
 

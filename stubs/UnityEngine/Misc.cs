@@ -3,10 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public class Camera : Behaviour
-    {
-        public Color backgroundColor;
-    }
+    public class Camera : Behaviour { }
 
     public class TextMesh : Component
     {
@@ -21,7 +18,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         [NonSerialized] Material m_material;
-        public bool enabled = true;
         // Each renderer has its own material, as Unity's renderer.material gives.
         public Material material { get { return m_material ?? (m_material = new Material()); } set { m_material = value; } }
     }

@@ -30,7 +30,7 @@ namespace UnityEngine
         internal static string s_dataPath = Path.GetFullPath("PlayerData"), s_pendingLevel;
         internal static (int n, float value)? s_slider;
 
-        // A fresh world: no objects, time 0, no input, empty caches; data folder = dataPath or ./PlayerData.
+        // A fresh world: no objects, time 0, no input (loaded assets stay loaded); data folder = dataPath or ./PlayerData.
         public static void Reset(string dataPath = null)
         {
             foreach (GameObject go in s_objects) Kill(go);
@@ -49,7 +49,6 @@ namespace UnityEngine
             GUI.Reset();
             Screen.Reset();
             PlayerPrefs.s_data = null;
-            Resources.Clear();
             Random.seed = 1;
             AudioListener.volume = 1f;
             RenderSettings.fog = false;
@@ -130,8 +129,6 @@ namespace UnityEngine
             Flush();
         }
 
-        public static void KeyDown(KeyCode key) { QueueKey(EventType.KeyDown, key, Input.CharOf(key)); Flush(); }
-        public static void KeyUp(KeyCode key) { QueueKey(EventType.KeyUp, key, '\0'); Flush(); }
 
         public static void Key(KeyCode key)
         {

@@ -40,7 +40,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Set(key, value); }
         public static bool HasKey(string key) { return Data.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
-        public static void DeleteAll() { Data.Clear(); Save(); }
 
         public static void Save()
         {

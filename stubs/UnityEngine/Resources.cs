@@ -30,12 +30,6 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         static Dictionary<string, string> s_files;
 
-        internal static void Clear()
-        {
-            s_cache.Clear();
-            s_files = null;
-        }
-
         static Dictionary<string, string> Files
         {
             get
@@ -58,7 +52,6 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type systemTypeInstance) { return As(Get(path), systemTypeInstance); }
 
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 
         // Every asset in the folder path and its subfolders (or the asset at path), in path order.
         public static Object[] LoadAll(string path, Type systemTypeInstance)

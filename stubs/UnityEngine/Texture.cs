@@ -25,9 +25,6 @@ namespace UnityEngine
 
         int Index(int x, int y) { return Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1); }
         public void SetPixel(int x, int y, Color color) { m_pixels[Index(x, y)] = color; }
-        public Color GetPixel(int x, int y) { return m_pixels[Index(x, y)]; }
-        public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
-        public void SetPixels(Color[] colors) { colors.CopyTo(m_pixels, 0); }
         public void Apply() { }
     }
 }

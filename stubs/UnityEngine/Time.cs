@@ -8,7 +8,6 @@ namespace UnityEngine
 
         public static float time { get { return s_time; } }
         public static float deltaTime { get { return s_delta; } }
-        public static float realtimeSinceStartup { get { return s_real; } }
         public static int frameCount { get { return s_frame; } }
 
         internal static void Reset() { s_time = s_delta = s_real = 0f; s_frame = 0; }

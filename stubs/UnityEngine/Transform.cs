@@ -34,9 +34,8 @@ namespace UnityEngine
             }
         }
 
-        public Transform root { get { return m_parent == null ? this : m_parent.root; } }
         public int childCount { get { return m_children.Count; } }
-        public Transform GetChild(int index) { return m_children[index]; }
+        public Transform root { get { return m_parent == null ? this : m_parent.root; } }
         public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
     }
 }

@@ -125,6 +125,7 @@ public class PromotionTrialTab : CharacterSelectTab
 			foreach(Character hero in m_party.ActiveMembers)
 			{
 				hero.Stats.HP = Mathf.Max(hero.Stats.HP, 1);
+				hero.Status = CreatureStatus.Alive;
 			}
 
 			DungeonWorldObject.ShowDefeat(result, "The monsters overwhelm you.\n\nThe trial administrators recover you from the dungeon.");

@@ -100,16 +100,6 @@ public class Creature
     }
 
     /// <summary>
-    /// Puts a buff on, replacing one from the same skill.
-    /// </summary>
-    public void AddBuff(Buff buff)
-    {
-        Buffs.RemoveAll(b => b.Skill == buff.Skill);
-        Buffs.Add(buff);
-        UpdateStats();
-    }
-
-    /// <summary>
     /// Takes damage reduced by the resistance to its type; a negative amount heals (and revives).
     /// </summary>
     public void Damage(int amount, DamageTypes type)

@@ -81,7 +81,8 @@ public class Skill : ScriptableObject
             }
             else if (amount > 0)
             {
-                target.Damage(amount, Element);
+                // blows are softened by the target's defence
+                target.Damage((Category & SkillCategory.Combat) != 0 ? Math.Max(1, amount - target.Stats.Defense) : amount, Element);
             }
             if (RestoreMP > 0)
             {

@@ -120,6 +120,7 @@ public class DungeonWorldObject : WorldObject
             else
             {
                 m_interacting = false;
+                WorldUI.Instance.enabled = true;
             }
         };
         if (canEnter)

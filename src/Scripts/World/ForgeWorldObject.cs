@@ -16,7 +16,7 @@ public class ForgeWorldObject : DungeonWorldObject
 
     public override void PostDungeonCompleted(DungeonWorldObject dungeon)
     {
-        if (Game.World.Objects.OfType<DungeonWorldObject>().Where(d => d.Type.name.StartsWith("Pillar")).All(d => d.Cleared))
+        if (dungeon.Type.name.StartsWith("Pillar") && Game.World.Objects.OfType<DungeonWorldObject>().Where(d => d.Type.name.StartsWith("Pillar")).All(d => d.Cleared))
         {
             Cleared = false;
             Icon = 0;

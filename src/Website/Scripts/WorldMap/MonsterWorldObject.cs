@@ -258,6 +258,7 @@ public class MonsterWorldObject : WorldObject
 					foreach (Character activeMember in party.Party.ActiveMembers)
 					{
 						activeMember.Stats.HP = Mathf.Max(activeMember.Stats.HP, 1);
+						activeMember.Status = CreatureStatus.Alive;
 					}
 				}
 				MessageLog.AddMessage("Party defeated!", Color.red);
