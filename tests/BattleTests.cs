@@ -78,12 +78,17 @@ public class BattleTests
         Assert.Equal(20 - Resources.Load<Skill>("Skills/" + skill).MpCost, h.Stats.MP);
     }
 
-    // The first hero heals the last one through the HUD's target mode, the next casts Fire Bolt, then attacks win;
+    // A weakened boss (a level-1 party loses to the real one): the first hero heals the last one through the HUD's target mode,
+    // the next casts Fire Bolt, then attacks win;
     // the living heroes share the XP (one levels up), an item joins the dungeon's treasure, the boss's object goes: mission complete.
     [Fact]
     public void BattleAgainstTheBossIsWon()
     {
         Creature ogre = MeetBoss();
+        ogre.BaseStats.MaxHP = 30;
+        ogre.BaseStats.Attack = 0;
+        ogre.UpdateStats();
+        ogre.Heal();
         Assert.Equal(TurnManager.TurnModes.Battle, TurnManager.Instance.Mode);
         List<Creature> heroes = Game.World.Parties[0].Party.ActiveMembers;
         Character last = (Character)heroes.Last();
@@ -91,8 +96,8 @@ public class BattleTests
         UseSkill("Heal", last.Name);
         Assert.True(last.Stats.HP > 5);
         Player.RunFor(0.1f);
-        UseSkill("Fire Bolt", "Ogre 61/61");
-        Assert.True(ogre.Stats.HP < 61);
+        UseSkill("Fire Bolt", "Ogre 31/31");
+        Assert.True(ogre.Stats.HP < 31);
         Character c = (Character)heroes[0];
         c.XP = c.NextLevelXP - 1;
         int level = c.Level;
@@ -176,7 +181,9 @@ public class BattleTests
             Behaviour("Restore Magic", BehaviourConditionTargets.Self, BehaviourConditionRequirement.MagicQuarter),
             Behaviour(null, BehaviourConditionTargets.Enemy, BehaviourConditionRequirement.Dead)
         };
-        ((MonsterType)ogre.Class).Behaviour = set;
+        MonsterType type = (MonsterType)Object.Instantiate(ogre.Class);
+        type.Behaviour = set;
+        ogre.Class = type;
         Assert.Contains("Ogre used Protect on Ogre", BossRound(ogre));
         Assert.Contains("Ogre used Bezerk on Ogre", BossRound(ogre));
         Assert.True(ogre.HasBuff(set.Behaviours[0].Skill) && ogre.HasBuff(set.Behaviours[1].Skill));
@@ -194,6 +201,20 @@ public class BattleTests
         }
         heroes[0].Stats.HP = heroes[0].Stats.MaxHP = 500;
         Assert.Contains("Ogre used Attack on " + heroes[0].Name, BossRound(ogre));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // A dying monster's death behaviour acts: the boss made a Goblin Shaman dies by a hero's blow and curses a hero.
+    [Fact]
+    public void DyingShamanCurses()
+    {
+        Creature m = MeetBoss();
+        m.Class = Resources.Load<MonsterType>("Monsters/Goblin Shaman");
+        m.Stats.HP = 1;
+        List<Creature> heroes = Game.World.Parties[0].Party.ActiveMembers;
+        heroes.ForEach(h => h.Stats.Dodge = 0);
+        Round(m);
+        Assert.Single(heroes, h => Log.Exists(l => l.Contains("Ogre used Curse on " + h.Name)) && h.Stats.HP < h.Stats.MaxHP);
         Assert.Empty(Player.Exceptions);
     }
 }

@@ -64,6 +64,14 @@ public class DungeonSitesTests
         }
         d.Place(Me, goal + GridTransform.DirectionToPoint(g));
         Me.Direction = (GridDirection)(((int)g + 2) % 4);
+        foreach (Character c in Me.GetComponent<PartyComponent>().Party.ActiveMembers)
+        {
+            while (c.Level < 5)
+            {
+                c.LevelUp(null);    // a level-1 party loses to a boss
+            }
+            c.Heal();
+        }
         Play.Click("Move Forward");
         Player.RunFor(0.1f);
         for (BattleManager b = BattleManager.Instance; b.enabled; Player.RunFor(0.1f))

@@ -205,4 +205,47 @@ public class TownTests
         Assert.NotNull(Player.Find("Farm 500 G 0 C"));
         Assert.Empty(Player.Exceptions);
     }
+    // The town's market buys from its own stock and sells, with no Equip mode; Ok gives the town screen back.
+    [Fact]
+    public void TheMarketBuysAndSellsWithoutEquip()
+    {
+        OpenTown();
+        Build("Market");
+        Play.Click("Enter");
+        Player.RunFrame();
+        Item item = ((BuildingMarket)Home.Buildings[1]).Inventory[0];
+        Player.Click(Player.Controls.First(c => c.Text == GameUIEx.FormatItemName(item)).Rect.center);
+        Play.Click("Buy");
+        Assert.Contains(item, Game.Inventory.Items);
+        Play.Click("Scroll Down", 2);
+        Player.Click(Player.Controls.Last(c => c.Text == GameUIEx.FormatItemName(item)).Rect.center);
+        Play.Click("Sell");
+        Assert.DoesNotContain(item, Game.Inventory.Items);
+        Assert.Equal(9000 - item.Price + item.Price / 2, Game.World.Resources.Gold);
+        Assert.Null(Player.Find("Equip"));
+        Play.Click("Ok");
+        Player.RunFor(0.1f);
+        Assert.IsType<TownUI>(UIManager.CurrentDialog);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // The barracks' trial offers the heroes waiting in the town.
+    [Fact]
+    public void TheBarracksTrialListsTheTownsHeroes()
+    {
+        OpenTown();
+        Character cedric = (Character)Game.World.Parties[0].Party.Members[0];
+        while (cedric.Level < 5)
+        {
+            cedric.LevelUp(null);
+        }
+        Play.Click("Cedric");
+        Build("Barracks");
+        Play.Click("Enter");
+        Player.RunFrame();
+        Assert.Contains(cedric, Home.Heroes);
+        Assert.NotNull(Player.Find("Cedric"));
+        Assert.NotNull(Player.Find("Choose a hero."));
+        Assert.Empty(Player.Exceptions);
+    }
 }

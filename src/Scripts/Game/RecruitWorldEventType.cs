@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// An event offering heroes to recruit (RecruitChoices parallel to Choices).

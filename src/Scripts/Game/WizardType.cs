@@ -1,12 +1,9 @@
 /// <summary>
-/// A patron wizard; his power is added to the heroes' base stats.
+/// A patron wizard: only "None", whose power adds nothing to the heroes' base stats.
 /// </summary>
 public class WizardType
 {
-    public string Name;
-    public CreatureState Power;
-
-    private static readonly WizardType[] s_wizards = { new WizardType { Name = "None" } };
+    private static readonly WizardType[] s_wizards = { new WizardType() };
 
     public static WizardType[] GetWizards()
     {
@@ -15,6 +12,6 @@ public class WizardType
 
     public CreatureState ApplyPower(CreatureState state)
     {
-        return state + Power;
+        return state;
     }
 }

@@ -11,7 +11,7 @@ public class BattleManager : MonoBehaviour
     public static BattleManager Instance { get; private set; }
 
     public int Stage;
-    public List<Creature> Monsters = new List<Creature>();
+    public List<Creature> Monsters;
     public Creature Current;                // whose turn it is
 
     private Party m_party;
@@ -37,7 +37,7 @@ public class BattleManager : MonoBehaviour
     {
         Dungeon d = Dungeon.Instance;
         bool boss = monster.name == "Boss";
-        int n = boss ? 1 : Mathf.Clamp(Mathf.RoundToInt(MyRandom.Range(1, 4) * Game.Difficulty.MonsterQuantityAdjustment), 1, 6);
+        int n = boss ? 1 : Mathf.Max(1, Mathf.RoundToInt(MyRandom.Range(1, 4) * Game.Difficulty.MonsterQuantityAdjustment));
         Party group = new Party(n);
         for (int i = 0; i < n; i++)
         {
@@ -49,7 +49,6 @@ public class BattleManager : MonoBehaviour
         m_monster = monster;
         m_order.Clear();
         Stage = -1;
-        Current = null;
         enabled = true;
         MessageLog.AddMessage("Monsters attack!", Color.red);
     }
@@ -171,6 +170,11 @@ public class BattleManager : MonoBehaviour
             if (!Alive(t) && hp[t] > 0)
             {
                 MessageLog.AddMessage(t.Name + " dies", Color.red);
+                MonsterBehaviour b = (t.Class as MonsterType)?.Behaviour.OnDeath;
+                if (b != null)
+                {
+                    Act(t, b.Skill ?? t.AttackSkill, t.Level, b.SelectTarget(t, Monsters, m_party.ActiveMembers), null);
+                }
             }
         }
     }

@@ -64,7 +64,7 @@ public class TownUI : UIDialog
             int k = 0;
             foreach (BuildingType type in Resources.LoadAll("World/Buildings", typeof(BuildingType)))
             {
-                if (type.Class != "BuildingEmpty" && GameUI.TextButton(new Rect(r.x + k % 2 * 152, r.y + k++ / 2 * 18, 148, 16), type.Name + " " + Price(type.Cost), type.Cost <= Game.World.Resources) && Pay(type.Cost))
+                if (type.Class != "BuildingEmpty" && GameUI.TextButton(new Rect(r.x + k % 3 * 102, r.y + k++ / 3 * 18, 100, 16), type.Name + " " + Price(type.Cost), type.Cost <= Game.World.Resources) && Pay(type.Cost))
                     Town.ConstructBuilding(type, m_lot);
             }
         }

@@ -165,7 +165,6 @@ public class DungeonWorldObject : WorldObject
         GameObject manager = GameObject.Find("AdventureManager");
         manager.GetComponent<MissionManager>().CurrentMission = m_dungeon.Mission.Mission;
         TurnManager turnManager = manager.GetComponent<TurnManager>();
-        turnManager.AdventureType = AdventureType.World;
         turnManager.OnEndAdventure = ExitDungeon;
         Game.SetMode(GameMode.Adventure);
     }

@@ -5,7 +5,6 @@ public interface ITileMap
 {
     int Width { get; }
     int Height { get; }
-    IEnumerable<Point> TileLocations { get; }
 
     byte GetCost(byte[] costs, Point fromPoint, Point toPoint);
     List<Point> Neighbours(Point p);

@@ -40,7 +40,13 @@ public class BuildingTab : MonoBehaviour
 
     public Town Town
     {
-        get { return Host is BuildingDialogUI ui ? ui.Building.GetTown() : null; }
+        get { return Building != null ? Building.GetTown() : null; }
+    }
+
+    // The town building hosting this tab
+    protected Building Building
+    {
+        get { return Host is BuildingDialogUI ui ? ui.Building : null; }
     }
 
     public virtual void TabSelected()

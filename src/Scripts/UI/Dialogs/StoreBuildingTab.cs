@@ -22,7 +22,7 @@ public class StoreBuildingTab : BuildingTab
     protected void Start()
     {
         StoreWorldObject store = WorldObject as StoreWorldObject;
-        StoreInventory = store != null ? store.Inventory : new List<Item>();
+        StoreInventory = store != null ? store.Inventory : Building is BuildingMarket market ? market.Inventory : new List<Item>();
     }
 
     protected void OnGUI()

@@ -17,7 +17,8 @@ public class UIManager : MonoBehaviour
         get
         {
             Refresh();
-            return s_dialogs.Count > 0 ? s_dialogs[s_dialogs.Count - 1] : null;
+            // none while the newest is hidden (a town building's trial)
+            return s_dialogs.Count > 0 && s_dialogs[s_dialogs.Count - 1].enabled ? s_dialogs[s_dialogs.Count - 1] : null;
         }
     }
 
