@@ -7,35 +7,13 @@ using Xunit;
 // Battles played through the stand-in's player API: the party meets the tutorial cave's boss (its mission made KillCreature).
 public class BattleTests
 {
-    static readonly Point Cave = new Point(25, 25);
-
     // Enters the cave from the world map, stands next to the boss and steps into it with the pad.
     static Creature MeetBoss()
     {
         Play.NewWorld();
-        Game.World.Objects.OfType<DungeonWorldObject>().Single(o => o.Position == Cave).Mission = new DungeonMission { Mission = MissionType.KillCreature };
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Game.World.Parties[0].Position));
-        for (int i = 0; i < 2; i++)
-        {
-            Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Cave));
-        }
-        Player.RunFor(2);
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Cave));
-        Play.Click("Tutorial Cave");
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
-        Dungeon d = Dungeon.Instance;
-        Point b = d.Monsters.SelectMany(m => m.Cast<Transform>()).Single(m => m.name == "Boss").GetComponent<GridTransform>().Position;
-        GridTransform me = TurnManager.Instance.FocusPlayer.GetComponent<GridTransform>();
-        GridDirection g = GridDirection.North;
-        while (d.GetFloor(b)[d.WorldToFloor(b)].HasWall((Direction)(((int)g + 2) % 4)))
-        {
-            g++;
-        }
-        d.Place(me, b + GridTransform.DirectionToPoint(g));
-        me.Direction = (GridDirection)(((int)g + 2) % 4);
-        Play.Click("Move Forward");
-        Player.RunFor(0.1f);
+        Game.World.Objects.OfType<DungeonWorldObject>().Single(o => o.Position == Play.Cave).Mission = new DungeonMission { Mission = MissionType.KillCreature };
+        Play.EnterCave();
+        Play.StepInto(Dungeon.Instance.Monsters.SelectMany(m => m.Cast<Transform>()).Single(m => m.name == "Boss").GetComponent<GridTransform>().Position);
         return BattleManager.Instance.Monsters.Single();
     }
 
@@ -72,7 +50,7 @@ public class BattleTests
         }
         h.Stats.MP = h.Stats.MaxMP = 20;
         Play.Click("Skill");
-        Player.DoubleClick(Player.Find(skill).Rect.center);
+        Play.DoubleClick(skill);
         Assert.NotNull(Player.Find(skill + ": Choose Target"));
         Play.Click(target);
         Assert.Equal(20 - Resources.Load<Skill>("Skills/" + skill).MpCost, h.Stats.MP);

@@ -13,10 +13,8 @@ public class DialogsTests
         Play.Click("Keyboard");
         Play.Click("Quest Log");
         Player.Key(KeyCode.L);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
+        Play.Ok();
         Player.Key(KeyCode.Q);
         Assert.Null(UIManager.CurrentDialog);
         Player.Key(KeyCode.L);
@@ -46,15 +44,7 @@ public class DialogsTests
     public void DungeonHelpGivesTheHudBack()
     {
         Play.NewWorld();
-        Point cave = new Point(25, 25);
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Game.World.Parties[0].Position));
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(cave));
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(cave));
-        Player.RunFor(2);
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(cave));
-        Play.Click("Tutorial Cave");
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.EnterCave();
         PlayerHud hud = TurnManager.Instance.FocusPlayer.GetComponent<PlayerHud>();
         Play.Click("Help");
         Assert.Equal(PlayerHudMode.Hide, hud.Mode);

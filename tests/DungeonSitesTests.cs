@@ -6,74 +6,27 @@ using Xunit;
 // Dungeon sites of the world map played through the stand-in's player API: misc dungeons, towers, quest dungeons, mines.
 public class DungeonSitesTests
 {
-    static void ClickTile(Point p)
-    {
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(p));
-    }
-
-    static void EndTurn()
-    {
-        Player.Hover(new Vector2(160, 120));
-        Player.Key(KeyCode.Space);
-        Player.RunFor(0.5f);
-    }
-
-    static void Ok()
-    {
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
-    }
-
     // A new world (no world events) with a site of that type two tiles east of the party.
     static WorldObject Place(string type)
     {
         Play.NewWorld();
         Game.World.NextEvent = 100;
-        return Game.World.AddObject(WorldObject.CreateObject(WorldObjectType.FindType(type), new Point(27, 24)));
+        return Play.Place(type);
     }
 
-    // The party is set beside the site, then the player routes it onto the site and clicks it.
-    static void Visit(WorldObject site)
+    // The focus party, made level 5 and healed (a level-1 party loses to a boss), takes the last step into the goal cell
+    // with the pad; a monster there is fought by clicking its button on each hero's turn.
+    static void Reach(Point goal)
     {
-        World w = Game.World;
-        Point next = w.Terrain.Neighbours(site.Position).First(q => w.Terrain[q] is > 0 and < 7 && w.FindObject(q) == null);
-        w.MoveTo(w.Parties[0], next);
-        WorldUI.Instance.SetView(next);
-        ClickTile(next);
-        ClickTile(site.Position);
-        ClickTile(site.Position);
-        Player.RunFor(1);
-        ClickTile(site.Position);
-        Player.RunFrame();
-    }
-
-    static GridTransform Me
-    {
-        get { return TurnManager.Instance.FocusPlayer.GetComponent<GridTransform>(); }
-    }
-
-    // The focus party is put beside the goal cell (the dungeon's own Place) and takes the last step with the pad;
-    // a monster there is fought by clicking its button on each hero's turn.
-    static void StepInto(Point goal)
-    {
-        Dungeon d = Dungeon.Instance;
-        GridDirection g = GridDirection.North;
-        while (d.GetFloor(goal)[d.WorldToFloor(goal)].HasWall((Direction)(((int)g + 2) % 4)))
-        {
-            g++;
-        }
-        d.Place(Me, goal + GridTransform.DirectionToPoint(g));
-        Me.Direction = (GridDirection)(((int)g + 2) % 4);
-        foreach (Character c in Me.GetComponent<PartyComponent>().Party.ActiveMembers)
+        foreach (Character c in Play.Me.GetComponent<PartyComponent>().Party.ActiveMembers)
         {
             while (c.Level < 5)
             {
-                c.LevelUp(null);    // a level-1 party loses to a boss
+                c.LevelUp(null);
             }
             c.Heal();
         }
-        Play.Click("Move Forward");
-        Player.RunFor(0.1f);
+        Play.StepInto(goal);
         for (BattleManager b = BattleManager.Instance; b.enabled; Player.RunFor(0.1f))
         {
             Creature m = b.Monsters.Find(c => c.Status == CreatureStatus.Alive);
@@ -93,17 +46,17 @@ public class DungeonSitesTests
         {
             return boss.GetComponent<GridTransform>().Position;
         }
-        int t = d.GetTowerIndex(Me.Position), f = d.NumFloors - 1;
+        int t = d.GetTowerIndex(Play.Me.Position), f = d.NumFloors - 1;
         return d.FloorToWorld(t, f, d.GetFloor(t, f).SpecialCells.Find(c => c.Type == SpecialCellType.Treasure).Location);
     }
 
     // Ok on the site's dialog enters; the mission is played; Exit Dungeon on the map goes back to the world map.
     static Dungeon.Loot Play1(int parties = 1)
     {
-        Ok();
+        Play.Ok();
         Assert.Equal(GameMode.Adventure, Game.CurrentMode);
         Assert.Equal(parties, Dungeon.Instance.Players.Count);
-        StepInto(Goal());
+        Reach(Goal());
         return Exit();
     }
 
@@ -126,7 +79,7 @@ public class DungeonSitesTests
     {
         DungeonWorldObject crypt = (DungeonWorldObject)Place("Crypt");
         int gold = Game.World.Resources.Gold, items = Game.Inventory.Count;
-        Visit(crypt);
+        Play.Visit(crypt);
         Assert.NotNull(Player.Find("An old crypt.\n\nRisk   : Moderate"));
         Dungeon.Loot loot = Play1();
         Item item = Assert.Single(loot.Items);
@@ -136,7 +89,7 @@ public class DungeonSitesTests
         Assert.Equal("\n Cleared", crypt.ToolTipInfo());
         Assert.Equal(gold + 100 * (crypt.Level + 1), Game.World.Resources.Gold);
         Assert.Equal(items + 1, Game.Inventory.Count);
-        Ok();
+        Play.Ok();
         Assert.True(WorldUI.Instance.enabled);
         Assert.Empty(Player.Exceptions);
     }
@@ -147,30 +100,27 @@ public class DungeonSitesTests
     public void TwinTowersTakeTwoParties()
     {
         DungeonWorldObject towers = (DungeonWorldObject)Place("TwinTowers");
-        Visit(towers);
+        Play.Visit(towers);
         Assert.Contains(Player.Controls, c => c.Text?.EndsWith("You need 2 parties to enter") == true);
-        Ok();
+        Play.Ok();
         Assert.True(WorldUI.Instance.enabled);
-        Play.Click("Cedric");
-        Play.Click("Cedric");
-        Play.Click("Arrange Party");
-        Play.Click("Create Party");
+        Play.NewParty();
         Play.Click("Nessa");
         Play.Click("Move", 3);
         Play.Click("Dara");
         Play.Click("Move", 4);
-        Ok();
-        ClickTile(towers.Position);
+        Play.Ok();
+        Play.ClickTile(towers.Position);
         Play.Click("TwinTowers");
         Player.RunFrame();
-        Ok();
+        Play.Ok();
         Dungeon d = Dungeon.Instance;
         Assert.Equal(2, d.NumTowers);
-        Assert.Equal(0, d.GetTowerIndex(Me.Position));
+        Assert.Equal(0, d.GetTowerIndex(Play.Me.Position));
         Play.Click("Next Party");
-        Assert.Equal(1, d.GetTowerIndex(Me.Position));
-        Assert.Equal(new[] { "Nessa", "Dara" }, Me.GetComponent<PartyComponent>().Party.ActiveMembers.Select(c => c.Name));
-        StepInto(Goal());
+        Assert.Equal(1, d.GetTowerIndex(Play.Me.Position));
+        Assert.Equal(new[] { "Nessa", "Dara" }, Play.Me.GetComponent<PartyComponent>().Party.ActiveMembers.Select(c => c.Name));
+        Reach(Goal());
         Exit();
         Assert.NotNull(Player.Find("Victory!"));
         Assert.True(towers.Cleared);
@@ -183,19 +133,19 @@ public class DungeonSitesTests
     public void QuestGiversCryptPlayedCompletesTheQuest()
     {
         QuestWorldObject camp = (QuestWorldObject)Place("Crystal Camp");
-        Visit(camp);
-        Ok();
+        Play.Visit(camp);
+        Play.Ok();
         Quest quest = QuestManager.Instance.Quests.Last();
         DungeonWorldObject crypt = (DungeonWorldObject)Game.World.FindObject(quest.End);
-        Visit(crypt);
+        Play.Visit(crypt);
         Play1();
-        Ok();
+        Play.Ok();
         Assert.Null(Game.World.FindObject(quest.End));
-        EndTurn();
+        Play.EndTurn();
         Assert.True(quest.Completed);
         int crystal = Game.World.Resources.Crystal;
-        Visit(camp);
-        Ok();
+        Play.Visit(camp);
+        Play.Ok();
         Assert.Equal(crystal + 1, Game.World.Resources.Crystal);
         Assert.DoesNotContain(quest, QuestManager.Instance.Quests);
         Assert.Empty(Player.Exceptions);
@@ -207,16 +157,14 @@ public class DungeonSitesTests
     {
         Play.NewWorld();
         Game.World.NextEvent = 100;
-        WorldEventType.CreateEvent(WorldEventType.WorldEventTypes().First(e => e.name == "Bandits"));
-        Player.RunFor(0.1f);
-        Player.DoubleClick(Player.Find("Hunt them down").Rect.center);
-        Player.RunFor(0.1f);
-        Ok();
+        Play.OpenEvent("Bandits");
+        Play.Choose("Hunt them down");
+        Play.Ok();
         Quest quest = QuestManager.Instance.Quests.Last();
-        Visit(Game.World.FindObject(quest.End));
+        Play.Visit(Game.World.FindObject(quest.End));
         Play1();
-        Ok();
-        EndTurn();
+        Play.Ok();
+        Play.EndTurn();
         Assert.True(quest.Completed);
         Assert.Empty(Player.Exceptions);
     }
@@ -227,16 +175,16 @@ public class DungeonSitesTests
     {
         MineWorldObject mine = (MineWorldObject)Place("Crystal Mine");
         int crystal = Game.World.Resources.Crystal;
-        EndTurn();
+        Play.EndTurn();
         Assert.Equal(crystal, Game.World.Resources.Crystal);
-        Visit(mine);
+        Play.Visit(mine);
         Play1();
         Assert.NotNull(Player.Find("Victory!"));
-        Ok();
+        Play.Ok();
         Assert.True(mine.Cleared);
         Assert.Equal(1, mine.Icon);
         Assert.Equal("The mine yields crystal every turn.", mine.Description);
-        EndTurn();
+        Play.EndTurn();
         Assert.Equal(crystal + 1, Game.World.Resources.Crystal);
         Assert.Empty(Player.Exceptions);
     }

@@ -8,30 +8,6 @@ using Xunit;
 // Dungeons played through the stand-in's player API: enter the tutorial cave, walk it with the HUD's pad, the automap.
 public class DungeonTests
 {
-    static readonly Point Cave = new Point(25, 25);
-
-    // From the world map: the party walks onto the cave and enters.
-    static Dungeon EnterCave()
-    {
-        Play.NewWorld();
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Game.World.Parties[0].Position));
-        for (int i = 0; i < 2; i++)
-        {
-            Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Cave));
-        }
-        Player.RunFor(2);
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Cave));
-        Play.Click("Tutorial Cave");
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
-        return Dungeon.Instance;
-    }
-
-    static GridTransform Me
-    {
-        get { return TurnManager.Instance.FocusPlayer.GetComponent<GridTransform>(); }
-    }
-
     // Where a step from p goes (stairs and teleporters included), or p when it cannot.
     static Point Step(Dungeon d, Point p, GridDirection g)
     {
@@ -61,13 +37,13 @@ public class DungeonTests
     static bool WalkTo(Func<Point, bool> goal)
     {
         Dungeon d = Dungeon.Instance;
-        for (int n = 0; n < 300 && !goal(Me.Position); n++)
+        for (int n = 0; n < 300 && !goal(Play.Me.Position); n++)
         {
             Dictionary<Point, GridDirection> first = new Dictionary<Point, GridDirection>();
             Queue<Point> open = new Queue<Point>();
-            open.Enqueue(Me.Position);
-            first[Me.Position] = Me.Direction;
-            Point end = Me.Position;
+            open.Enqueue(Play.Me.Position);
+            first[Play.Me.Position] = Play.Me.Direction;
+            Point end = Play.Me.Position;
             while (open.Count > 0 && !goal(end = open.Dequeue()))
             {
                 for (GridDirection g = GridDirection.North; g <= GridDirection.East; g++)
@@ -75,7 +51,7 @@ public class DungeonTests
                     Point q = Step(d, end, g);
                     if (q != end && !first.ContainsKey(q))
                     {
-                        first[q] = end == Me.Position ? g : first[end];
+                        first[q] = end == Play.Me.Position ? g : first[end];
                         open.Enqueue(q);
                     }
                 }
@@ -84,21 +60,23 @@ public class DungeonTests
             {
                 return false;
             }
-            while (Me.Direction != first[end])
+            while (Play.Me.Direction != first[end])
             {
-                Play.Click((int)first[end] == ((int)Me.Direction + 1) % 4 ? "Turn Left" : "Turn Right");
+                Play.Click((int)first[end] == ((int)Play.Me.Direction + 1) % 4 ? "Turn Left" : "Turn Right");
             }
             Play.Click("Move Forward");
             Player.RunFor(0.1f);
         }
-        return goal(Me.Position);
+        return goal(Play.Me.Position);
     }
 
     // The tutorial cave: walk the pad over its floors to the treasure, then Exit Dungeon from the map; the cave is cleared.
     [Fact]
     public void TutorialCaveIsClearedByFindingItsTreasure()
     {
-        Dungeon d = EnterCave();
+        Play.NewWorld();
+        Play.EnterCave();
+        Dungeon d = Dungeon.Instance;
         Assert.Equal(GameMode.Adventure, Game.CurrentMode);
         Map last = d.GetFloor(0, d.NumFloors - 1);
         Point treasure = d.FloorToWorld(0, d.NumFloors - 1, last.SpecialCells.Find(c => c.Type == SpecialCellType.Treasure).Location);
@@ -116,7 +94,7 @@ public class DungeonTests
         Player.RunFor(0.1f);
         Assert.Equal(GameMode.World, Game.CurrentMode);
         Assert.NotNull(Player.Find("Victory!"));
-        Assert.True(Game.World.Objects.OfType<DungeonWorldObject>().Single(o => o.Position == Cave).Cleared);
+        Assert.True(Game.World.Objects.OfType<DungeonWorldObject>().Single(o => o.Position == Play.Cave).Cleared);
         Assert.Empty(Player.Exceptions);
     }
 
@@ -124,19 +102,21 @@ public class DungeonTests
     [Fact]
     public void AutoMoveWalksBackToTheEntrance()
     {
-        Dungeon d = EnterCave();
-        Point start = Me.Position;
+        Play.NewWorld();
+        Play.EnterCave();
+        Dungeon d = Dungeon.Instance;
+        Point start = Play.Me.Position;
         Assert.True(WalkTo(p => Math.Abs(p.X - start.X) + Math.Abs(p.Y - start.Y) >= 3 && d.GetFloorIndex(p) == 0));
         Play.Click("Show Map");
         Player.RunFor(0.1f);
-        MapUI map = Me.GetComponent<MapUI>();
+        MapUI map = Play.Me.GetComponent<MapUI>();
         Assert.Contains(Player.Controls, c => c.Kind == GUIControlKind.DrawTextureWithTexCoords && c.Rect.width == 10);
         Play.Click("Auto Move");
         Point local = d.WorldToFloor(start);
         Vector2 offset = new Vector2((16 - d.Width) * 5f, (16 - d.Height) * 5f);
         Player.Click(new Vector2(map.MapRect.x + offset.x + local.X * 10 + 5, map.MapRect.y + offset.y + local.Y * 10 + 5));
         Player.RunFor(3);
-        Assert.Equal(start, Me.Position);
+        Assert.Equal(start, Play.Me.Position);
         Assert.False(map.enabled);
         Assert.Empty(Player.Exceptions);
     }

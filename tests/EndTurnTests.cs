@@ -7,14 +7,6 @@ using Xunit;
 // End Turn on the world screen: the new day, world events, monsters and the camera tour, music.
 public class EndTurnTests
 {
-    // The End Turn key, the mouse off the scrolling border.
-    static void EndTurn()
-    {
-        Player.Hover(new Vector2(160, 120));
-        Player.Key(KeyCode.Space);
-        Player.RunFor(0.5f);
-    }
-
     // Movement points back, wounds heal by an eighth outside a town, lifetime stats kept for the next game.
     [Fact]
     public void EndTurnRestoresThePartyAndWritesStats()
@@ -52,14 +44,13 @@ public class EndTurnTests
         Play.NewWorld();
         while (Player.Find("Refugees") == null && Game.World.Turn < 9)
         {
-            EndTurn();
+            Play.EndTurn();
         }
         Assert.InRange(Game.World.Turn, 5, 9);
         int gold = Game.World.Resources.Gold;
-        Player.DoubleClick(Player.Find("Feed them").Rect.center);
+        Play.DoubleClick("Feed them");
         Assert.NotNull(Player.Find("They thank you"));
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.Null(Player.Find("Refugees"));
         Assert.Equal(gold - 100, Game.World.Resources.Gold);
         Assert.Equal(10, Game.Fame);
@@ -77,7 +68,7 @@ public class EndTurnTests
         MonsterWorldObject goblins = null;
         for (int i = 0; i < 40 && goblins == null; i++)
         {
-            EndTurn();
+            Play.EndTurn();
             goblins = Game.World.Objects.OfType<MonsterWorldObject>().FirstOrDefault();
         }
         Assert.Equal(cave.Position, goblins.Creator);
@@ -90,7 +81,7 @@ public class EndTurnTests
         Vector2 view = WorldUI.Instance.View;
         for (int i = 0; i < 20 && Game.World.Events.Count == 0; i++)
         {
-            EndTurn();
+            Play.EndTurn();
         }
         Assert.Equal(1, goblins.Icon);
         Assert.NotNull(Player.Find("You are under attack!"));

@@ -7,27 +7,15 @@ using Xunit;
 // the map's Exit Dungeon ends a completed mission (TurnManager.EndAdventure(Completed)).
 public class MainQuestTests
 {
-    static void ClickTile(Point p)
-    {
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(p));
-    }
-
-    // The first party is set beside the site and routed onto it, the others join it there; the site is clicked.
+    // The first party walks onto the site, the others join it there; the site is clicked.
     static void Visit(WorldObject site, params WorldParty[] parties)
     {
-        World w = Game.World;
-        Point next = w.Terrain.Neighbours(site.Position).First(q => w.Terrain[q] is > 0 and < 7 && w.FindObject(q) == null);
-        w.MoveTo(parties[0], next);
-        WorldUI.Instance.SetView(next);
-        ClickTile(next);
-        ClickTile(site.Position);
-        ClickTile(site.Position);
-        Player.RunFor(1);
+        Play.WalkOnto(site, parties[0]);
         foreach (WorldParty wp in parties.Skip(1))
         {
-            w.MoveTo(wp, site.Position);
+            Game.World.MoveTo(wp, site.Position);
         }
-        ClickTile(site.Position);
+        Play.ClickTile(site.Position);
         if (parties.Length > 1)
         {
             Play.Click(site.Name);
@@ -38,8 +26,7 @@ public class MainQuestTests
     static void Enter(WorldObject site, params WorldParty[] parties)
     {
         Visit(site, parties);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.Equal(GameMode.Adventure, Game.CurrentMode);
     }
 
@@ -47,38 +34,17 @@ public class MainQuestTests
     static void Clear(WorldObject site, params WorldParty[] parties)
     {
         Enter(site, parties);
-        TurnManager.Instance.EndAdventure(AdventureResult.Completed);
-        Player.RunFor(0.1f);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
-    }
-
-    static void EndTurn()
-    {
-        Player.Hover(new Vector2(160, 120));
-        Player.Key(KeyCode.Space);
-        Player.RunFor(0.5f);
+        Play.Complete();
     }
 
     // The stages the quest log shows under the opened main quest.
     static List<string> Log()
     {
         Play.Click("Quest Log");
-        Player.DoubleClick(Player.Find("Restore the broken land.").Rect.center);
+        Play.DoubleClick("Restore the broken land.");
         List<string> log = Player.Controls.Where(c => c.Kind == GUIControlKind.Label && c.Text.StartsWith("   ")).Select(c => c.Text.Trim()).ToList();
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         return log;
-    }
-
-    // The last hero leaves the first party for a second one.
-    static WorldParty Split()
-    {
-        Party party = new Party(6);
-        Party first = Game.World.Parties[0].Party;
-        party.AddToParty(first.Members[3], 0);
-        first.Members[3] = null;
-        return Game.World.AssembleParty(party, Game.World.Parties[0].Position);
     }
 
     // The forge stays closed until the last pillar is freed; each pillar's phase completes at the end of the turn, the four complete
@@ -95,15 +61,14 @@ public class MainQuestTests
         WorldParty first = w.Parties[0];
         Visit(forge, first);
         Assert.Null(Player.Find("Cancel"));
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         string[] names = { "Air", "Earth", "Fire", "Water" };
         int[] order = { 3, 1, 2, 0 };
         for (int i = 0; i < 4; i++)
         {
             Assert.True(forge.Cleared);
             Clear(w.Objects.Single(o => o.Name == "Pillar of " + names[order[i]]), first);
-            EndTurn();
+            Play.EndTurn();
             Assert.Equal(names.Select((n, k) => order.Take(i + 1).Contains(k)), pillars.Phases.Select(p => p.Completed));
             Assert.Equal(i == 3 ? 1 : 0, main.CurrentStage);
         }
@@ -112,17 +77,17 @@ public class MainQuestTests
         Assert.Equal(new[] { "Free the four pillars.", "Clear the Forge." }, Log());
 
         Clear(forge, first);
-        EndTurn();
+        Play.EndTurn();
         Assert.True(forge.Cleared);
         Assert.Equal(2, main.CurrentStage);
         Assert.Equal(new[] { "Free the four pillars.", "Clear the Forge.", "Take the crystal towers." }, Log());
 
-        WorldParty second = Split();
+        WorldParty second = Play.Split(first.Position);
         foreach (CrystalTowerWorldObject tower in w.Objects.OfType<CrystalTowerWorldObject>().ToList())
         {
             Assert.False(main.Completed);
             Clear(tower, first, second);
-            EndTurn();
+            Play.EndTurn();
         }
         Assert.True(main.Completed);
         Assert.Empty(Player.Exceptions);
@@ -134,23 +99,16 @@ public class MainQuestTests
     public void SavedInCrystalTowerLoadsBothParties()
     {
         Play.NewWorld();
-        WorldParty second = Split();
+        WorldParty second = Play.Split(Game.World.Parties[0].Position);
         Point tower = Game.World.Objects.OfType<CrystalTowerWorldObject>().First().Position;
         Enter(Game.World.FindObject(tower), Game.World.Parties[0], second);
         Play.Click("Next Party");
-        foreach (string b in new[] { "Main Menu", "Save Game", "Slot 1", "Main Menu", "Exit to Main Menu", "Ok", "Load Game", "Slot 1" })
-        {
-            Play.Click(b);
-            Player.RunFor(0.1f);
-        }
+        Play.SaveAndLoad();
         Assert.Equal(GameMode.Adventure, Game.CurrentMode);
         List<Transform> players = Dungeon.Instance.Players;
         Assert.Equal(Game.World.Parties.Select(p => p.Party), players.Select(p => p.GetComponent<PartyComponent>().Party));
         Assert.Equal(new[] { false, true }, players.Select(p => p.GetComponent<PlayerHud>().enabled));
-        TurnManager.Instance.EndAdventure(AdventureResult.Completed);
-        Player.RunFor(0.1f);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Complete();
         Assert.True(((DungeonWorldObject)Game.World.FindObject(tower)).Cleared);
         Assert.True(WorldUI.Instance.enabled);
         Assert.Empty(Player.Exceptions);

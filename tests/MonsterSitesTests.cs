@@ -8,11 +8,6 @@ using Xunit;
 // Monsters on the world map: their mini dungeons fought through the player API.
 public class MonsterSitesTests
 {
-    static void ClickTile(Point p)
-    {
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(p));
-    }
-
     // An object of that type beside the party; the party walks onto it and the player clicks it.
     static WorldObject Visit(string type, System.Action<WorldObject> setup = null)
     {
@@ -22,11 +17,8 @@ public class MonsterSitesTests
         Point p = w.Terrain.Neighbours(at).First(q => w.Terrain[q] > 0 && w.Terrain[q] < 7 && w.FindObject(q) == null);
         WorldObject o = w.AddObject(WorldObject.CreateObject(WorldObjectType.FindType(type), p));
         setup?.Invoke(o);
-        ClickTile(at);
-        ClickTile(p);
-        ClickTile(p);
-        Player.RunFor(1);
-        ClickTile(p);
+        Play.Route(at, p);
+        Play.ClickTile(p);
         Player.RunFrame();
         return o;
     }
@@ -45,17 +37,7 @@ public class MonsterSitesTests
     static void StepIntoMonster()
     {
         Dungeon d = Dungeon.Instance;
-        GridTransform me = TurnManager.Instance.FocusPlayer.GetComponent<GridTransform>();
-        Point b = d.GetMonsters(d.GetTowerFloorIndex(me.Position)).Cast<Transform>().First().GetComponent<GridTransform>().Position;
-        GridDirection g = GridDirection.North;
-        while (d.GetFloor(b)[d.WorldToFloor(b)].HasWall((Direction)(((int)g + 2) % 4)))
-        {
-            g++;
-        }
-        d.Place(me, b + GridTransform.DirectionToPoint(g));
-        me.Direction = (GridDirection)(((int)g + 2) % 4);
-        Play.Click("Move Forward");
-        Player.RunFor(0.1f);
+        Play.StepInto(d.GetMonsters(d.GetTowerFloorIndex(Play.Me.Position)).Cast<Transform>().First().GetComponent<GridTransform>().Position);
     }
 
     // Heroes attack the first living monster until the battle is over.
@@ -83,8 +65,7 @@ public class MonsterSitesTests
     {
         MonsterWorldObject goblins = MeetGoblins();
         Assert.Contains(Player.Controls, c => c.Text?.EndsWith("Risk   : High") == true);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.Equal(GameMode.Adventure, Game.CurrentMode);
         Assert.Same(Game.World.Parties[0].Party, TurnManager.Instance.FocusPlayer.GetComponent<PartyComponent>().Party);
         StepIntoMonster();
@@ -115,17 +96,12 @@ public class MonsterSitesTests
         MonsterWorldObject goblins = MeetGoblins(2);
         Assert.Contains(Player.Controls, c => c.Text?.EndsWith("You need 2 parties to enter") == true);
         Assert.Null(Player.Find("Cancel"));
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
-        Party first = Game.World.Parties[0].Party, second = new Party(6);
-        second.AddToParty(first.Members[3], 0);
-        first.Members[3] = null;
-        Game.World.AssembleParty(second, goblins.Position);
-        ClickTile(goblins.Position);
+        Play.Ok();
+        Party first = Game.World.Parties[0].Party, second = Play.Split(goblins.Position).Party;
+        Play.ClickTile(goblins.Position);
         Player.RunFrame();
         Play.Click("Goblins");
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         List<Transform> players = Dungeon.Instance.Players;
         Assert.Equal(new[] { first, second }, players.Select(p => p.GetComponent<PartyComponent>().Party));
         Assert.Equal(players[0], TurnManager.Instance.FocusPlayer);
@@ -142,14 +118,12 @@ public class MonsterSitesTests
         Assert.NotNull(Player.Find("Defeat"));
         Assert.All(first.ActiveMembers.Concat(second.ActiveMembers), h => Assert.True(h.Stats.HP >= 1 && h.Status == CreatureStatus.Alive));
         Assert.Contains(goblins, Game.World.Objects);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
-        ClickTile(goblins.Position);
+        Play.Ok();
+        Play.ClickTile(goblins.Position);
         Player.RunFrame();
         Play.Click("Goblins");
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
-        Assert.Equal(at, TurnManager.Instance.FocusPlayer.GetComponent<GridTransform>().Position);
+        Play.Ok();
+        Assert.Equal(at, Play.Me.Position);
         Assert.Equal(2, Dungeon.Instance.Monsters.Sum(m => m.childCount));
         Assert.Empty(Player.Exceptions);
     }
@@ -187,8 +161,7 @@ public class MonsterSitesTests
         Assert.Equal("Knight", cedric.Class.Name);
         Assert.Contains(cedric.Skills, k => k.Name == "Protect");
         Assert.Same(Game.World.Parties[0].Party, cedric.Party);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.NotNull(Player.Find("No hero can be chosen."));
         Assert.Empty(Player.Exceptions);
     }
@@ -206,8 +179,7 @@ public class MonsterSitesTests
         Assert.True(cedric.Stats.HP == 1 && cedric.Status == CreatureStatus.Alive);
         Assert.Equal("Fighter", cedric.Class.Name);
         Assert.Same(Game.World.Parties[0].Party, cedric.Party);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.NotNull(Player.Find("Cedric"));
         Assert.Empty(Player.Exceptions);
     }

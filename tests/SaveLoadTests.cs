@@ -101,34 +101,22 @@ public class SaveLoadTests
         Assert.Empty(Player.Exceptions);
     }
 
-    // Enters the tutorial cave as tests/DungeonTests.cs does and walks a few steps with the pad.
+    // Enters the tutorial cave and walks a few steps with the pad.
     static void EnterCaveAndWalk()
     {
         Play.NewWorld();
-        Point cave = new Point(25, 25);
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(Game.World.Parties[0].Position));
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(cave));
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(cave));
-        Player.RunFor(2);
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(cave));
-        Play.Click("Tutorial Cave");
-        Click("Ok");
-        Point start = Me.Position;
+        Play.EnterCave();
+        Point start = Play.Me.Position;
         for (int i = 0; i < 6; i++)
         {
-            Point p = Me.Position;
+            Point p = Play.Me.Position;
             Click("Move Forward");
-            if (p == Me.Position)
+            if (p == Play.Me.Position)
             {
                 Play.Click("Turn Right");
             }
         }
-        Assert.NotEqual(start, Me.Position);
-    }
-
-    static GridTransform Me
-    {
-        get { return TurnManager.Instance.FocusPlayer.GetComponent<GridTransform>(); }
+        Assert.NotEqual(start, Play.Me.Position);
     }
 
     // Saved in the tutorial cave from the settings menu, loaded from the main menu: the party stands where it stood, the explored cells are kept.
@@ -136,20 +124,13 @@ public class SaveLoadTests
     public void SavedInDungeonLoadsBackIntoIt()
     {
         EnterCaveAndWalk();
-        Point at = Me.Position;
-        GridDirection facing = Me.Direction;
+        Point at = Play.Me.Position;
+        GridDirection facing = Play.Me.Direction;
         HashSet<Point> visited = new HashSet<Point>(Dungeon.Instance.GetComponent<BlockGridManager>().Visited);
-        Click("Main Menu");
-        Click("Save Game");
-        Click("Slot 1");
-        Click("Main Menu");
-        Click("Exit to Main Menu");
-        Click("Ok");
-        Click("Load Game");
-        Click("Slot 1");
+        Play.SaveAndLoad();
         Assert.Equal(GameMode.Adventure, Game.CurrentMode);
-        Assert.Equal(at, Me.Position);
-        Assert.Equal(facing, Me.Direction);
+        Assert.Equal(at, Play.Me.Position);
+        Assert.Equal(facing, Play.Me.Direction);
         Assert.True(visited.SetEquals(Dungeon.Instance.GetComponent<BlockGridManager>().Visited));
         Assert.Empty(Player.Exceptions);
     }
@@ -159,14 +140,14 @@ public class SaveLoadTests
     public void QuickSaveAndLoadInDungeon()
     {
         EnterCaveAndWalk();
-        Point at = Me.Position;
+        Point at = Play.Me.Position;
         Player.Key(KeyCode.F5);
         Play.Click("Turn Right");
         Play.Click("Turn Right");
         Click("Move Forward");
-        Assert.NotEqual(at, Me.Position);
+        Assert.NotEqual(at, Play.Me.Position);
         Player.Key(KeyCode.F9);
-        Assert.Equal(at, Me.Position);
+        Assert.Equal(at, Play.Me.Position);
         Assert.NotNull(Player.Find("Game Loaded"));
         Assert.Empty(Player.Exceptions);
     }
@@ -185,14 +166,14 @@ public class SaveLoadTests
         Player.Key(KeyCode.F5);
         Assert.False(File.Exists(SaveLoadXml.GetFile("save", 0)));
         Play.Click("Turn Right");
-        GridDirection facing = Me.Direction;
+        GridDirection facing = Play.Me.Direction;
         TurnManager.Instance.EndAdventure(AdventureResult.PartyDestroyed);
         Player.RunFrame();
         Click("Ok");
         monster.BeginInteraction(party);
         Player.RunFrame();
         Click("Ok");
-        Assert.Equal(facing, Me.Direction);
+        Assert.Equal(facing, Play.Me.Direction);
         Assert.Empty(Player.Exceptions);
     }
 }

@@ -45,7 +45,7 @@ public class SettingsTests
         Play.Click("Settings");
         Play.Click("Set Resolution");
         Play.Click("Fullscreen");
-        Player.DoubleClick(Player.Find("640 x 480").Rect.center);
+        Play.DoubleClick("640 x 480");
         Assert.True(Screen.fullScreen);
         Assert.Equal(1280, Screen.width);
         Play.Click("Cancel");

@@ -5,16 +5,12 @@ using Xunit;
 // World sites with a tabbed UI, visited by the party on the world map.
 public class SitesTests
 {
-    static void ClickTile(Point p)
-    {
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(p));
-    }
-
-    // The generated site of that type, or (not on the Tiny world) one placed two tiles east of the party, as generation would.
+    // A new world with its generated site of that type, or (not on the Tiny world) one placed two tiles east of the party,
+    // as generation would.
     static WorldObject Site(string type)
     {
-        WorldObject site = Game.World.Objects.FirstOrDefault(o => o.Name == type);
-        return site ?? Game.World.AddObject(WorldObject.CreateObject(WorldObjectType.FindType(type), new Point(27, 24)));
+        Play.NewWorld();
+        return Game.World.Objects.FirstOrDefault(o => o.Name == type) ?? Play.Place(type);
     }
 
     // The party is set beside the tile (World.MoveTo), then the player routes it onto the tile (after End Turn when tired).
@@ -24,17 +20,12 @@ public class SitesTests
         WorldParty wp = w.Parties[0];
         if (wp.MovementPoints < 6)
         {
-            Player.Hover(new Vector2(160, 120));
-            Player.Key(KeyCode.Space);
-            Player.RunFor(0.5f);
+            Play.EndTurn();
         }
         Point next = w.Terrain.Neighbours(p).OrderBy(q => w.Terrain[q] == 0).First(q => w.Terrain[q] < 7 && w.FindObject(q) == null);
         w.MoveTo(wp, next);
         WorldUI.Instance.SetView(next);
-        ClickTile(next);
-        ClickTile(p);
-        ClickTile(p);
-        Player.RunFor(1);
+        Play.Route(next, p);
         Assert.Equal(p, wp.Position);
     }
 
@@ -42,20 +33,14 @@ public class SitesTests
     static void Visit(WorldObject site)
     {
         Walk(site.Position);
-        ClickTile(site.Position);
+        Play.ClickTile(site.Position);
         Player.RunFrame();
-    }
-
-    static void Use(string row)
-    {
-        Player.DoubleClick(Player.Find(row).Rect.center);
     }
 
     // The Inn: Rest pays 2 G a missing HP and 3 G a missing MP and heals the party; a recruit hired joins the party.
     [Fact]
     public void InnRestsAndHires()
     {
-        Play.NewWorld();
         InnWorldObject inn = (InnWorldObject)Site("Inn");
         Party party = Game.World.Parties[0].Party;
         Creature hurt = party.Members[0], tired = party.Members[2];
@@ -86,7 +71,6 @@ public class SitesTests
     [Fact]
     public void StoreBuysSellsAndEquips()
     {
-        Play.NewWorld();
         StoreWorldObject store = (StoreWorldObject)Site("Armorsmith");
         Visit(store);
         Item item = store.Inventory.First(i => i.Price > 1);
@@ -118,15 +102,14 @@ public class SitesTests
     [Fact]
     public void TrainerTeachesASkill()
     {
-        Play.NewWorld();
         Visit(Site("School of Stone"));
-        Use("Stone Spike");
+        Play.DoubleClick("Stone Spike");
         Assert.NotNull(Player.Find("Who will learn?"));
         Play.Click("Edwin");
         Character edwin = (Character)Game.World.Parties[0].Party.Members[2];
         Assert.Contains(edwin.Skills, s => s.Name == "Stone Spike");
         Assert.Equal(2000 - 400, Game.World.Resources.Gold);
-        Use("Stone Spike");
+        Play.DoubleClick("Stone Spike");
         Assert.Equal(Player.Find("Cedric").Rect.yMax + GameUI.ProfilePadding, Player.Find("Edwin").Rect.y);
         Play.Click("Edwin");
         Assert.Equal(2000 - 400, Game.World.Resources.Gold);
@@ -141,10 +124,9 @@ public class SitesTests
     [Fact]
     public void ThievesGuildSellsATreasureHunt()
     {
-        Play.NewWorld();
         WorldObject guild = Site("Thieves Guild");
         Visit(guild);
-        Use("Buy a map for 500 Gold");
+        Play.DoubleClick("Buy a map for 500 Gold");
         Assert.Equal(1500, Game.World.Resources.Gold);
         MultiStageQuest hunt = (MultiStageQuest)QuestManager.Instance.Quests.Last();
         Assert.Equal("Find the buried treasure.", hunt.Description);
@@ -172,7 +154,6 @@ public class SitesTests
     [Fact]
     public void InnSendsARecruitHomeWhenThePartyIsFull()
     {
-        Play.NewWorld();
         InnWorldObject inn = (InnWorldObject)Site("Inn");
         Party party = Game.World.Parties[0].Party;
         party.AddToParty(Character.CreatePlayer(ClassManager.Instance.BlankClass, 1, null, null), 4);
@@ -191,9 +172,8 @@ public class SitesTests
     [Fact]
     public void InnAndStoreRefreshWithinFifteenTurns()
     {
-        Play.NewWorld();
         InnWorldObject inn = (InnWorldObject)Site("Inn");
-        StoreWorldObject store = (StoreWorldObject)Game.World.AddObject(WorldObject.CreateObject(WorldObjectType.FindType("Weaponsmith"), new Point(28, 24)));
+        StoreWorldObject store = (StoreWorldObject)Play.Place("Weaponsmith", 28);
         var recruits = inn.Recruits;
         var stock = store.Inventory;
         for (int i = 0; i < 15; i++)

@@ -25,6 +25,14 @@ public class TownTests
         Play.Click(name + " " + type.Cost.Gold + " G " + type.Cost.Crystal + " C");
     }
 
+    // Builds it and enters its screen.
+    static void Enter(string name)
+    {
+        Build(name);
+        Play.Click("Enter");
+        Player.RunFrame();
+    }
+
     // The side bar's town button opens the screen; a building is built on a lot, raised, and Ok gives the world back.
     [Fact]
     public void BuildRaiseAndCloseTheTown()
@@ -45,10 +53,8 @@ public class TownTests
         Play.Click("Equip Party");
         Player.RunFrame();
         Assert.IsType<EquipPartyUI>(UIManager.CurrentDialog);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
+        Play.Ok();
         Assert.True(WorldUI.Instance.enabled);
         Assert.Null(WorldUI.Instance.SelectedObject);
         Assert.Empty(Player.Exceptions);
@@ -80,14 +86,10 @@ public class TownTests
     public void TheFarmFeedsThePartiesEachTurn()
     {
         OpenTown();
-        Build("Farm");
-        Play.Click("Enter");
-        Player.RunFrame();
+        Enter("Farm");
         Assert.NotNull(Player.Find(BuildingType.Find("Farm").Description));
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
+        Play.Ok();
         Play.Click("End Turn");
         Player.RunFor(2);
         WorldParty party = Game.World.Parties[0];
@@ -105,9 +107,7 @@ public class TownTests
         Game.World.Resources = new TownResources { Gold = 10000 };
         Play.Click("Town");
         Player.RunFrame();
-        Build("Stables");
-        Play.Click("Enter");
-        Player.RunFrame();
+        Enter("Stables");
         Play.Click(outpost.Name);
         Player.RunFor(0.1f);
         Assert.Equal(outpost.Position, Game.World.Parties[0].Position);
@@ -126,9 +126,7 @@ public class TownTests
         Game.World.Resources = new TownResources { Gold = 10000 };
         Play.Click("Town");
         Player.RunFrame();
-        Build("Stables");
-        Play.Click("Enter");
-        Player.RunFrame();
+        Enter("Stables");
         Play.Click(Game.World.Towns.OfType<CapturableTown>().First().Name);
         Assert.Equal(9000, Game.World.Resources.Gold);
         Assert.Empty(Player.Exceptions);
@@ -142,8 +140,7 @@ public class TownTests
         Build("Golem Factory");
         Play.Click("Enter");
         Player.RunFor(0.1f);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Character golem = Assert.Single(Home.Heroes, h => h != null);
         Assert.Equal("Golem", golem.Class.Name);
         Assert.Equal(10000 - 2000 - 1000, Game.World.Resources.Gold);
@@ -159,10 +156,8 @@ public class TownTests
         Build("Golem Factory");
         Play.Click("Enter");
         Player.RunFor(0.1f);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
+        Play.Ok();
         Character golem = Home.Heroes.First(h => h != null);
         Play.Click("Enter");
         Player.RunFor(0.1f);
@@ -179,14 +174,12 @@ public class TownTests
     public void APartyInTheTownOpensIt()
     {
         Play.NewWorld();
-        Vector2 tile = WorldUI.Instance.TileRenderer.TileCenterToScreen(Home.Position);
-        Player.Click(tile);
-        Player.Click(tile);
+        Play.ClickTile(Home.Position);
+        Play.ClickTile(Home.Position);
         Play.Click(Home.Name);
         Player.RunFrame();
         Assert.IsType<TownUI>(UIManager.CurrentDialog);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.True(WorldUI.Instance.enabled);
         Assert.Empty(Player.Exceptions);
     }
@@ -210,9 +203,7 @@ public class TownTests
     public void TheMarketBuysAndSellsWithoutEquip()
     {
         OpenTown();
-        Build("Market");
-        Play.Click("Enter");
-        Player.RunFrame();
+        Enter("Market");
         Item item = ((BuildingMarket)Home.Buildings[1]).Inventory[0];
         Player.Click(Player.Controls.First(c => c.Text == GameUIEx.FormatItemName(item)).Rect.center);
         Play.Click("Buy");
@@ -223,8 +214,7 @@ public class TownTests
         Assert.DoesNotContain(item, Game.Inventory.Items);
         Assert.Equal(9000 - item.Price + item.Price / 2, Game.World.Resources.Gold);
         Assert.Null(Player.Find("Equip"));
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.IsType<TownUI>(UIManager.CurrentDialog);
         Assert.Empty(Player.Exceptions);
     }
@@ -240,9 +230,7 @@ public class TownTests
             cedric.LevelUp(null);
         }
         Play.Click("Cedric");
-        Build("Barracks");
-        Play.Click("Enter");
-        Player.RunFrame();
+        Enter("Barracks");
         Assert.Contains(cedric, Home.Heroes);
         Assert.NotNull(Player.Find("Cedric"));
         Assert.NotNull(Player.Find("Choose a hero."));

@@ -65,16 +65,16 @@ public class WorldDialogsTests
     {
         Play.NewWorld();
         Play.Click("Quest Log");
-        Player.DoubleClick(Player.Find("Restore the broken land.").Rect.center);
-        Player.DoubleClick(Player.Find("Free the four pillars.").Rect.center);
+        Play.DoubleClick("Restore the broken land.");
+        Play.DoubleClick("Free the four pillars.");
         Assert.NotNull(Player.Find("Free the Pillar of Air."));
-        Player.DoubleClick(Player.Find("Free the four pillars.").Rect.center);
+        Play.DoubleClick("Free the four pillars.");
         Assert.Null(Player.Find("Free the Pillar of Air."));
         Assert.NotNull(Player.Find("+"));
-        Player.DoubleClick(Player.Find("Free the four pillars.").Rect.center);
+        Play.DoubleClick("Free the four pillars.");
         Play.Click("Free the Pillar of Air.");
         Assert.NotNull(Player.Find("Winds howl around its dungeon."));
-        Player.DoubleClick(Player.Find("Free the Pillar of Air.").Rect.center);
+        Play.DoubleClick("Free the Pillar of Air.");
         var pillars = (MultiPhaseQuest)((MultiStageQuest)QuestManager.Instance.Quests[0]).Stages[0];
         Assert.Equal(TileView(pillars.Phases[0].End), WorldUI.Instance.View);
         Assert.True(WorldUI.Instance.enabled);
@@ -88,10 +88,7 @@ public class WorldDialogsTests
     public void ManagePartiesCreatesAPartyAndSwapsHeroes()
     {
         Play.NewWorld();
-        Play.Click("Cedric");
-        Play.Click("Cedric");
-        Play.Click("Arrange Party");
-        Play.Click("Create Party");
+        Play.NewParty();
         Play.Click("Nessa");
         Play.Click("Move", 3);
         Play.Click("Edwin");
@@ -104,7 +101,7 @@ public class WorldDialogsTests
         Assert.Equal(home.Position, made.Position);
         Assert.Equal(0, made.MovementPoints);
         Assert.True(WorldUI.Instance.enabled);
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(home.Position));
+        Play.ClickTile(home.Position);
         Play.Click("Manage Parties");
         Assert.Equal(196, Player.Find("Nessa").Rect.x);
         Assert.True(Player.Find("Edwin").Rect.y >= Player.Find("Cedric").Rect.yMax);
@@ -118,10 +115,7 @@ public class WorldDialogsTests
     public void ManagePartiesStopsAtSixAndDisbandsEmptyParties()
     {
         Play.NewWorld();
-        Play.Click("Cedric");
-        Play.Click("Cedric");
-        Play.Click("Arrange Party");
-        Play.Click("Create Party");
+        Play.NewParty();
         for (int i = 0; i < 4; i++)
         {
             Play.Click("Next Party", 2);

@@ -5,26 +5,12 @@ using Xunit;
 // The world screen's selecting and moving, played through the stand-in's player API.
 public class WorldMoveTests
 {
-    // the party's tile on a new Tiny world; the Tutorial Cave is below it
-    static readonly Point Start = new Point(25, 24), Cave = new Point(25, 25);
+    // the party's tile on a new Tiny world
+    static readonly Point Start = new Point(25, 24);
 
     static HexTileRenderer Renderer
     {
         get { return WorldUI.Instance.TileRenderer; }
-    }
-
-    static void ClickTile(Point p)
-    {
-        Player.Click(Renderer.TileCenterToScreen(p));
-    }
-
-    static WorldParty AddParty(Point p)
-    {
-        Party party = new Party(6);
-        party.AddToParty(Character.CreatePlayer(ClassManager.Instance.BlankClass, 1, null, null), 0);
-        WorldParty wp = Game.World.AssembleParty(party, p);
-        Game.World.MoveTo(wp, p);
-        return wp;
     }
 
     // A click on a party's tile, the next-party key and a party's profile select it.
@@ -32,8 +18,8 @@ public class WorldMoveTests
     public void TileKeyAndProfileSelectAParty()
     {
         Play.NewWorld();
-        WorldParty first = Game.World.Parties[0], second = AddParty(new Point(26, 23));
-        ClickTile(second.Position);
+        WorldParty first = Game.World.Parties[0], second = Play.AddParty(new Point(26, 23));
+        Play.ClickTile(second.Position);
         Assert.Same(second, WorldUI.Instance.SelectedParty);
         Player.Key(KeyCode.Tab);
         Assert.Same(first, WorldUI.Instance.SelectedParty);
@@ -50,17 +36,17 @@ public class WorldMoveTests
         Play.NewWorld();
         WorldParty wp = Game.World.Parties[0];
         Point end = new Point(27, 24);
-        ClickTile(Start);
-        ClickTile(end);
+        Play.ClickTile(Start);
+        Play.ClickTile(end);
         Assert.Equal(end, wp.Path.Path.Last());
         Vector2 c = Renderer.TileCenterToScreen(end);
         Assert.Contains(Player.Controls, g => g.Kind == GUIControlKind.DrawTexture && g.Rect.center == c);
         int mp = 8 - wp.Path.Path.Skip(1).Sum(p => Game.World.TileCosts[Game.World.Terrain[p]]);
-        ClickTile(end);
+        Play.ClickTile(end);
         Player.RunFor(2);
         Assert.Equal(end, wp.Position);
         Assert.Equal(mp, wp.MovementPoints);
-        ClickTile(new Point(26, 24));
+        Play.ClickTile(new Point(26, 24));
         Play.Click("Move Heroes");
         Player.RunFor(1);
         Assert.Equal(new Point(26, 24), wp.Position);
@@ -79,14 +65,11 @@ public class WorldMoveTests
         Point far = w.Terrain.Neighbours(sea).First(q => w.Terrain[q] == 0 && q != shore);
         w.MoveTo(wp, shore);
         WorldUI.Instance.SetView(shore);
-        ClickTile(shore);
-        ClickTile(sea);
-        ClickTile(sea);
-        Player.RunFor(1);
+        Play.Route(shore, sea);
         Assert.Equal(8 - w.TileCosts[0], wp.MovementPoints);
         Assert.Contains(Player.Controls, g => g.UV == wp.BoatIcon.UvRect);
-        ClickTile(far);
-        ClickTile(far);
+        Play.ClickTile(far);
+        Play.ClickTile(far);
         Player.RunFor(1);
         Assert.Equal(far, wp.Position);
         Assert.Equal(8 - w.TileCosts[0] - w.TileCostsWater[0], wp.MovementPoints);
@@ -139,26 +122,24 @@ public class WorldMoveTests
     {
         Play.NewWorld();
         Point near = new Point(26, 24);
-        WorldParty first = Game.World.Parties[0], second = AddParty(near);
-        ClickTile(Start);
-        ClickTile(near);
+        WorldParty first = Game.World.Parties[0], second = Play.AddParty(near);
+        Play.ClickTile(Start);
+        Play.ClickTile(near);
         Play.Click("Move Here");
         Player.RunFor(1);
         Assert.Equal(near, first.Position);
         WorldObject crystal = Game.World.AddObject(WorldObject.CreateObject(WorldObjectType.FindType("Crystal"), near));
-        ClickTile(near);
+        Play.ClickTile(near);
         Play.Click("Select Party");
         Assert.Same(second, WorldUI.Instance.SelectedParty);
-        ClickTile(near);
+        Play.ClickTile(near);
         Play.Click("Crystal");
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.False(crystal.Alive);
-        ClickTile(near);
+        Play.ClickTile(near);
         Play.Click("Manage Parties");
         Assert.IsType<ManagePartyUI>(UIManager.CurrentDialog);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Play.Click("View Party");
         Assert.Equal(WorldUI.UIMode.PartyInventory, WorldUI.Instance.Mode);
         Assert.Empty(Player.Exceptions);
@@ -176,18 +157,15 @@ public class WorldMoveTests
         type.DungeonStyle.Settings = new DungeonGenerationSettings { towers = 1, maxTowers = 1 };
         Game.World.AddObject(new MonsterWorldObject(type, new Point(26, 25)) { Level = 2 });
         Game.World.MoveTo(Game.World.Parties[0], Start);
-        ClickTile(Start);
-        Player.Hover(Renderer.TileCenterToScreen(Cave));
-        Player.RunFor(1);
+        Play.ClickTile(Start);
+        Play.Hover(Play.Cave);
         Assert.NotNull(Player.Find("Tutorial Cave\n Lv 1\n Risk: Low"));
-        Player.Hover(Renderer.TileCenterToScreen(new Point(26, 25)));
-        Player.RunFor(1);
+        Play.Hover(new Point(26, 25));
         Assert.NotNull(Player.Find("Wolves\n Lv 3\n Risk: Challenging"));
         CapturableTown outpost = Game.World.Towns.OfType<CapturableTown>().First();
         Game.World.RemoveShroud(outpost.Position, 1, false);
         WorldUI.Instance.SetView(outpost.Position);
-        Player.Hover(Renderer.TileCenterToScreen(outpost.Position));
-        Player.RunFor(1);
+        Play.Hover(outpost.Position);
         Assert.NotNull(Player.Find(outpost.Name + "\n Town is Neutral"));
         Assert.Empty(Player.Exceptions);
     }

@@ -5,44 +5,18 @@ using Xunit;
 // World sites without a tabbed UI: treasure, quest givers, monsters, world events, outposts.
 public class WorldSitesTests
 {
-    static void ClickTile(Point p)
-    {
-        Player.Click(WorldUI.Instance.TileRenderer.TileCenterToScreen(p));
-    }
-
-    static void EndTurn()
-    {
-        Player.Hover(new Vector2(160, 120));
-        Player.Key(KeyCode.Space);
-        Player.RunFor(0.5f);
-    }
-
-    // A site of that type two tiles east of the party.
-    static WorldObject Place(string type)
-    {
-        return Game.World.AddObject(WorldObject.CreateObject(WorldObjectType.FindType(type), new Point(27, 24)));
-    }
-
-    // The party is set beside the site, then the player routes it onto the site.
+    // Play.WalkOnto, checked: the party stands on the site.
     static void WalkOnto(WorldObject site, WorldParty wp = null)
     {
-        World w = Game.World;
-        wp = wp ?? w.Parties[0];
-        Point next = w.Terrain.Neighbours(site.Position).First(q => w.Terrain[q] is > 0 and < 7 && w.FindObject(q) == null);
-        w.MoveTo(wp, next);
-        WorldUI.Instance.SetView(next);
-        ClickTile(next);
-        ClickTile(site.Position);
-        ClickTile(site.Position);
-        Player.RunFor(1);
-        Assert.Equal(site.Position, wp.Position);
+        Play.WalkOnto(site, wp);
+        Assert.Equal(site.Position, (wp ?? Game.World.Parties[0]).Position);
     }
 
     // Walks onto the site and clicks it.
     static void Visit(WorldObject site, WorldParty wp = null)
     {
         WalkOnto(site, wp);
-        ClickTile(site.Position);
+        Play.ClickTile(site.Position);
         Player.RunFrame();
     }
 
@@ -53,11 +27,10 @@ public class WorldSitesTests
     {
         Play.NewWorld();
         Game.World.NextEvent = 100;
-        QuestWorldObject cottage = (QuestWorldObject)Place("Cottage");
+        QuestWorldObject cottage = (QuestWorldObject)Play.Place("Cottage");
         Visit(cottage);
         Assert.NotNull(Player.Find("We need help! Goblins raid us from a cave nearby. Will you clear it?"));
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.True(WorldUI.Instance.enabled);
         Quest quest = QuestManager.Instance.Quests.Last();
         Assert.Equal("Clear the goblin cave.", quest.Description);
@@ -68,24 +41,19 @@ public class WorldSitesTests
         Assert.Equal(1, cave.Level);    // the party's average level
 
         Visit(cave);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.Equal(GameMode.Adventure, Game.CurrentMode);
-        TurnManager.Instance.EndAdventure(AdventureResult.Completed);
-        Player.RunFor(0.1f);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Complete();
         Assert.True(cave.Cleared);
         Assert.Null(Game.World.FindObject(quest.End));
-        EndTurn();
+        Play.EndTurn();
         Assert.True(quest.Completed);
         Assert.Equal("The cottagers wait to reward you.", cottage.Description);
 
         int gold = Game.World.Resources.Gold, items = Game.Inventory.Count;
         Visit(cottage);
         Assert.NotNull(Player.Find("You saved us! Take this.", 1));
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.Equal(gold + 200, Game.World.Resources.Gold);
         Assert.Equal(items + 1, Game.Inventory.Count);
         Assert.DoesNotContain(quest, QuestManager.Instance.Quests);
@@ -110,7 +78,7 @@ public class WorldSitesTests
     {
         Play.NewWorld();
         World w = Game.World;
-        TreasureWorldObject chest = (TreasureWorldObject)Place("Treasure");
+        TreasureWorldObject chest = (TreasureWorldObject)Play.Place("Treasure");
         int gold = w.Resources.Gold, items = Game.Inventory.Count;
         WalkOnto(chest);
         Assert.NotNull(Player.Find("A treasure chest.\n\nYou found:", 1));
@@ -118,15 +86,13 @@ public class WorldSitesTests
         Assert.Equal(items + 1, Game.Inventory.Count);
         Assert.Equal(1, Game.Stats.TreasureFound);
         Assert.Null(w.FindObject(chest.Position));
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.True(WorldUI.Instance.enabled);
 
         int crystal = w.Resources.Crystal;
-        TreasureWorldObject heap = (TreasureWorldObject)w.AddObject(WorldObject.CreateObject(WorldObjectType.FindType("Crystal"), new Point(29, 24)));
+        TreasureWorldObject heap = (TreasureWorldObject)Play.Place("Crystal", 29);
         WalkOnto(heap);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.Equal(crystal + 1 + heap.Quality / 4, w.Resources.Crystal);
         Assert.Empty(Player.Exceptions);
     }
@@ -166,16 +132,10 @@ public class WorldSitesTests
     public void MonsterRiskIsTheSameInTooltipAndDialog()
     {
         Play.NewWorld();
-        World w = Game.World;
-        Party party = new Party(6);
-        party.AddToParty(Character.CreatePlayer(ClassManager.Instance.BlankClass, 1, null, null), 0);
-        party.AddToParty(Character.CreatePlayer(ClassManager.Instance.BlankClass, 1, null, null), 1);
-        WorldParty wp = w.AssembleParty(party, new Point(26, 23));
-        w.MoveTo(wp, wp.Position);
-        WorldObject goblins = Place("Goblins");
-        ClickTile(wp.Position);
-        Player.Hover(WorldUI.Instance.TileRenderer.TileCenterToScreen(goblins.Position));
-        Player.RunFor(1);
+        WorldParty wp = Play.AddParty(new Point(26, 23), 2);
+        WorldObject goblins = Play.Place("Goblins");
+        Play.ClickTile(wp.Position);
+        Play.Hover(goblins.Position);
         Assert.NotNull(Player.Find("Goblins\n Lv 1\n Risk: Moderate"));
         Visit(goblins, wp);
         Assert.Contains(Player.Controls, c => c.Text?.EndsWith("Risk   : Moderate") == true);
@@ -186,19 +146,6 @@ public class WorldSitesTests
         Assert.Empty(Player.Exceptions);
     }
 
-    // As World.NextTurn opens a world event.
-    static void OpenEvent(string name)
-    {
-        WorldEventType.CreateEvent(WorldEventType.WorldEventTypes().First(e => e.name == name));
-        Player.RunFor(0.1f);
-    }
-
-    static void Choose(string row)
-    {
-        Player.DoubleClick(Player.Find(row).Rect.center);
-        Player.RunFor(0.1f);
-    }
-
     // Two outposts quarrel: siding with the first raises it and lowers the others; the tooltip shows the new mood.
     [Fact]
     public void TownEventChangesAlliances()
@@ -206,18 +153,16 @@ public class WorldSitesTests
         Play.NewWorld();
         World w = Game.World;
         CapturableTown[] outposts = w.Towns.OfType<CapturableTown>().ToArray();
-        OpenEvent("Border Dispute");
+        Play.OpenEvent("Border Dispute");
         Assert.NotNull(Player.Find(outposts[0].Name + " and " + outposts[1].Name + " both claim a spring between them and ask you to judge."));
-        Choose("Side with " + outposts[0].Name);
+        Play.Choose("Side with " + outposts[0].Name);
         Assert.NotNull(Player.Find(outposts[0].Name + " cheers. " + outposts[1].Name + " will remember.", 1));
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.Equal(20, outposts[0].Alliance);
         Assert.All(outposts.Skip(1), t => Assert.Equal(-20, t.Alliance));
         w.RemoveShroud(outposts[0].Position, 1, false);
         WorldUI.Instance.SetView(outposts[0].Position);
-        Player.Hover(WorldUI.Instance.TileRenderer.TileCenterToScreen(outposts[0].Position));
-        Player.RunFor(1);
+        Play.Hover(outposts[0].Position);
         Assert.NotNull(Player.Find(outposts[0].Name + "\n Town is Friendly"));
         Assert.Empty(Player.Exceptions);
     }
@@ -227,10 +172,9 @@ public class WorldSitesTests
     public void QuestEventPlacesADungeonAndLogsItsQuest()
     {
         Play.NewWorld();
-        OpenEvent("Bandits");
-        Choose("Hunt them down");
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.OpenEvent("Bandits");
+        Play.Choose("Hunt them down");
+        Play.Ok();
         Assert.Null(UIManager.CurrentDialog);
         Assert.Equal(5, Game.Fame);
         Quest quest = QuestManager.Instance.Quests.Last();
@@ -248,13 +192,12 @@ public class WorldSitesTests
     {
         Play.NewWorld();
         World w = Game.World;
-        OpenEvent("Stranger");
+        Play.OpenEvent("Stranger");
         GUIControl row = Player.Find("Hire him (Gold: ");
         int cost = int.Parse(row.Text.Split(": ")[1].TrimEnd(')'));
-        Choose(row.Text);
+        Play.Choose(row.Text);
         Assert.IsType<PlayerRecruitUI>(UIManager.CurrentDialog);
-        Play.Click("Ok");
-        Player.RunFor(0.1f);
+        Play.Ok();
         Assert.Equal(2000 - cost, w.Resources.Gold);
         Assert.Single(w.Towns[0].Heroes, h => h != null);
         Assert.Null(UIManager.CurrentDialog);
