@@ -1,9 +1,7 @@
+// Stand-in for the Google Analytics component of the game (it sent usage events to Google Analytics):
+// each event is written with Debug.Log instead.
 using UnityEngine;
 
-/// <summary>
-/// Stand-in for the Google Analytics component of the game (it sent usage events to Google Analytics):
-/// each event is written with Debug.Log instead.
-/// </summary>
 public class GoogleAnalytics : MonoBehaviour
 {
     public string AppVersion = "1.0";

@@ -1,8 +1,6 @@
+// Stand-in for the game's Steam stats and achievements (Steamworks): they are kept in PlayerPrefs.
 using UnityEngine;
 
-/// <summary>
-/// Stand-in for the game's Steam stats and achievements (Steamworks): they are kept in PlayerPrefs.
-/// </summary>
 public static class SteamStats
 {
     public enum Stat
