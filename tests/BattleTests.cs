@@ -90,6 +90,8 @@ public class BattleTests
             Assert.Equal(xp[i] + Game.Difficulty.AdjustXp(60) / 4, ((Character)heroes[i]).XP);
         }
         Assert.Equal(level + 1, c.Level);
+        Assert.Equal(1, Game.Stats.MonstersKilled);
+        Assert.Single(heroes, h => ((Character)h).Info.GetValue("MonstersKilled") == 1);
         Assert.Single(Dungeon.Instance.Treasure.Items);
         Assert.Empty(Dungeon.Instance.Monsters.SelectMany(m => m.Cast<Transform>()));
         Assert.True(TurnManager.Instance.GetComponent<MissionManager>().m_missionComplete);
@@ -97,7 +99,7 @@ public class BattleTests
     }
 
     // One hero left with 1 HP: the boss kills it, the adventure ends (PartyDestroyedBoss) with the defeat dialog on the world map;
-    // the heroes escape alive.
+    // the heroes escape alive, the party view's Info tab counts the hero's death.
     [Fact]
     public void BattleAgainstTheBossIsLost()
     {
@@ -120,6 +122,12 @@ public class BattleTests
         Assert.Equal(GameMode.World, Game.CurrentMode);
         Assert.NotNull(Player.Find("Defeat"));
         Assert.All(heroes, h => Assert.True(h.Stats.HP >= 1 && h.Status == CreatureStatus.Alive));
+        Assert.Equal(1, Game.Stats.HeroesKilled);
+        Play.Ok();
+        Player.Key(KeyCode.Alpha1);     // opens the party, still selected
+        Play.Click("Equip");
+        Play.Click("Info");
+        Assert.Contains(Player.Controls, c => c.Text == "1" && c.Rect.y == Player.Find("Deaths").Rect.y);
         Assert.Empty(Player.Exceptions);
     }
 

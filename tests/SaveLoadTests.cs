@@ -15,6 +15,12 @@ public class SaveLoadTests
         return Regex.Replace(File.ReadAllText(SaveLoadXml.GetFile("save", slot)), "<TimePlayed>.*", "");
     }
 
+    // The home town's market's stock.
+    static string[] Stock()
+    {
+        return ((BuildingMarket)Game.World.Towns[0].Buildings[1]).Inventory.Select(i => i.Name).ToArray();
+    }
+
     static void Click(string text)
     {
         Play.Click(text);
@@ -37,6 +43,8 @@ public class SaveLoadTests
         {
             Game.World.Objects.Add(WorldObject.CreateObject(WorldObjectType.FindType(sites[i]), new Point(i, 0)));
         }
+        Game.World.Towns[0].ConstructBuilding(BuildingType.Find("Market"), 1);
+        string[] stock = Stock();
         typeof(MonsterWorldObject).GetField("m_dungeonState", BindingFlags.NonPublic | BindingFlags.Instance)
             .SetValue(Game.World.Objects.OfType<MonsterWorldObject>().First(), "<Dungeon />");
         Game.World.Events.Add(new NotificationWorldEvent(new Point(1, 2), WorldNotificationType.Alert, "Hi"));
@@ -63,6 +71,7 @@ public class SaveLoadTests
         Player.Key(KeyCode.F9);
 
         Assert.NotNull(Player.Find("Game Loaded"));
+        Assert.Equal(stock, Stock());
         Player.Key(KeyCode.F5);
         Assert.Equal(saved, Saved(0));
         Assert.Empty(Player.Exceptions);

@@ -119,7 +119,8 @@ public class ViewPartyTests
         Assert.Empty(Player.Exceptions);
     }
 
-    // In World mode Arrange Party closes the HUD and opens Manage Parties for the parties on the tile.
+    // In World mode Arrange Party closes the HUD and opens Manage Parties for the parties on the tile;
+    // its empty places read "Move" while a hero is picked, the town screen's do not.
     [Fact]
     public void ArrangePartyOpensManageParties()
     {
@@ -127,6 +128,12 @@ public class ViewPartyTests
         Play.Click("Arrange Party");
         Assert.IsType<ManagePartyUI>(UIManager.CurrentDialog);
         Assert.Empty(Object.FindObjectsOfType(typeof(PlayerHud)));
+        Play.Click("Cedric");
+        Assert.Contains(Player.Controls, c => c.Tooltip == "Move");
+        Play.Ok();
+        Play.Click("Town");
+        Player.RunFrame();
+        Assert.DoesNotContain(Player.Controls, c => c.Tooltip == "Move");
         Assert.Empty(Player.Exceptions);
     }
 }

@@ -17,6 +17,11 @@ public class HeroInfo
         return value;
     }
 
+    public void Add(string key)
+    {
+        State[key] = GetValue(key) + 1;
+    }
+
     public string[] Saved
     {
         get { return State.Select(p => p.Key + "=" + p.Value).ToArray(); }

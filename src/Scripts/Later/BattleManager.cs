@@ -170,6 +170,16 @@ public class BattleManager : MonoBehaviour
             if (!Alive(t) && hp[t] > 0)
             {
                 MessageLog.AddMessage(t.Name + " dies", Color.red);
+                if (t is Character)
+                {
+                    ((Character)t).Info.Add("Deaths");
+                    Game.Stats.HeroesKilled++;
+                }
+                else if (user is Character)
+                {
+                    ((Character)user).Info.Add("MonstersKilled");
+                    Game.Stats.MonstersKilled++;
+                }
                 MonsterBehaviour b = (t.Class as MonsterType)?.Behaviour.OnDeath;
                 if (b != null)
                 {

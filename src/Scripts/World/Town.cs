@@ -124,6 +124,10 @@ public class Town : WorldObject
         {
             Building building = Building.Create(BuildingType.Find(XmlReaderEx.Read<string>(reader)), this);
             building.Level = XmlReaderEx.Read<int>(reader);
+            if (building is BuildingMarket)
+            {
+                ((BuildingMarket)building).Inventory = XmlReaderEx.Read<List<string>>(reader).ConvertAll(ItemGenerator.DeserializeItem);
+            }
             Buildings.Add(building);
         }
         Heroes = XmlReaderEx.Read<List<Character>>(reader);
@@ -138,6 +142,10 @@ public class Town : WorldObject
         {
             XmlWriterEx.Write(writer, building.Type.name);
             XmlWriterEx.Write(writer, building.Level);
+            if (building is BuildingMarket)
+            {
+                XmlWriterEx.Write(writer, ((BuildingMarket)building).Inventory.ConvertAll(ItemGenerator.SerializeItem));
+            }
         }
         XmlWriterEx.Write(writer, Heroes);
     }

@@ -88,7 +88,7 @@ public static class GameUI
     public const float BattleProfileOffsetX = 2f;
     public const float BattleProfileOffsetY = 2f;
 
-    public static string EmptyHeroText = "Empty";
+    public static string EmptyHeroText = "Empty";  // for the next DrawProfile only
 
     public static ButtonInfo OkButton = CreateButtonInfo("Ok", IconTypes.Ok, KeyCommand.Ok);
     public static ButtonInfo CancelButton = CreateButtonInfo("Cancel", IconTypes.Cancel, KeyCommand.Cancel);
@@ -521,6 +521,7 @@ public static class GameUI
             }
         }
         bool clicked = GUI.Button(r, new GUIContent(text, c != null ? c.Name : EmptyHeroText));
+        EmptyHeroText = "Empty";
         if (c != null)
         {
             if ((mode & ProfileButtonMode.DarkenedFG) != 0)
