@@ -33,7 +33,7 @@ public class TownTests
         Player.RunFrame();
     }
 
-    // The side bar's town button opens the screen; a building is built on a lot, raised, and Ok gives the world back.
+    // The side bar's town button opens the screen; a building is built on a lot, raised (pegasus stables: the party flies), and Ok gives the world back.
     [Fact]
     public void BuildRaiseAndCloseTheTown()
     {
@@ -48,6 +48,7 @@ public class TownTests
         Play.Click("Raise Level 1000 G 0 C");
         Assert.Equal(2, stables.Level);
         Assert.True(BuildingStables.HasPegasusStables);
+        Assert.Equal("partyw_0", Game.World.Parties[0].Icon.Name);
         Assert.Equal(7000, Game.World.Resources.Gold);
         Assert.Null(Player.Find("Raise Level 1000 G 0 C"));
         Play.Click("Equip Party");
@@ -60,7 +61,7 @@ public class TownTests
         Assert.Empty(Player.Exceptions);
     }
 
-    // A hero leaves the party for the town; when the last one leaves the party is gone, and a town hero forms a new one.
+    // A hero leaves the party for the town; when the last one leaves the party is gone, and a town hero forms a new one (no moves left).
     [Fact]
     public void HeroesLeaveAndJoinPartiesInTheTown()
     {
@@ -77,7 +78,24 @@ public class TownTests
         Assert.Empty(Game.World.Parties);
         Play.Click(names[2]);
         Assert.Equal(names[2], Assert.Single(Game.World.Parties).Party.Leader.Name);
+        Assert.Equal(0, Game.World.Parties[0].MovementPoints);
         Assert.Equal(Home.Position, Game.World.Parties[0].Position);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // The first party is disbanded, Dara's split party stays: Equip Party's Next Hero in Party finds her alone in it.
+    [Fact]
+    public void NextHeroInPartyAfterASplit()
+    {
+        OpenTown();
+        Play.Split(Home.Position);
+        Play.Click("Cedric");
+        Play.Click("Nessa");
+        Play.Click("Edwin");
+        Play.Click("Equip Party");
+        Player.RunFrame();
+        Play.Click("Next Hero in Party");
+        Player.RunFrame();
         Assert.Empty(Player.Exceptions);
     }
 

@@ -78,7 +78,11 @@ public class TownUI : UIDialog
             if (building.Level < building.Type.MaxLevel && GameUI.TextButton(r, "Raise Level " + Price(building.Type.Cost), building.Type.Cost <= Game.World.Resources) && Pay(building.Type.Cost))
             {
                 building.Level++;
-                BuildingStables.HasPegasusStables |= building is BuildingStables && building.Level >= 2;
+                if (building is BuildingStables && building.Level >= 2)
+                {
+                    BuildingStables.HasPegasusStables = true;
+                    Game.World.Parties.ForEach(p => p.SetIcons());
+                }
             }
         }
 
@@ -107,7 +111,10 @@ public class TownUI : UIDialog
             {
                 WorldParty party = Game.World.FindPartiesInTown(Town).Find(p => p.Party.Members.Contains(null));
                 if (party == null && Game.World.Parties.Count < 6)
+                {
                     party = Game.World.AssembleParty(new Party(6), Town.Position);
+                    party.MovementPoints = 0;
+                }
                 if (party != null)
                 {
                     party.Party.AddToParty(heroes[i], party.Party.Members.IndexOf(null));

@@ -39,12 +39,12 @@ public class WorldParty : WorldEntity
     }
 
     /// <summary>
-    /// Icons by Index: "party_N" and "boat_N" in the world atlas, "party_bg_N" in GameUI.Icons.
+    /// Icons by Index: "party_N" (with pegasi "partyw_N") and "boat_N" in the world atlas, "party_bg_N" in GameUI.Icons.
     /// </summary>
     public void SetIcons()
     {
         TextureAtlas atlas = FlowController.Instance.WorldTextures;
-        Icon = atlas.FindEntry("party_" + Index);
+        Icon = atlas.FindEntry((BuildingStables.HasPegasusStables ? "partyw_" : "party_") + Index);
         BoatIcon = atlas.FindEntry("boat_" + Index);
         BackgroundImage = GameUI.Icons.FindEntry("party_bg_" + Index);
     }

@@ -353,7 +353,7 @@ public class EquipPartyUI : UIDialog
 			ButtonInfo next = GameUI.CreateButtonInfo("Next Hero in Party", FlowController.Instance.WorldTextures, partyPortrait, KeyCommand.NextParty);
 			if(GameUI.Button(x, y, next))
 			{
-				Party party = Game.World.Parties[portraitIndex].Party;
+				Party party = Game.World.Parties[partyIndex].Party;
 				int index = party.Members.IndexOf(player);
 				int nextIndex = (index + 1) % party.Members.Count;
 				while(party.Members[nextIndex] == null)
