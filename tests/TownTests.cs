@@ -169,6 +169,25 @@ public class TownTests
         Assert.Empty(Player.Exceptions);
     }
 
+    // Shield improves on Protect: offered only to a golem that knows Protect, it replaces it (and its price), and Protect is
+    // neither known nor offered again.
+    [Fact]
+    public void TheGolemFactoryUpgradesASkill()
+    {
+        OpenTown();
+        Enter("Golem Factory");
+        Play.Click("Skills");
+        Assert.Null(Player.Find("Shield"));
+        Play.DoubleClick("Protect");
+        Play.DoubleClick("Shield");
+        Assert.Null(Player.Find("Protect"));
+        Play.Ok();
+        Character golem = Home.Heroes.First(h => h != null);
+        Assert.Contains(golem.Skills, s => s.Name == "Shield");
+        Assert.Equal(10000 - 2000 - 1000 - 1000, Game.World.Resources.Gold);
+        Assert.Empty(Player.Exceptions);
+    }
+
     // A party in its town: a click on the town's tile offers the town, which opens its screen.
     [Fact]
     public void APartyInTheTownOpensIt()
