@@ -48,7 +48,8 @@ public class MainQuestTests
     }
 
     // The forge stays closed until the last pillar is freed; each pillar's phase completes at the end of the turn, the four complete
-    // the first stage and the forge opens; the forge cleared completes its stage and stays closed; the towers complete the quest.
+    // the first stage and the forge opens; the forge cleared completes its stage and stays closed; the towers complete the quest,
+    // and the ending tells that the Crystal Heart is recovered.
     [Fact]
     public void PillarsForgeAndTowersCompleteInOrder()
     {
@@ -90,6 +91,9 @@ public class MainQuestTests
             Play.EndTurn();
         }
         Assert.True(main.Completed);
+        Assert.NotNull(Player.Find("You have recovered the Crystal Heart and healed this Fragment."));
+        Play.Ok();
+        Assert.True(WorldUI.Instance.enabled);
         Assert.Empty(Player.Exceptions);
     }
 

@@ -115,6 +115,17 @@ public class Town : WorldObject
         return !m_interacting;
     }
 
+    /// <summary>
+    /// The home town gave the main quest: done, the Fragment is healed.
+    /// </summary>
+    public override void QuestComplete(Quest q)
+    {
+        if (q.Type.name == "Main Quest")
+        {
+            WorldUI.Instance.ShowDialog("The Crystal Heart", "You have recovered the Crystal Heart and healed this Fragment.");
+        }
+    }
+
     public override void ReadXml(XmlReader reader)
     {
         base.ReadXml(reader);
