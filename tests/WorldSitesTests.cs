@@ -186,6 +186,56 @@ public class WorldSitesTests
         Assert.Empty(Player.Exceptions);
     }
 
+    // Hunting every gang places a cave for each phase of its quest; seeking their loot lays out the treasure hunt's stages from the
+    // home town, each from the last; the Quest Log lists both.
+    [Fact]
+    public void QuestEventsPlacePhasesAndTreasureStages()
+    {
+        Play.NewWorld();
+        Play.OpenEvent("Bandits");
+        Play.Choose("Hunt down every gang");
+        Play.Ok();
+        Play.OpenEvent("Bandits");
+        Play.Choose("Seek their loot");
+        Play.Ok();
+        MultiPhaseQuest gangs = (MultiPhaseQuest)QuestManager.Instance.Quests[1];
+        Assert.Equal(2, gangs.Phases.Select(p => Game.World.FindObject(p.End)).OfType<DungeonWorldObject>().Distinct().Count());
+        Point from = Game.World.Towns[0].Position;
+        foreach (Quest stage in ((MultiStageQuest)QuestManager.Instance.Quests[2]).Stages)
+        {
+            Assert.Equal(from, stage.Start);
+            Assert.NotEqual(from, stage.End);
+            from = stage.End;
+        }
+        Play.Click("Quest Log");
+        Assert.NotNull(Player.Find("Clear the bandits' caves."));
+        Assert.NotNull(Player.Find("Find the Bandit Treasure."));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // Asking the refugees for payment brings the item their answer names into the inventory; the stranger asked to serve the
+    // land volunteers: he waits in the home town, for nothing.
+    [Fact]
+    public void EventsGiveAnItemAndAVolunteer()
+    {
+        Play.NewWorld();
+        World w = Game.World;
+        Play.OpenEvent("Refugees");
+        Play.Choose("Ask for payment");
+        string shown = Player.Find("They hand over").Text.Split('\n').Last();
+        int count = Game.Inventory.Items.Sum(i => i.StackCount + 1);
+        Play.Ok();
+        Assert.Equal(count + 1, Game.Inventory.Items.Sum(i => i.StackCount + 1));
+        Assert.Contains(Game.Inventory.Items, i => shown.Contains(i.Name));
+        int gold = w.Resources.Gold;
+        Play.OpenEvent("Stranger");
+        Play.Choose("Ask him to serve the land");
+        Play.Ok();
+        Assert.Single(w.Towns[0].Heroes, h => h != null);
+        Assert.Equal(gold, w.Resources.Gold);
+        Assert.Empty(Player.Exceptions);
+    }
+
     // Hiring the hooded stranger pays his price once and puts him in the home town.
     [Fact]
     public void RecruitEventHiresAndPaysOnce()
