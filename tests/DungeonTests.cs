@@ -12,14 +12,14 @@ public class DungeonTests
     static Point Step(Dungeon d, Point p, GridDirection g)
     {
         Direction side = (Direction)(((int)g + 2) % 4);
-        Cell cell = d.GetFloor(p)[d.WorldToFloor(p)];
+        Cell cell = d.GetFloor(p)[d.WorldToLocal(p)];
         Point q = p + GridTransform.DirectionToPoint(g);
         if (cell.HasWall(side) && !(cell.HasDoor(side) && !d.FindDoor(p, q).IsLocked))
         {
             return p;
         }
         int t = d.GetTowerIndex(q), f = d.GetFloorIndex(q);
-        foreach (SpecialCell sc in d.GetFloor(q).SpecialCells.Where(c => c.Location == d.WorldToFloor(q)))
+        foreach (SpecialCell sc in d.GetFloor(q).SpecialCells.Where(c => c.Location == d.WorldToLocal(q)))
         {
             if (sc.Type == SpecialCellType.Exit || (sc.Type == SpecialCellType.Entrance && f > 0))
             {
@@ -112,12 +112,48 @@ public class DungeonTests
         MapUI map = Play.Me.GetComponent<MapUI>();
         Assert.Contains(Player.Controls, c => c.Kind == GUIControlKind.DrawTextureWithTexCoords && c.Rect.width == 10);
         Play.Click("Auto Move");
-        Point local = d.WorldToFloor(start);
+        Point local = d.WorldToLocal(start);
         Vector2 offset = new Vector2((16 - d.Width) * 5f, (16 - d.Height) * 5f);
         Player.Click(new Vector2(map.MapRect.x + offset.x + local.X * 10 + 5, map.MapRect.y + offset.y + local.Y * 10 + 5));
         Player.RunFor(3);
         Assert.Equal(start, Play.Me.Position);
         Assert.False(map.enabled);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    // The automap draws the party's cell beside the locked door, and the door's switch on its cell and wall.
+    [Fact]
+    public void AutomapDrawsDoorsAndTheSwitch()
+    {
+        Play.NewWorld();
+        Play.EnterCave();
+        Dungeon d = Dungeon.Instance;
+        LockedDoor ld = d.GetFloor(0, 0).LockedDoors[0];
+        Assert.True(WalkTo(p => p == d.FloorToWorld(0, 0, ld.P0) || p == d.FloorToWorld(0, 0, ld.P1)));
+        Play.Click("Show Map");
+        Player.RunFor(0.1f);
+        TextureAtlas icons = Play.Me.GetComponent<MapUI>().MapIcons;
+        var drawn = Player.Controls.Where(c => c.TextureName == icons.Texture.name)
+            .Select(c => (c.Rect, icons.Entries.First(e => e.UvRect == c.UV).Name)).ToList();
+        Rect me = drawn.First(i => i.Name.StartsWith("player_")).Rect;
+        Assert.Contains(drawn, i => i.Rect.Equals(me) && i.Name.StartsWith("mapicon_"));
+        Point local = d.WorldToLocal(Play.Me.Position);
+        Assert.Contains(("switch_" + "senw"[(int)ld.WallOrientation], me.x + (ld.Key.X - local.X) * 10, me.y + (ld.Key.Y - local.Y) * 10),
+            drawn.Select(i => (i.Name, i.Rect.x, i.Rect.y)));
+    }
+
+    // Arrange Party in the cave: the dialog swaps Cedric and Edwin, and the HUD shows Edwin first.
+    [Fact]
+    public void ArrangePartyInDungeonSwapsHeroes()
+    {
+        Play.NewWorld();
+        Play.EnterCave();
+        Play.Click("Cedric");
+        Play.Click("Arrange Party");
+        Play.Click("Edwin\nLv 1");
+        Play.Click("Cedric", 3); // the dialog's, after the HUD's button and label
+        Play.Ok();
+        Assert.Equal(2, Player.Find("Edwin").Rect.y);
         Assert.Empty(Player.Exceptions);
     }
 }

@@ -168,7 +168,7 @@ public static class Play
     {
         Dungeon d = Dungeon.Instance;
         GridDirection g = GridDirection.North;
-        while (d.GetFloor(cell)[d.WorldToFloor(cell)].HasWall((Direction)(((int)g + 2) % 4)))
+        while (d.GetFloor(cell)[d.WorldToLocal(cell)].HasWall((Direction)(((int)g + 2) % 4)))
         {
             g++;
         }

@@ -176,4 +176,17 @@ public class SaveLoadTests
         Assert.Equal(facing, Play.Me.Direction);
         Assert.Empty(Player.Exceptions);
     }
+
+    // F5 on the world map, into the cave, F9: back on the world screen without the dungeon's HUD.
+    [Fact]
+    public void WorldSaveLoadsOutOfDungeon()
+    {
+        Play.NewWorld();
+        Player.Key(KeyCode.F5);
+        Play.EnterCave();
+        Player.Key(KeyCode.F9);
+        Assert.Equal(GameMode.World, Game.CurrentMode);
+        Assert.Null(Player.Find("Arrange Party"));
+        Assert.Empty(Player.Exceptions);
+    }
 }

@@ -45,6 +45,12 @@ public static class Game
 
     public static void LoadGame(SaveData data)
     {
+        // Loaded in a dungeon: leave it as TurnManager.EndAdventure does, with no result.
+        if (CurrentMode == GameMode.Adventure)
+        {
+            TurnManager.Instance.GetComponent<MissionManager>().CurrentMission = MissionType.Clear;
+            Dungeon.Instance.DestroyDungeon();
+        }
         Fame = data.Fame;
         FameLv = data.FameLv;
         Karma = data.Karma;

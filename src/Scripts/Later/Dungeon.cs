@@ -118,9 +118,18 @@ public class Dungeon : MonoBehaviour
     /// <summary>
     /// The local cell of a global grid cell.
     /// </summary>
+    public Point WorldToLocal(Point global)
+    {
+        Point p = WorldToFloor(global);
+        return new Point(p.X, Height - 1 - p.Y);
+    }
+
+    /// <summary>
+    /// A global grid cell within its tower and floor, rows as on the global grid (the automap flips them).
+    /// </summary>
     public Point WorldToFloor(Point global)
     {
-        return new Point(global.X % (Width + 1), Height - 1 - global.Y % (Height + 1));
+        return new Point(global.X % (Width + 1), global.Y % (Height + 1));
     }
 
     /// <summary>
@@ -193,7 +202,7 @@ public class Dungeon : MonoBehaviour
             foreach (LockedDoor ld in map.LockedDoors)
             {
                 Switch s = Spawn<Switch>(DynamicObjects[i], "Switch", FloorToWorld(t, f, ld.Key));
-                s.Dir = ToGrid(ld.WallOrientation);
+                s.Dir = (Direction)((6 - (int)ld.WallOrientation) % 4); // North and South swap, as in ToGrid
                 s.Door = FindDoor(FloorToWorld(t, f, ld.P0), FloorToWorld(t, f, ld.P1));
                 s.Door.IsLocked = true;
                 s.Door.IsSecret = false;
@@ -273,7 +282,7 @@ public class Dungeon : MonoBehaviour
 
     private Cell CellAt(Point p)
     {
-        return GetFloor(p)[WorldToFloor(p)];
+        return GetFloor(p)[WorldToLocal(p)];
     }
 
     private static Direction ToMap(GridDirection dir)
@@ -290,7 +299,7 @@ public class Dungeon : MonoBehaviour
 
     private List<SpecialCell> SpecialsAt(Point p)
     {
-        Point local = WorldToFloor(p);
+        Point local = WorldToLocal(p);
         return GetFloor(p).SpecialCells.FindAll(c => c.Location == local);
     }
 
