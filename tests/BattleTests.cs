@@ -96,6 +96,16 @@ public class BattleTests
         Assert.Empty(Player.Exceptions);
     }
 
+    // Key 1 in the Item menu uses its first row, a Healing Vial: the menu gets the key before the party display.
+    [Fact]
+    public void ItemMenuNumberKeyUsesItsRow()
+    {
+        MeetBoss();
+        Play.Click("Item");
+        Player.Key(KeyCode.Alpha1);
+        Assert.NotNull(Player.Find("Heal: Choose Target"));
+    }
+
     // One hero left with 1 HP: the boss kills it, the adventure ends (PartyDestroyedBoss) with the defeat dialog on the world map;
     // the heroes escape alive.
     [Fact]

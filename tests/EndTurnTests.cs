@@ -37,7 +37,7 @@ public class EndTurnTests
         Assert.Empty(Player.Exceptions);
     }
 
-    // Every 5 to 9 turns a world event; its choice costs gold and brings fame.
+    // Every 5 to 9 turns a world event, which holds the world screen (no End Turn); its choice costs gold and brings fame.
     [Fact]
     public void WorldEventComesAndItsChoiceApplies()
     {
@@ -47,7 +47,9 @@ public class EndTurnTests
             Play.EndTurn();
         }
         Assert.InRange(Game.World.Turn, 5, 9);
-        int gold = Game.World.Resources.Gold;
+        int turn = Game.World.Turn, gold = Game.World.Resources.Gold;
+        Play.EndTurn();
+        Assert.Equal(turn, Game.World.Turn);
         Play.DoubleClick("Feed them");
         Assert.NotNull(Player.Find("They thank you"));
         Play.Ok();

@@ -59,11 +59,13 @@ public class WorldDialogsTests
         Assert.True(WorldUI.Instance.enabled);
     }
 
-    // Quest Log: the main quest opens and closes its stage and phases, shows the selected quest's text; using a phase centres the world on it.
+    // Quest Log: the main quest opens and closes its stage and phases, shows the selected quest's text; using a phase centres the world on it
+    // (the double click's release does not route the selected party).
     [Fact]
     public void QuestLogOpensPhasesAndCentresOnAQuest()
     {
         Play.NewWorld();
+        Play.Click("Cedric");
         Play.Click("Quest Log");
         Play.DoubleClick("Restore the broken land.");
         Play.DoubleClick("Free the four pillars.");
@@ -74,8 +76,10 @@ public class WorldDialogsTests
         Play.DoubleClick("Free the four pillars.");
         Play.Click("Free the Pillar of Air.");
         Assert.NotNull(Player.Find("Winds howl around its dungeon."));
-        Play.DoubleClick("Free the Pillar of Air.");
         var pillars = (MultiPhaseQuest)((MultiStageQuest)QuestManager.Instance.Quests[0]).Stages[0];
+        Game.World.RemoveShroud(pillars.Phases[0].End, 9, false);
+        Play.DoubleClick("Free the Pillar of Air.");
+        Assert.Null(Game.World.Parties[0].Path);
         Assert.Equal(TileView(pillars.Phases[0].End), WorldUI.Instance.View);
         Assert.True(WorldUI.Instance.enabled);
         Assert.Null(Player.Find("Quests"));

@@ -13,14 +13,16 @@ public class WorldMoveTests
         get { return WorldUI.Instance.TileRenderer; }
     }
 
-    // A click on a party's tile, the next-party key and a party's profile select it.
+    // A click on a party's tile, the next-party key and a party's profile select it; the tutorial's first hint goes.
     [Fact]
     public void TileKeyAndProfileSelectAParty()
     {
         Play.NewWorld();
         WorldParty first = Game.World.Parties[0], second = Play.AddParty(new Point(26, 23));
+        Assert.NotNull(Player.Find("Click a party to select it"));
         Play.ClickTile(second.Position);
         Assert.Same(second, WorldUI.Instance.SelectedParty);
+        Assert.Null(Player.Find("Click a party to select it"));
         Player.Key(KeyCode.Tab);
         Assert.Same(first, WorldUI.Instance.SelectedParty);
         Player.Click(new Vector2(90, 218));
@@ -76,7 +78,8 @@ public class WorldMoveTests
         Assert.Empty(Player.Exceptions);
     }
 
-    // Arrow keys and the mouse at the screen's edge scroll the view; a right click centres it on a tile.
+    // Arrow keys and the mouse at the screen's edge scroll the view; a right click centres it on a tile;
+    // the view stops with the map's last column at the screen's edge, and turns back at once.
     [Fact]
     public void KeysEdgeAndRightClickMoveTheView()
     {
@@ -92,6 +95,13 @@ public class WorldMoveTests
         Point p = Renderer.ScreenToTilePoint(new Vector2(200, 140));
         Player.Click(new Vector2(200, 140), 1);
         Assert.Equal(Renderer.TileCenterToWorld(p), WorldUI.Instance.View);
+        Player.Hover(new Vector2(318, 120));
+        Player.RunFor(8);
+        Assert.Equal(Game.World.Width - 1, Renderer.ScreenToTilePoint(new Vector2(319, 120)).X);
+        view = Renderer.View;
+        Player.Hover(new Vector2(2, 120));
+        Player.RunFor(0.5f);
+        Assert.True(Renderer.View.x < view.x - 32);
         Assert.Empty(Player.Exceptions);
     }
 

@@ -42,7 +42,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool m_started;
-        internal int m_guiDepth;
+        internal int m_guiDepth, m_guiId;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Start(this, routine, null); }
 

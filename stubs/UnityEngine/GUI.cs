@@ -1,5 +1,6 @@
 // Stands in for Unity: immediate-mode GUI. Nothing is drawn: each control is recorded (Player.Controls)
-// and answers the frame's event as Unity's does.
+// and answers the frame's event as Unity's does: a press a control takes makes it the hot control, and
+// the release belongs to it alone.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -31,7 +32,7 @@ namespace UnityEngine
         static readonly Stack<Vector2> s_groups = new Stack<Vector2>();
         static Vector2 s_offset;
         static MonoBehaviour s_owner;
-        static int s_textIndex, s_sliderIndex;
+        static int s_textIndex, s_sliderIndex, s_owners;
         static (MonoBehaviour, int)? s_focus, s_lastText, s_lastTextNow;
 
         public static GUISkin skin { get { return s_skin ?? (s_skin = GUISkin.Default); } set { s_skin = value; } }
@@ -42,6 +43,7 @@ namespace UnityEngine
         {
             GUISkin.s_default = null;
             s_focus = s_lastText = null;
+            GUIUtility.hotControl = 0;
             Event.s_current = new Event { type = EventType.Repaint };
             Begin(null);
             depth = 0;
@@ -59,6 +61,8 @@ namespace UnityEngine
             s_offset = Vector2.zero;
             s_textIndex = 0;
             depth = owner == null ? 0 : owner.m_guiDepth;
+            if (owner != null && owner.m_guiId == 0) owner.m_guiId = ++s_owners;
+            GUIUtility.s_next = owner == null ? 0 : owner.m_guiId << 12;
         }
 
         // The event the GUI pass sees: a mouse move is a drag while a button is held, else a repaint.
@@ -69,14 +73,17 @@ namespace UnityEngine
             return e;
         }
 
-        // One OnGUI pass: behaviours with a lower GUI.depth (set in their last OnGUI) go first.
+        // One OnGUI pass: behaviours with a lower GUI.depth (set in their last OnGUI) go first; of equal
+        // depth, the one made later (drawn on top) goes first. A release frees the hot control even when
+        // the control that took the press is gone.
         internal static void Pass(Event e)
         {
             Player.s_recording = new List<GUIControl>();
             if (e != null && e.type == EventType.MouseDown) s_focus = null;
             s_sliderIndex = 0;
             s_lastTextNow = null;
-            foreach (MonoBehaviour m in Player.Live().Where(m => Player.Method(m.GetType(), "OnGUI") != null).OrderBy(m => m.m_guiDepth).ToList())
+            List<MonoBehaviour> live = Player.Live().Where(m => Player.Method(m.GetType(), "OnGUI") != null).ToList();
+            foreach (MonoBehaviour m in live.Select((m, i) => (m, i)).OrderBy(x => x.m.m_guiDepth).ThenByDescending(x => x.i).Select(x => x.m).ToList())
             {
                 if (m.m_destroyed || !m.m_enabled || !m.m_gameObject.activeInHierarchy) continue;
                 Begin(m);
@@ -84,6 +91,7 @@ namespace UnityEngine
                 m.m_guiDepth = depth;
             }
             Begin(null);
+            if (e != null && e.type == EventType.MouseUp) GUIUtility.hotControl = 0;
             s_lastText = s_lastTextNow;
             Player.s_controls = Player.s_recording;
         }
@@ -137,30 +145,38 @@ namespace UnityEngine
         public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style) { return RepeatButton(position, content); }
         public static bool RepeatButton(Rect position, GUIContent content) { return DoButton(position, content, GUIControlKind.RepeatButton); }
 
-        // A button is true on mouse-up inside it; a repeat button while the mouse is held inside it.
+        // A press inside takes the button; it is true on the release inside it (a repeat button also in
+        // every other frame while it is held with the mouse inside).
         static bool DoButton(Rect r, GUIContent content, GUIControlKind kind)
         {
             Record(kind, r, content);
-            if (!enabled || !Inside(r)) return false;
+            int id = GUIUtility.GetControlID(FocusType.Passive);
+            return Press(id, r) || kind == GUIControlKind.RepeatButton && GUIUtility.hotControl == id && Event.current.type == EventType.Repaint && Inside(r);
+        }
+
+        // A press inside makes control id hot (the event used); true for its release, which it uses.
+        static bool Press(int id, Rect r)
+        {
             Event e = Event.current;
-            if (e.type == EventType.MouseDown || e.type == EventType.MouseUp)
+            if (Is(EventType.MouseDown) && Inside(r))
             {
-                bool up = e.type == EventType.MouseUp;
+                GUIUtility.hotControl = id;
                 e.Use();
-                return kind == GUIControlKind.Button ? up : !up;
             }
-            return kind == GUIControlKind.RepeatButton && Input.GetMouseButton(0);
+            else if (e.type == EventType.MouseUp && GUIUtility.hotControl == id)
+            {
+                GUIUtility.hotControl = 0;
+                e.Use();
+                return Inside(r);
+            }
+            return false;
         }
 
         public static bool Toggle(Rect position, bool value, string text) { return Toggle(position, value, new GUIContent(text)); }
         public static bool Toggle(Rect position, bool value, GUIContent content)
         {
             GUIControl g = Record(GUIControlKind.Toggle, position, content);
-            if ((Is(EventType.MouseDown) || Is(EventType.MouseUp)) && Inside(position))
-            {
-                if (Event.current.type == EventType.MouseUp) { value = !value; changed = true; }
-                Event.current.Use();
-            }
+            if (Press(GUIUtility.GetControlID(FocusType.Passive), position)) { value = !value; changed = true; }
             g.Value = value ? 1f : 0f;
             return value;
         }
@@ -174,7 +190,8 @@ namespace UnityEngine
             text = text ?? "";
             var id = (s_owner, s_textIndex++);
             Event e = Event.current;
-            if (Is(EventType.MouseDown) && Inside(r)) { s_focus = id; e.Use(); }
+            if (Is(EventType.MouseDown) && Inside(r)) s_focus = id;
+            Press(GUIUtility.GetControlID(FocusType.Keyboard), r);
             bool focused = s_focus == null ? e.m_typed && Same(s_lastText, id) : Same(s_focus, id);
             if (focused && Is(EventType.KeyDown))
             {
@@ -200,23 +217,25 @@ namespace UnityEngine
             return DoSlider(position, value, size, leftValue, rightValue, GUIControlKind.HorizontalScrollbar);
         }
 
-        // Takes the mouse x on a mouse-down or drag inside it (or Player.SetSlider's value); a scrollbar clamps to [left, right - size].
+        // Takes the mouse x on a mouse-down inside it and on drags while hot (or Player.SetSlider's value); a scrollbar clamps to [left, right - size].
         static float DoSlider(Rect r, float value, float size, float left, float right, GUIControlKind kind)
         {
             GUIControl g = Record(kind, r, null);
             Event e = Event.current;
-            int n = ++s_sliderIndex;
+            int n = ++s_sliderIndex, id = GUIUtility.GetControlID(FocusType.Passive);
             if (enabled && Player.s_slider != null && Player.s_slider.Value.n == n)
             {
                 value = Player.s_slider.Value.value;
                 changed = true;
             }
-            else if ((Is(EventType.MouseDown) || Is(EventType.MouseDrag)) && Inside(r))
+            else if (Is(EventType.MouseDown) && Inside(r) || Is(EventType.MouseDrag) && GUIUtility.hotControl == id)
             {
                 value = left + (e.mousePosition.x - r.x) / r.width * (right - left) - size / 2f;
                 changed = true;
+                GUIUtility.hotControl = id;
                 e.Use();
             }
+            else Press(id, r);
             float lo = Mathf.Min(left, right), hi = Mathf.Max(lo, Mathf.Max(left, right) - size);
             g.Value = value = Mathf.Clamp(value, lo, hi);
             return value;
@@ -226,6 +245,19 @@ namespace UnityEngine
 
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { Record(GUIControlKind.DrawTextureWithTexCoords, position, new GUIContent(image)).UV = texCoords; }
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend) { DrawTextureWithTexCoords(position, image, texCoords); }
+    }
+
+    public enum FocusType { Native, Keyboard, Passive }
+
+    public static class GUIUtility
+    {
+        internal static int s_next;
+
+        // The control that took the mouse press (0: none); set back to 0 by the release.
+        public static int hotControl;
+
+        // The next control id of the current OnGUI, the same for the same control in every event.
+        public static int GetControlID(FocusType focus) { return ++s_next; }
     }
 
     public class GUIContent

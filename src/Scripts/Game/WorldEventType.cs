@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -22,7 +23,7 @@ public class WorldEventType : ScriptableObject
     }
 
     /// <summary>
-    /// Opens the event's dialog; null when the event cannot happen now.
+    /// Opens the event's dialog, which holds the world screen; null when the event cannot happen now.
     /// </summary>
     public static WorldEventUI CreateEvent(WorldEventType type)
     {
@@ -33,7 +34,23 @@ public class WorldEventType : ScriptableObject
         WorldEventUI ui = UIManager.ShowDialog(type.Dialog) as WorldEventUI;
         ui.EventType = type;
         type.Setup(ui);
+        WorldUI world = WorldUI.Instance;
+        if (world != null)
+        {
+            world.enabled = false;
+            world.StartCoroutine(EnableWhenDone(world, ui));
+        }
         return ui;
+    }
+
+    // The world screen comes back once the event's dialog and any it opened (a recruit) are closed.
+    private static IEnumerator EnableWhenDone(WorldUI world, WorldEventUI ui)
+    {
+        while (ui != null || UIManager.CurrentDialog != null)
+        {
+            yield return null;
+        }
+        world.enabled = true;
     }
 
     protected virtual bool CanCreate()

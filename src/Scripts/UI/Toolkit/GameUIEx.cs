@@ -28,7 +28,8 @@ public static class GameUIEx
     public static Action<float[], float[]> DrawListStoreCache;
 
     // A list with a header row. A click selects a row (onSelect gets its index); a double click or
-    // Ok on the selected row uses it (onUse) when canUse allows; rows it refuses are greyed.
+    // Ok on the selected row uses it (onUse) when canUse allows; rows it refuses are greyed. A press
+    // selects, and the list takes the release (which ends a double click).
     public static void DrawList<T>(ListOptions options, Rect rect, HeaderColumn[] columns,
         Func<HeaderColumn, T, string> format, Func<HeaderColumn, T, TextureAtlasEntry> icon,
         IList<T> items, ref int firstItem, int selectedItem, Action<HeaderColumn> onColumn,
@@ -38,6 +39,7 @@ public static class GameUIEx
         {
             GUI.Box(rect, string.Empty);
         }
+        int id = GUIUtility.GetControlID(FocusType.Passive);
         Rect[] cells = ColumnRects(rect, columns);
         for (int c = 0; c < columns.Length; c++)
         {
@@ -126,11 +128,17 @@ public static class GameUIEx
                 }
                 if (e != null && e.type == EventType.MouseDown && e.button == 0)
                 {
+                    GUIUtility.hotControl = id;
                     e.Use();
                     if (onSelect != null)
                     {
                         onSelect(i);
                     }
+                }
+                else if (e != null && e.type == EventType.MouseUp && GUIUtility.hotControl == id)
+                {
+                    GUIUtility.hotControl = 0;
+                    e.Use();
                     if (e.clickCount > 1 && usable && onUse != null)
                     {
                         onUse(item);
@@ -138,6 +146,11 @@ public static class GameUIEx
                 }
             }
             y += height;
+        }
+        if (e != null && e.type == EventType.MouseUp && GUIUtility.hotControl == id)
+        {
+            GUIUtility.hotControl = 0;
+            e.Use();
         }
 
         if (selectedItem >= 0 && selectedItem < count && onUse != null

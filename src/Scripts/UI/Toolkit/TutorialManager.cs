@@ -3,10 +3,14 @@ using System.Linq;
 using System.Xml;
 using UnityEngine;
 
-// Tutorial flags by key; saved with the game. Disabled when the player turns the tutorial off.
+// Tutorial flags by key; saved with the game. On the world screen, a hint for the first step not yet done.
+// Disabled when the player turns the tutorial off.
 public class TutorialManager : MonoBehaviour
 {
     public static TutorialManager Instance;
+
+    private static readonly string[] s_steps = { "PartySelected", "PartyMoved", "EndTurn" };
+    private static readonly string[] s_hints = { "Click a party to select it", "Click a tile twice to move there", "End Turn to start the next day" };
 
     private readonly Dictionary<string, bool> m_states = new Dictionary<string, bool>();
 
@@ -56,6 +60,20 @@ public class TutorialManager : MonoBehaviour
         {
             Instance = this;
             DontDestroyOnLoad(gameObject);
+        }
+    }
+
+    private void OnGUI()
+    {
+        if (WorldUI.Instance == null || !WorldUI.Instance.enabled || CheckState("TutorialDisabled"))
+        {
+            return;
+        }
+        int step = System.Array.FindIndex(s_steps, s => !CheckState(s));
+        if (step >= 0)
+        {
+            GameUI.Setup();
+            GameUI.Label(160f, 32f, s_hints[step], TextAlignment.Center);
         }
     }
 }
