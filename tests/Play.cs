@@ -13,6 +13,7 @@ public static class Play
     {
         Player.SceneLoader = Scenes.Load;
         Player.Reset(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+        Random.seed = 1;    // the known world (id 534011718)
         Game.FixedRandom = false;
         Player.LoadScene("Main");
         Player.RunFrame();

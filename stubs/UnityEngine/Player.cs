@@ -49,7 +49,7 @@ namespace UnityEngine
             GUI.Reset();
             Screen.Reset();
             PlayerPrefs.s_data = null;
-            Random.seed = 1;
+            Random.seed = Environment.TickCount;
             AudioListener.volume = 1f;
             RenderSettings.fog = false;
             RenderSettings.ambientLight = Color.gray;
