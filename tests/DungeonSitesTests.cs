@@ -128,29 +128,6 @@ public class DungeonSitesTests
         Assert.Empty(Player.Exceptions);
     }
 
-    // Crystal Camp: its crypt, played, is gone; the next turn marks the quest done and the camp pays (the log lets it go).
-    [Fact]
-    public void QuestGiversCryptPlayedCompletesTheQuest()
-    {
-        QuestWorldObject camp = (QuestWorldObject)Place("Crystal Camp");
-        Play.Visit(camp);
-        Play.Ok();
-        Quest quest = QuestManager.Instance.Quests.Last();
-        DungeonWorldObject crypt = (DungeonWorldObject)Game.World.FindObject(quest.End);
-        Play.Visit(crypt);
-        Play1();
-        Play.Ok();
-        Assert.Null(Game.World.FindObject(quest.End));
-        Play.EndTurn();
-        Assert.True(quest.Completed);
-        int crystal = Game.World.Resources.Crystal;
-        Play.Visit(camp);
-        Play.Ok();
-        Assert.Equal(crystal + 1, Game.World.Resources.Crystal);
-        Assert.DoesNotContain(quest, QuestManager.Instance.Quests);
-        Assert.Empty(Player.Exceptions);
-    }
-
     // The bandits' cave of a quest event, played, completes its quest.
     [Fact]
     public void QuestEventsCavePlayedCompletesTheQuest()

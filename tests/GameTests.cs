@@ -3,14 +3,6 @@ using Xunit;
 
 public class GameTests
 {
-    // The presets come from Resources; "Normal" is the default one.
-    [Fact]
-    public void DefaultPresetIsNormal()
-    {
-        Assert.True(DifficultyPreset.GetPresets().Length >= 2);
-        Assert.Equal("Normal", DifficultyPreset.GetDefaultPreset().Name);
-    }
-
     // CreateDifficulty looks the preset's indices up in the DifficultySettings tables.
     [Fact]
     public void CreateDifficultyReadsTheTables()

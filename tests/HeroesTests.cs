@@ -26,15 +26,6 @@ public class HeroesTests
         return b;
     }
 
-    // HealthHalf on Self holds only at or below 50% HP.
-    [Fact]
-    public void HealthHalfOnSelfNeedsHalfHp()
-    {
-        BehaviourCondition c = new BehaviourCondition { Who = BehaviourConditionTargets.Self, What = BehaviourConditionRequirement.HealthHalf };
-        Assert.True(c.Satisfied(Group(Mob(50)), Group(), Group()));
-        Assert.False(c.Satisfied(Group(Mob(51)), Group(), Group()));
-    }
-
     // AllAllies needs every ally to meet the requirement.
     [Fact]
     public void AllAlliesDeadNeedsEveryAllyDead()

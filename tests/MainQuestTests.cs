@@ -10,7 +10,7 @@ public class MainQuestTests
     // The first party walks onto the site, the others join it there; the site is clicked.
     static void Visit(WorldObject site, params WorldParty[] parties)
     {
-        Play.WalkOnto(site, parties[0]);
+        Play.WalkOnto(site.Position, parties[0]);
         foreach (WorldParty wp in parties.Skip(1))
         {
             Game.World.MoveTo(wp, site.Position);

@@ -99,20 +99,20 @@ public static class Play
         return Game.World.AddObject(WorldObject.CreateObject(WorldObjectType.FindType(type), new Point(x, 24)));
     }
 
-    // The party (the first one by default) is set beside the site, then the player routes it onto the site.
-    public static void WalkOnto(WorldObject site, WorldParty wp = null)
+    // The party (the first one by default) is set beside the tile, then the player routes it onto the tile.
+    public static void WalkOnto(Point p, WorldParty wp = null)
     {
         World w = Game.World;
-        Point next = w.Terrain.Neighbours(site.Position).First(q => w.Terrain[q] is > 0 and < 7 && w.FindObject(q) == null);
+        Point next = w.Terrain.Neighbours(p).First(q => w.Terrain[q] is > 0 and < 7 && w.FindObject(q) == null);
         w.MoveTo(wp ?? w.Parties[0], next);
         WorldUI.Instance.SetView(next);
-        Route(next, site.Position);
+        Route(next, p);
     }
 
     // Walks onto the site and clicks it.
     public static void Visit(WorldObject site, WorldParty wp = null)
     {
-        WalkOnto(site, wp);
+        WalkOnto(site.Position, wp);
         ClickTile(site.Position);
         Player.RunFrame();
     }

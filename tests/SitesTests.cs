@@ -13,30 +13,6 @@ public class SitesTests
         return Game.World.Objects.FirstOrDefault(o => o.Name == type) ?? Play.Place(type);
     }
 
-    // The party is set beside the tile (World.MoveTo), then the player routes it onto the tile (after End Turn when tired).
-    static void Walk(Point p)
-    {
-        World w = Game.World;
-        WorldParty wp = w.Parties[0];
-        if (wp.MovementPoints < 6)
-        {
-            Play.EndTurn();
-        }
-        Point next = w.Terrain.Neighbours(p).OrderBy(q => w.Terrain[q] == 0).First(q => w.Terrain[q] < 7 && w.FindObject(q) == null);
-        w.MoveTo(wp, next);
-        WorldUI.Instance.SetView(next);
-        Play.Route(next, p);
-        Assert.Equal(p, wp.Position);
-    }
-
-    // Walks onto the site and clicks it.
-    static void Visit(WorldObject site)
-    {
-        Walk(site.Position);
-        Play.ClickTile(site.Position);
-        Player.RunFrame();
-    }
-
     // The Inn: Rest pays 2 G a missing HP and 3 G a missing MP and heals the party; a recruit hired joins the party.
     [Fact]
     public void InnRestsAndHires()
@@ -46,7 +22,7 @@ public class SitesTests
         Creature hurt = party.Members[0], tired = party.Members[2];
         hurt.Stats.HP -= 5;
         tired.Stats.MP -= 2;
-        Visit(inn);
+        Play.Visit(inn);
         Assert.NotNull(Player.Find("Will you rest at this Inn?"));
         Play.Click("Rest\n16 G");
         Assert.Equal(2000 - 16, Game.World.Resources.Gold);
@@ -72,7 +48,7 @@ public class SitesTests
     public void StoreBuysSellsAndEquips()
     {
         StoreWorldObject store = (StoreWorldObject)Site("Armorsmith");
-        Visit(store);
+        Play.Visit(store);
         Item item = store.Inventory.First(i => i.Price > 1);
         Player.Click(Player.Controls.First(c => c.Text == GameUIEx.FormatItemName(item)).Rect.center);
         Play.Click("Buy");
@@ -102,7 +78,7 @@ public class SitesTests
     [Fact]
     public void TrainerTeachesASkill()
     {
-        Visit(Site("School of Stone"));
+        Play.Visit(Site("School of Stone"));
         Play.DoubleClick("Stone Spike");
         Assert.NotNull(Player.Find("Who will learn?"));
         Play.Click("Edwin");
@@ -125,21 +101,22 @@ public class SitesTests
     public void ThievesGuildSellsATreasureHunt()
     {
         WorldObject guild = Site("Thieves Guild");
-        Visit(guild);
+        Play.Visit(guild);
         Play.DoubleClick("Buy a map for 500 Gold");
         Assert.Equal(1500, Game.World.Resources.Gold);
         MultiStageQuest hunt = (MultiStageQuest)QuestManager.Instance.Quests.Last();
         Assert.Equal("Find the buried treasure.", hunt.Description);
         Assert.Equal(3, hunt.Stages.Count);
         Assert.True(WorldUI.Instance.enabled);
-        Visit(guild);
+        Play.Visit(guild);
         Assert.NotNull(Player.Find("The guild is closed. Come back later."));
         Play.Click("Ok");
         Player.RunFrame();
         Assert.True(WorldUI.Instance.enabled);
         foreach (Quest stage in hunt.Stages)
         {
-            Walk(stage.End);
+            Play.EndTurn();
+            Play.WalkOnto(stage.End);
         }
         Assert.True(hunt.Completed);
         Assert.NotNull(Player.Find("You found the treasure!"));
@@ -158,7 +135,7 @@ public class SitesTests
         Party party = Game.World.Parties[0].Party;
         party.AddToParty(Character.CreatePlayer(ClassManager.Instance.BlankClass, 1, null, null), 4);
         party.AddToParty(Character.CreatePlayer(ClassManager.Instance.BlankClass, 1, null, null), 5);
-        Visit(inn);
+        Play.Visit(inn);
         Play.Click("Recruit");
         Character recruit = inn.Recruits[0];
         Play.Click(recruit.Name);

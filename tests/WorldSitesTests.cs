@@ -5,21 +5,6 @@ using Xunit;
 // World sites without a tabbed UI: treasure, quest givers, monsters, world events, outposts.
 public class WorldSitesTests
 {
-    // Play.WalkOnto, checked: the party stands on the site.
-    static void WalkOnto(WorldObject site, WorldParty wp = null)
-    {
-        Play.WalkOnto(site, wp);
-        Assert.Equal(site.Position, (wp ?? Game.World.Parties[0]).Position);
-    }
-
-    // Walks onto the site and clicks it.
-    static void Visit(WorldObject site, WorldParty wp = null)
-    {
-        WalkOnto(site, wp);
-        Play.ClickTile(site.Position);
-        Player.RunFrame();
-    }
-
     // The cottage offers a quest: Ok logs it and places its cave; the cave cleared (as the map's Exit Dungeon ends it),
     // the next turn completes the quest; back at the cottage the reward is paid; idle, it offers again after 12 to 24 turns.
     [Fact]
@@ -28,7 +13,7 @@ public class WorldSitesTests
         Play.NewWorld();
         Game.World.NextEvent = 100;
         QuestWorldObject cottage = (QuestWorldObject)Play.Place("Cottage");
-        Visit(cottage);
+        Play.Visit(cottage);
         Assert.NotNull(Player.Find("We need help! Goblins raid us from a cave nearby. Will you clear it?"));
         Play.Ok();
         Assert.True(WorldUI.Instance.enabled);
@@ -40,7 +25,7 @@ public class WorldSitesTests
         Assert.True(cave.DestroyOnExit);
         Assert.Equal(1, cave.Level);    // the party's average level
 
-        Visit(cave);
+        Play.Visit(cave);
         Play.Ok();
         Assert.Equal(GameMode.Adventure, Game.CurrentMode);
         Play.Complete();
@@ -51,7 +36,7 @@ public class WorldSitesTests
         Assert.Equal("The cottagers wait to reward you.", cottage.Description);
 
         int gold = Game.World.Resources.Gold, items = Game.Inventory.Count;
-        Visit(cottage);
+        Play.Visit(cottage);
         Assert.NotNull(Player.Find("You saved us! Take this.", 1));
         Play.Ok();
         Assert.Equal(gold + 200, Game.World.Resources.Gold);
@@ -80,7 +65,7 @@ public class WorldSitesTests
         World w = Game.World;
         TreasureWorldObject chest = (TreasureWorldObject)Play.Place("Treasure");
         int gold = w.Resources.Gold, items = Game.Inventory.Count;
-        WalkOnto(chest);
+        Play.WalkOnto(chest.Position);
         Assert.NotNull(Player.Find("A treasure chest.\n\nYou found:", 1));
         Assert.Equal(gold + 100 * (chest.Quality + 1), w.Resources.Gold);
         Assert.Equal(items + 1, Game.Inventory.Count);
@@ -91,7 +76,7 @@ public class WorldSitesTests
 
         int crystal = w.Resources.Crystal;
         TreasureWorldObject heap = (TreasureWorldObject)Play.Place("Crystal", 29);
-        WalkOnto(heap);
+        Play.WalkOnto(heap.Position);
         Play.Ok();
         Assert.Equal(crystal + 1 + heap.Quality / 4, w.Resources.Crystal);
         Assert.Empty(Player.Exceptions);
@@ -137,7 +122,7 @@ public class WorldSitesTests
         Play.ClickTile(wp.Position);
         Play.Hover(goblins.Position);
         Assert.NotNull(Player.Find("Goblins\n Lv 1\n Risk: Moderate"));
-        Visit(goblins, wp);
+        Play.Visit(goblins, wp);
         Assert.Contains(Player.Controls, c => c.Text?.EndsWith("Risk   : Moderate") == true);
         Play.Click("Cancel");
         Player.RunFor(0.1f);

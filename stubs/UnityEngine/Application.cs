@@ -5,8 +5,6 @@ namespace UnityEngine
 {
     public static class Application
     {
-        internal static string s_level = "";
-
         public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
         public static string persistentDataPath { get { return Player.s_dataPath; } }
 

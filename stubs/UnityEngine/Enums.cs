@@ -13,7 +13,6 @@ namespace UnityEngine
 
     public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12 }
     public enum TextAlignment { Left, Center, Right }
-    public enum TextAnchor { UpperLeft, UpperCenter, MiddleCenter }
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
     public enum FilterMode { Point, Bilinear }
     public enum TextureWrapMode { Repeat, Clamp }

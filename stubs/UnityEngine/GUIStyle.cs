@@ -13,7 +13,6 @@ namespace UnityEngine
         public string name = "";
         public RectOffset border = new RectOffset(), padding = new RectOffset();
         public bool wordWrap;
-        public TextAnchor alignment;
 
         public GUIStyle() { }
 
@@ -33,20 +32,19 @@ namespace UnityEngine
     public class GUISkin : ScriptableObject
     {
         internal static GUISkin s_default;
-        public GUIStyle box = Style("box", 6, 4, TextAnchor.UpperCenter, false);
-        public GUIStyle label = Style("label", 0, 2, TextAnchor.UpperLeft, true);
-        public GUIStyle button = Style("button", 6, 4, TextAnchor.MiddleCenter, false);
+        public GUIStyle box = Style("box", 6, 4, false);
+        public GUIStyle label = Style("label", 0, 2, true);
+        public GUIStyle button = Style("button", 6, 4, false);
 
         internal static GUISkin Default { get { return s_default ?? (s_default = CreateInstance<GUISkin>()); } }
 
-        static GUIStyle Style(string name, int border, int padding, TextAnchor alignment, bool wrap)
+        static GUIStyle Style(string name, int border, int padding, bool wrap)
         {
             return new GUIStyle
             {
                 name = name,
                 border = new RectOffset(border, border, border, border),
                 padding = new RectOffset(padding, padding, padding, padding),
-                alignment = alignment,
                 wordWrap = wrap
             };
         }

@@ -96,12 +96,6 @@ namespace UnityEngine
             foreach (Transform ch in go.m_transform.m_children) Collect(ch.m_gameObject, l, all);
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool got = activeInHierarchy && Player.Send(this, methodName, value);
-            if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
         public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {

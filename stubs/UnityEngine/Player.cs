@@ -53,7 +53,6 @@ namespace UnityEngine
             AudioListener.volume = 1f;
             RenderSettings.fog = false;
             RenderSettings.ambientLight = Color.gray;
-            Application.s_level = "";
             s_dataPath = Path.GetFullPath(dataPath ?? "PlayerData");
             Directory.CreateDirectory(s_dataPath);
         }
@@ -62,7 +61,6 @@ namespace UnityEngine
         public static void LoadScene(string name)
         {
             foreach (GameObject go in s_objects.ToArray()) if (go.m_transform.m_parent == null && !go.m_keep) DestroyNow(go);
-            Application.s_level = name;
             if (SceneLoader == null) Debug.LogError("No scene loader for " + name);
             else SceneLoader(name);
             Reap();
@@ -331,7 +329,7 @@ namespace UnityEngine
             Debug.LogException(e);
         }
 
-        // SendMessage: every behaviour of the object that has the method (enabled or not).
+        // A message to every behaviour of the object that has the method (enabled or not).
         internal static bool Send(GameObject go, string name, object arg)
         {
             bool got = false;

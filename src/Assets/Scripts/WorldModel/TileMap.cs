@@ -4,7 +4,7 @@ using System.Collections.Generic;
 public class TileMap : ITileMap
 {
     // neighbour offsets 0..5 for even and odd rows: W, E, two in row y-1, two in row y+1
-    private static readonly Point[][] m_offsets =
+    private static readonly Point[][] s_offsets =
     {
         new[] { new Point(-1, 0), new Point(1, 0), new Point(-1, -1), new Point(0, -1), new Point(-1, 1), new Point(0, 1) },
         new[] { new Point(-1, 0), new Point(1, 0), new Point(0, -1), new Point(1, -1), new Point(0, 1), new Point(1, 1) }
@@ -59,7 +59,7 @@ public class TileMap : ITileMap
     // i in 0..5; the result may lie outside the map
     public Point Neighbour(Point p, int i)
     {
-        return p + m_offsets[p.Y & 1][i];
+        return p + s_offsets[p.Y & 1][i];
     }
 
     public List<Point> Neighbours(Point p)
