@@ -71,22 +71,37 @@ public class DungeonTests
     }
 
     // The tutorial cave: walk the pad over its floors to the treasure, then Exit Dungeon from the map; the cave is cleared.
+    // A quick save made on entering and loaded after the treasure is found leaves the mission to do again.
     [Fact]
     public void TutorialCaveIsClearedByFindingItsTreasure()
     {
         Play.NewWorld();
         Play.EnterCave();
-        Dungeon d = Dungeon.Instance;
         Assert.Equal(GameMode.Adventure, Game.CurrentMode);
-        Map last = d.GetFloor(0, d.NumFloors - 1);
-        Point treasure = d.FloorToWorld(0, d.NumFloors - 1, last.SpecialCells.Find(c => c.Type == SpecialCellType.Treasure).Location);
-        if (!WalkTo(p => p == treasure))
+        Player.Key(KeyCode.F5);
+        void FindTreasure()
         {
-            Switch s = d.DynamicObjects.SelectMany(o => o.GetComponentsInChildren<Switch>()).First(w => !w.State);
-            Assert.True(WalkTo(p => p.X == (int)s.transform.position.x && p.Y == (int)s.transform.position.z));
-            Play.Click("Wait");
-            Assert.True(WalkTo(p => p == treasure));
+            Dungeon d = Dungeon.Instance;
+            Map last = d.GetFloor(0, d.NumFloors - 1);
+            Point treasure = d.FloorToWorld(0, d.NumFloors - 1, last.SpecialCells.Find(c => c.Type == SpecialCellType.Treasure).Location);
+            if (!WalkTo(p => p == treasure))
+            {
+                Switch s = d.DynamicObjects.SelectMany(o => o.GetComponentsInChildren<Switch>()).First(w => !w.State);
+                Assert.True(WalkTo(p => p.X == (int)s.transform.position.x && p.Y == (int)s.transform.position.z));
+                Play.Click("Wait");
+                Assert.True(WalkTo(p => p == treasure));
+            }
         }
+        FindTreasure();
+        Assert.NotNull(Player.Find("Mission complete!"));
+        Player.Key(KeyCode.F9);
+        Play.Click("Show Map");
+        Player.RunFor(0.1f);
+        Assert.NotNull(Player.Find("Find the treasure on the last floor"));
+        Assert.Null(Player.Find("Exit Dungeon"));
+        Play.Click("Show Map");
+        Player.RunFor(0.1f);
+        FindTreasure();
         Play.Click("Show Map");
         Player.RunFor(0.1f);
         Assert.NotNull(Player.Find("Mission complete!\nFind the treasure on the last floor"));

@@ -95,6 +95,24 @@ public class SitesTests
         Assert.Empty(Player.Exceptions);
     }
 
+    // The Temple of Light: a hero taught Shield, which improves on Protect, is not taught Protect again.
+    [Fact]
+    public void TrainerDoesNotTeachAnImprovedSkill()
+    {
+        Play.Visit(Site("Temple of Light"));
+        Character dara = (Character)Game.World.Parties[0].Party.Members[3];
+        Play.DoubleClick("Protect");
+        Play.Click("Dara");
+        Play.DoubleClick("Shield");
+        Play.Click("Dara");
+        Assert.Contains(dara.Skills, s => s.Name == "Shield");
+        Play.DoubleClick("Protect");
+        Play.Click("Dara");
+        Assert.DoesNotContain(dara.Skills, s => s.Name == "Protect");
+        Assert.Equal(2000 - 400 - 800, Game.World.Resources.Gold);
+        Assert.Empty(Player.Exceptions);
+    }
+
     // The Thieves' Guild: a map bought logs a treasure hunt; walking its stages puts a treasure at the last one.
     // The guild is then closed: its generic dialog says so, Ok gives the world screen back.
     [Fact]

@@ -34,10 +34,16 @@ public class TownTests
     }
 
     // The side bar's town button opens the screen; a building is built on a lot, raised (pegasus stables: the party flies), and Ok gives the world back.
+    // With three parties in the town, a row of buttons shows one at a time, clear of Equip Party.
     [Fact]
     public void BuildRaiseAndCloseTheTown()
     {
         OpenTown();
+        Play.AddParty(Home.Position, 6);
+        WorldParty third = Play.AddParty(Home.Position, 6);
+        Player.RunFrame();
+        Play.Click("Party 3");
+        Assert.NotNull(Player.Find(third.Party.Members[5].Name));
         Assert.Same(Home, TownUI.Town);
         Build("Stables");
         Building stables = Home.Buildings[1];

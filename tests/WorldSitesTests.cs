@@ -172,7 +172,7 @@ public class WorldSitesTests
     }
 
     // Hunting every gang places a cave for each phase of its quest; seeking their loot lays out the treasure hunt's stages from the
-    // home town, each from the last; the Quest Log lists both.
+    // home town, each from the last; the Quest Log lists both. Walking the stages leaves a treasure at the last one, which pays.
     [Fact]
     public void QuestEventsPlacePhasesAndTreasureStages()
     {
@@ -185,16 +185,23 @@ public class WorldSitesTests
         Play.Ok();
         MultiPhaseQuest gangs = (MultiPhaseQuest)QuestManager.Instance.Quests[1];
         Assert.Equal(2, gangs.Phases.Select(p => Game.World.FindObject(p.End)).OfType<DungeonWorldObject>().Distinct().Count());
+        Play.Click("Quest Log");
+        Assert.NotNull(Player.Find("Clear the bandits' caves."));
+        Assert.NotNull(Player.Find("Find the Bandit Treasure."));
+        Play.Ok();
         Point from = Game.World.Towns[0].Position;
+        int gold = Game.World.Resources.Gold;
         foreach (Quest stage in ((MultiStageQuest)QuestManager.Instance.Quests[2]).Stages)
         {
             Assert.Equal(from, stage.Start);
             Assert.NotEqual(from, stage.End);
             from = stage.End;
+            Play.EndTurn();
+            Play.WalkOnto(stage.End);
         }
-        Play.Click("Quest Log");
-        Assert.NotNull(Player.Find("Clear the bandits' caves."));
-        Assert.NotNull(Player.Find("Find the Bandit Treasure."));
+        Assert.NotNull(Player.Find("You found the treasure!"));
+        Assert.NotNull(Player.Find("A treasure chest."));
+        Assert.True(Game.World.Resources.Gold > gold);
         Assert.Empty(Player.Exceptions);
     }
 

@@ -48,7 +48,9 @@ public static class Game
         // Loaded in a dungeon: leave it as TurnManager.EndAdventure does, with no result.
         if (CurrentMode == GameMode.Adventure)
         {
-            TurnManager.Instance.GetComponent<MissionManager>().CurrentMission = MissionType.Clear;
+            MissionManager mission = TurnManager.Instance.GetComponent<MissionManager>();
+            mission.CurrentMission = MissionType.Clear;
+            mission.m_missionComplete = false;
             Dungeon.Instance.DestroyDungeon();
         }
         Fame = data.Fame;

@@ -132,6 +132,17 @@ public class Creature
                 return false;
             }
         }
+        // a known skill improves on it
+        foreach (Skill known in Skills)
+        {
+            for (Skill s = known.Previous; s != null; s = s.Previous)
+            {
+                if (s == skill)
+                {
+                    return false;
+                }
+            }
+        }
         return true;
     }
 

@@ -13,6 +13,7 @@ public class TownUI : UIDialog
     public EquipPartyUI EquipPartyDialog;
 
     private int m_lot = 1;
+    private int m_party;
 
     public static Town Town { get; set; }
 
@@ -86,10 +87,19 @@ public class TownUI : UIDialog
             }
         }
 
-        // each party here, then the heroes waiting in the town: a click moves a hero between them
-        float y = HeroPos.y;
-        foreach (WorldParty party in Game.World.FindPartiesInTown(Town))
+        // a party here, chosen by a row of buttons, then the heroes waiting in the town: a click moves a hero between them
+        List<WorldParty> parties = Game.World.FindPartiesInTown(Town);
+        if (m_party >= parties.Count)
+            m_party = 0;
+        for (int i = 0; i < parties.Count; i++)
         {
+            if (GameUI.TextButton(new Rect(HeroPos.x + i * 52, HeroPos.y, 50, 16), "Party " + (i + 1), i != m_party))
+                m_party = i;
+        }
+        float y = HeroPos.y + 18;
+        if (parties.Count > 0)
+        {
+            WorldParty party = parties[m_party];
             for (int i = 0; i < party.Party.Members.Count; i++)
             {
                 Character hero = party.Party.Members[i] as Character;
@@ -102,8 +112,8 @@ public class TownUI : UIDialog
                     return;
                 }
             }
-            y += 46;
         }
+        y += 46;
         List<Character> heroes = Town.Heroes;
         for (int i = 0; i < heroes.Count; i++)
         {
@@ -119,6 +129,7 @@ public class TownUI : UIDialog
                 {
                     party.Party.AddToParty(heroes[i], party.Party.Members.IndexOf(null));
                     heroes[i] = null;
+                    m_party = Game.World.FindPartiesInTown(Town).IndexOf(party);
                 }
                 return;
             }

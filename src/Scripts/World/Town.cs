@@ -116,13 +116,19 @@ public class Town : WorldObject
     }
 
     /// <summary>
-    /// The home town gave the main quest: done, the Fragment is healed.
+    /// The home town gave the main quest: done, the Fragment is healed. A treasure hunt it gave leaves a treasure at its end.
     /// </summary>
     public override void QuestComplete(Quest q)
     {
         if (q.Type.name == "Main Quest")
         {
             WorldUI.Instance.ShowDialog("The Crystal Heart", "You have recovered the Crystal Heart and healed this Fragment.");
+        }
+        else if (q is MultiStageQuest)
+        {
+            List<Quest> stages = ((MultiStageQuest)q).Stages;
+            MessageLog.AddMessage("You found the treasure!");
+            Game.World.AddObject(new TreasureWorldObject(WorldObjectType.FindType("Treasure"), stages[stages.Count - 1].End, stages.Count - 1));
         }
     }
 

@@ -73,7 +73,7 @@ public class TutorialManager : MonoBehaviour
         if (step >= 0)
         {
             GameUI.Setup();
-            GameUI.Label(160f, 32f, s_hints[step], TextAlignment.Center);
+            GameUI.Label(160f, 176f, s_hints[step], TextAlignment.Center);
         }
     }
 }
