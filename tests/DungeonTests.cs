@@ -171,4 +171,19 @@ public class DungeonTests
         Assert.Equal(2, Player.Find("Edwin").Rect.y);
         Assert.Empty(Player.Exceptions);
     }
+
+    // The hero sheet in the cave: on the Skills tab a click on a right-hand portrait shows that hero's skills.
+    [Fact]
+    public void TheSheetInTheCaveShowsEachHerosSkills()
+    {
+        Play.NewWorld();
+        Play.EnterCave();
+        Play.Click("Cedric");
+        Play.Click("Equip");
+        Play.Click("Skills");
+        Play.Click("Nessa");
+        Assert.NotNull(Player.Find("Detect Secrets"));
+        Assert.Null(Player.Find("Bezerk"));
+        Assert.Empty(Player.Exceptions);
+    }
 }

@@ -18,7 +18,8 @@ public class ViewPartyTests
         return Player.Controls.First(c => c.Kind == GUIControlKind.Label && c.Text == text);
     }
 
-    // The character sheet's four tabs show the first hero's equipment, stats, skills and info.
+    // The character sheet's four tabs show the first hero's equipment, stats, skills and info; on the Skills tab a click on
+    // a right-hand portrait shows that hero's skills, and a skill's description below them.
     [Fact]
     public void TheSheetShowsItsFourTabs()
     {
@@ -29,6 +30,9 @@ public class ViewPartyTests
         Assert.NotNull(Player.Find("Lv 1 Fighter"));
         Play.Click("Skills");
         Assert.NotNull(Player.Find("Bezerk"));
+        Play.Click("Dara");
+        Play.Click("Heal");
+        Assert.StartsWith("Heal\nHeals a friend.\nMP: ", Player.Controls.Single(c => c.Kind == GUIControlKind.TextArea).Text);
         Play.Click("Info");
         Assert.NotNull(Player.Find("Value"));
         Assert.Empty(Player.Exceptions);
