@@ -557,7 +557,7 @@ public static class GameUI
             // the selected (in battle: acting) hero is framed
             GUI.color = inBattle ? Color.yellow : Color.white;
             GUI.DrawTexture(new Rect(x - 1, y - 1, r.width + 2, r.height + 2), White);
-            GUI.color = targetable ? color : Dark(color);
+            GUI.color = targetable && c.Status != CreatureStatus.Dead ? color : Dark(color);
         }
         bool clicked = GUI.Button(r, new GUIContent(string.Empty, c.Name));
         Label(x + 2, y + 1, c.Name);

@@ -287,6 +287,7 @@ public class EquipPartyUI : UIDialog
 	{
 		for(int s = 0; s < 7; ++s)
 			RemoveEquipment(player, (EquipmentSlots)s);
+		m_inventoryList = m_equipmentSelectedIndex == -1 ? GetEquippableItems() : GetItemList();
 	}
 	
 	private void OnGUI()
@@ -356,7 +357,7 @@ public class EquipPartyUI : UIDialog
 				Party party = Game.World.Parties[partyIndex].Party;
 				int index = party.Members.IndexOf(player);
 				int nextIndex = (index + 1) % party.Members.Count;
-				while(party.Members[nextIndex] == null)
+				while(party.Members[nextIndex] == null || party.Members[nextIndex].Status != CreatureStatus.Alive)
 					nextIndex = (nextIndex + 1) % party.Members.Count;
 				m_activeHero = m_heroes.IndexOf((Character)party.Members[nextIndex]);
 				return;

@@ -231,7 +231,9 @@ public class PlayerHud : MonoBehaviour
             else if (this.CompassUV.x > 1.5f) { this.CompassUV.x -= 1.0f; }
         }
 
-        TurnManager.Instance.Paused = !(null == this.m_inventory.SelectedCharacter);
+        // A dialog (the game menu) keeps the pause it was opened with.
+        if (null == UIManager.CurrentDialog)
+            TurnManager.Instance.Paused = !(null == this.m_inventory.SelectedCharacter);
 
         // Add in any effects.
         for (int i = 0; i < this.Party.Members.Count; ++i)
