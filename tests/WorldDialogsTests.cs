@@ -152,4 +152,22 @@ public class WorldDialogsTests
         Assert.True(WorldUI.Instance.enabled);
         Assert.Empty(Player.Exceptions);
     }
+
+    // View World opened with no handler for its end: a town, a dungeon or a site picked still centres the world and closes it.
+    [Fact]
+    public void ViewWorldWithoutAHandlerClosesOnAPick()
+    {
+        Play.NewWorld();
+        Game.World.Objects.ForEach(o => Game.World.RemoveShroud(o.Position, 0, false));
+        WorldObject site = Game.World.Objects.First(o => !(o is MonsterWorldObject || o is Town || o is TownProxy || o is TreasureWorldObject || o is DungeonWorldObject));
+        foreach (string pick in new[] { Game.World.Towns[0].Name, "Tutorial Cave", site.Name })
+        {
+            UIManager.ShowDialog(WorldUI.Instance.WorldMapDialog);
+            Player.RunFrame();
+            Play.Click(pick);
+            Assert.Null(Player.Find("Zoom In"));
+        }
+        Assert.Equal(TileView(site.Position), WorldUI.Instance.View);
+        Assert.Empty(Player.Exceptions);
+    }
 }

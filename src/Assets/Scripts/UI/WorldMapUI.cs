@@ -150,7 +150,10 @@ public class WorldMapUI : UIDialog
 			else if (result == WorldObjectButton.ButtonState.Selected)
 			{
 				WorldUI.Instance.SetView(m_townButton.Selected.Position);
-				OnDone();
+				if (OnDone != null)
+				{
+					OnDone();
+				}
 				Destroy(gameObject);
 			}
 		}
@@ -165,7 +168,10 @@ public class WorldMapUI : UIDialog
 			else if (result == WorldObjectButton.ButtonState.Selected)
 			{
 				WorldUI.Instance.SetView(m_dungeonButton.Selected.Position);
-				OnDone();
+				if (OnDone != null)
+				{
+					OnDone();
+				}
 				Destroy(gameObject);
 			}
 		}
@@ -180,7 +186,10 @@ public class WorldMapUI : UIDialog
 			else if (result == WorldObjectButton.ButtonState.Selected)
 			{
 				WorldUI.Instance.SetView(m_miscButton.Selected.Position);
-				OnDone();
+				if (OnDone != null)
+				{
+					OnDone();
+				}
 				Destroy(gameObject);
 			}
 		}
