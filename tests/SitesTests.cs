@@ -113,6 +113,21 @@ public class SitesTests
         Assert.Empty(Player.Exceptions);
     }
 
+    // The Temple of Light: a skill selected stays selected when a header re-sorts the list; Ok teaches it for its cost.
+    [Fact]
+    public void TrainerKeepsTheSelectedSkillWhenSorted()
+    {
+        Play.Visit(Site("Temple of Light"));
+        Play.Click("Protect");
+        Play.Click("Skill");
+        Assert.NotNull(Player.Find("Raises a friend's defense."));
+        Player.Key(KeyCode.Return);
+        Play.Click("Dara");
+        Assert.Contains(Game.World.Parties[0].Party.Members[3].Skills, s => s.Name == "Protect");
+        Assert.Equal(2000 - 400, Game.World.Resources.Gold);
+        Assert.Empty(Player.Exceptions);
+    }
+
     // The Thieves' Guild: a map bought logs a treasure hunt; walking its stages puts a treasure at the last one.
     // The guild is then closed: its generic dialog says so, Ok gives the world screen back.
     [Fact]

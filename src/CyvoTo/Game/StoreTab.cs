@@ -96,6 +96,7 @@ public class StoreTab : BuildingTab
 
     void SortItems(List<TrainerSkill> items, HeaderColumn column, SortMode mode)
     {
+        TrainerSkill selected = m_selectedItem == -1 ? null : items[m_selectedItem];
         System.Comparison<TrainerSkill> com = delegate(TrainerSkill x, TrainerSkill y)
         {
             if (mode == SortMode.Ascending) return string.Compare(ColumnFormatter(column, x), ColumnFormatter(column, y));
@@ -103,6 +104,7 @@ public class StoreTab : BuildingTab
         };
 
         items.Sort(com);
+        if (selected != null) m_selectedItem = items.IndexOf(selected);
     }
 
     void LearnSkill(TrainerSkill skill)

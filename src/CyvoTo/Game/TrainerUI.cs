@@ -69,6 +69,7 @@ public class TrainerUI : MonoBehaviour
 
     void SortItems(List<TrainerSkill> items, HeaderColumn column, SortMode mode)
     {
+        TrainerSkill selected = m_selectedItem == -1 ? null : items[m_selectedItem];
         System.Comparison<TrainerSkill> com = delegate(TrainerSkill x, TrainerSkill y)
         {
 			if (mode == SortMode.Ascending) return string.Compare(ColumnFormatter(column, x), ColumnFormatter(column, y));
@@ -76,6 +77,7 @@ public class TrainerUI : MonoBehaviour
         };
 
         items.Sort(com);
+        if (selected != null) m_selectedItem = items.IndexOf(selected);
     }
 
     void LearnSkill(TrainerSkill skill)
