@@ -52,6 +52,9 @@ public class StoreTab : BuildingTab
             if(c != null){
                     PlayerSelected(c);
             }
+            if(GameUI.Button(TabRegion.width - GameUI.ButtonWidth - GameUI.ButtonSpacing, TabRegion.height - GameUI.ButtonHeight - GameUI.ButtonSpacing, GameUI.CancelButton)){
+                    PlayerSelectCanceled();
+            }
             GameUI.EndGroup();
         }
         else
@@ -99,6 +102,7 @@ public class StoreTab : BuildingTab
         TrainerSkill selected = m_selectedItem == -1 ? null : items[m_selectedItem];
         System.Comparison<TrainerSkill> com = delegate(TrainerSkill x, TrainerSkill y)
         {
+            if (column.Name == "Cost") return mode == SortMode.Ascending ? x.Cost.CompareTo(y.Cost) : y.Cost.CompareTo(x.Cost);
             if (mode == SortMode.Ascending) return string.Compare(ColumnFormatter(column, x), ColumnFormatter(column, y));
             else return string.Compare(ColumnFormatter(column, y), ColumnFormatter(column, x));
         };

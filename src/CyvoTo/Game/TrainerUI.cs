@@ -72,6 +72,7 @@ public class TrainerUI : MonoBehaviour
         TrainerSkill selected = m_selectedItem == -1 ? null : items[m_selectedItem];
         System.Comparison<TrainerSkill> com = delegate(TrainerSkill x, TrainerSkill y)
         {
+			if (column.Name == "Cost") return mode == SortMode.Ascending ? x.Cost.CompareTo(y.Cost) : y.Cost.CompareTo(x.Cost);
 			if (mode == SortMode.Ascending) return string.Compare(ColumnFormatter(column, x), ColumnFormatter(column, y));
             else return string.Compare(ColumnFormatter(column, y), ColumnFormatter(column, x));
         };
