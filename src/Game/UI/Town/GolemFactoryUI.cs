@@ -215,7 +215,7 @@ public class GolemFactoryUI : BuildingDialogUI
 	private void IncrementAttribute(ModifiedAttribute attr)
 	{
 		int cost = GetAttributeCost(AttributePoints + 1) - GetAttributeCost(AttributePoints);
-		if (attr.Mod < MaxAttribute && cost <= Game.World.Resources.Gold)
+		if (attr.Mod < MaxAttribute && GetCost() + cost <= Game.World.Resources.Gold)
 		{
 			attr.Mod++;
 			AttributePoints++;
@@ -237,7 +237,7 @@ public class GolemFactoryUI : BuildingDialogUI
 	private void IncrementStat(ModifiedState attr)
 	{
 		int cost = GetStatsCost(StatPoints + 1) - GetStatsCost(StatPoints);
-		if (attr.Mod < MaxAttribute && cost <= Game.World.Resources.Gold)
+		if (attr.Mod < MaxStat && GetCost() + cost <= Game.World.Resources.Gold)
 		{
 			attr.Mod++;
 			StatPoints++;
@@ -249,7 +249,7 @@ public class GolemFactoryUI : BuildingDialogUI
 		if (column.Name == "+")
 		{
 			int cost = GetAttributeCost(AttributePoints + 1) - GetAttributeCost(AttributePoints);
-			if (attr.Mod < MaxAttribute && cost <= Game.World.Resources.Gold)
+			if (attr.Mod < MaxAttribute && GetCost() + cost <= Game.World.Resources.Gold)
 			{
 				return GameUI.FindIcon(IconTypes.Plus);
 			}
@@ -278,7 +278,7 @@ public class GolemFactoryUI : BuildingDialogUI
 		if (column.Name == "+")
 		{
 			int cost = GetStatsCost(StatPoints + 1) - GetStatsCost(StatPoints);
-			if (attr.Mod < MaxAttribute && cost <= Game.World.Resources.Gold)
+			if (attr.Mod < MaxStat && GetCost() + cost <= Game.World.Resources.Gold)
 			{
 				return GameUI.FindIcon(IconTypes.Plus);
 			}
