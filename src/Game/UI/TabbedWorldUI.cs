@@ -95,6 +95,7 @@ public class TabbedWorldUI : MonoBehaviour
 
 		// Select current tab
 		CurrentTabIndex = 0;
+		CurrentTab.TabSelected();
 	}
 
 	/// <summary>
