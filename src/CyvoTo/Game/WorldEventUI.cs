@@ -151,7 +151,7 @@ public class WorldEventUI : UIDialog
         {
             GUI.TextArea(TextReplyRect, Text);
             GUI.Box(NoOptionsRect, string.Empty);
-            if (GameUI.Button(NoOptionsRect.x + (OptionsRect.width - GameUI.ButtonWidth) * 0.5f, NoOptionsRect.y + GameUI.ButtonSpacing, GameUI.OkButton))
+            if (GameUI.Button(NoOptionsRect.x + (NoOptionsRect.width - GameUI.ButtonWidth) * 0.5f, NoOptionsRect.y + GameUI.ButtonSpacing, GameUI.OkButton))
             {
                 ApplyChoice(m_choice);
                 if (OnChoiceApplied != null)

@@ -488,7 +488,10 @@ public class WorldUI : MonoBehaviour
         Vector2 viewFocus = m_renderer.TileToWorld(focus);
 
         m_viewPoints.Add(new ViewPoint { Position = viewFocus, Message = msg });
-        m_preViewMode = Mode;
+        if (Mode != UIMode.ShowViewPoints)
+        {
+            m_preViewMode = Mode;
+        }
         Mode = UIMode.ShowViewPoints;
     }
 

@@ -285,6 +285,7 @@ public class FlowController : MonoBehaviour
 
         m_audioSources[m_nextSource].Play();
 
+        StopCoroutine("FadeMusic");
         StartCoroutine("FadeMusic", 5.0f);
     }
 
