@@ -69,13 +69,16 @@ public class TrainerUI : MonoBehaviour
 
     void SortItems(List<TrainerSkill> items, HeaderColumn column, SortMode mode)
     {
+        TrainerSkill selected = m_selectedItem == -1 ? null : items[m_selectedItem];
         System.Comparison<TrainerSkill> com = delegate(TrainerSkill x, TrainerSkill y)
         {
+			if (column.Name == "Cost") return mode == SortMode.Ascending ? x.Cost.CompareTo(y.Cost) : y.Cost.CompareTo(x.Cost);
 			if (mode == SortMode.Ascending) return string.Compare(ColumnFormatter(column, x), ColumnFormatter(column, y));
             else return string.Compare(ColumnFormatter(column, y), ColumnFormatter(column, x));
         };
 
         items.Sort(com);
+        if (selected != null) m_selectedItem = items.IndexOf(selected);
     }
 
     void LearnSkill(TrainerSkill skill)
