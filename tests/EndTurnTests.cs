@@ -37,6 +37,21 @@ public class EndTurnTests
         Assert.Empty(Player.Exceptions);
     }
 
+    // Two owned towns with a temple each: a party outside them heals by MaxHP / (8 * 0.75 * 0.75).
+    [Fact]
+    public void TemplesSpeedHealing()
+    {
+        Play.NewWorld();
+        Game.World.Towns[1].Owned = true;
+        Game.World.Towns[0].ConstructBuilding(BuildingType.Find("Temple"), 1);
+        Game.World.Towns[1].ConstructBuilding(BuildingType.Find("Temple"), 1);
+        Creature hero = Game.World.Parties[0].Party.ActiveMembers[0];
+        hero.Stats.HP = 1;
+        Play.EndTurn();
+        Assert.Equal(1 + (int)(hero.Stats.MaxHP / 4.5f), hero.Stats.HP);
+        Assert.Empty(Player.Exceptions);
+    }
+
     // Every 5 to 9 turns a world event, which holds the world screen (no End Turn); its choice costs gold and brings fame.
     [Fact]
     public void WorldEventComesAndItsChoiceApplies()

@@ -69,6 +69,24 @@ public class PathTests
         CheckFinder((f, a, b, c) => f.GetPath3(a, b, c));
     }
 
+    // A tile's cost improves while another open tile has its old cost: the bag gives up the improved tile, and the path goes round the water.
+    [Fact]
+    public void GetPath3DropsOnlyTheImprovedTile()
+    {
+        Point from = new Point(2, 1), to = new Point(0, 1);
+        Assert.Equal(new[] { from, new Point(2, 0), new Point(1, 0), to }, new PathFinder(MakeMap("GGG", "GW.")).GetPath3(from, to, LandCosts).Path);
+    }
+
+    // Points order by X, then by Y, as CompareTo does.
+    [Fact]
+    public void PointsOrderByXThenY()
+    {
+        Point a = new Point(1, 5), b = new Point(2, 0);
+        Assert.True(a < b && b > a);
+        Assert.False(b < a);
+        Assert.False(a > b);
+    }
+
     // A floor 3 wide, 2 high (local y up): A -door- B, and A, Up, UpRight, B open around it; C walled in, reached by a teleporter on B.
     [Fact]
     public void ExploredMapFindPathUsesOpenDoorsAndTeleporters()

@@ -77,6 +77,39 @@ public class SaveLoadTests
         Assert.Empty(Player.Exceptions);
     }
 
+    // End Turn's gold, each owned tile being worth a gold.
+    static int GoldPerTurn()
+    {
+        for (int i = 0; i < 8; i++)
+        {
+            Game.World.TerrainValues[i].Gold = 1;
+        }
+        int gold = Game.World.Resources.Gold;
+        Play.EndTurn();
+        return Game.World.Resources.Gold - gold;
+    }
+
+    // Quick saved and loaded with an inn and a lot that no town has taken yet: a turn on, the inn keeps its recruits,
+    // and the home town, where the party stands, yields from its land as before.
+    [Fact]
+    public void LoadedWorldKeepsInnRecruitsAndTownLand()
+    {
+        Play.NewWorld();
+        Play.Place("Inn");
+        Play.Place("TownProxy", 28);
+        int gain = GoldPerTurn();
+        Player.Key(KeyCode.F5);
+        Player.Key(KeyCode.F9);
+        Assert.NotNull(Player.Find("Game Loaded"));
+        Assert.Single(Game.World.Objects.OfType<TownProxy>(), p => p.Town == null);
+        InnWorldObject inn = Game.World.Objects.OfType<InnWorldObject>().First();
+        string recruits = string.Join(",", inn.Recruits.Select(c => c.Name));
+        GoldPerTurn();
+        Assert.Equal(recruits, string.Join(",", inn.Recruits.Select(c => c.Name)));
+        Assert.Equal(gain, GoldPerTurn());
+        Assert.Empty(Player.Exceptions);
+    }
+
     // A version 21 preset lacks the fields of versions 22-26: the reader skips them and stops at its end.
     [Fact]
     public void OlderSaveSkipsNewerFields()

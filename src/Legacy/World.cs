@@ -436,7 +436,7 @@ public class World
             {
                 Towns.Add((Town)wo);
             }
-            else if (wo is TownProxy)
+            else if (wo is TownProxy && ((TownProxy)wo).Town != null)
             {
                 TownProxy proxy = wo as TownProxy;
                 proxy.Town.Proxies[proxy.TownSlot - 1] = proxy;
@@ -553,7 +553,7 @@ public class World
 
     public void RemoveShroud(Point center, int radius, bool owned)
     {
-        if (Overlay[center] < (byte)OverlayTiles.Visible)
+        if (Overlay[center] < (owned ? (byte)OverlayTiles.Owned : (byte)OverlayTiles.Visible))
         {
             Overlay[center] = owned ? (byte)OverlayTiles.Owned : (byte)OverlayTiles.Visible;
             TileState[center.X + Width * center.Y] = 2;
@@ -625,7 +625,7 @@ public class World
                         {
                             int column = (rangeX + closeTo.X + x) % Width;
                             p = new Point(column, row);
-                            if (Tiles.IsPointValid(p) && Objects.FindIndex(o => o.Position == p) == -1)
+                            if (Tiles.IsPointValid(p) && (allowWater || Terrain[p] != (byte)TerrainType.Water) && Objects.FindIndex(o => o.Position == p) == -1)
                             {
                                 return p;
                             }
@@ -825,7 +825,7 @@ public class World
             {
                 if (town.Owned)
                 {
-                    temples += town.Buildings.Sum(b => b is BuildingTemple ? 1 : 0);
+                    temples = town.Buildings.Sum(b => b is BuildingTemple ? 1 : 0);
                     for (int i = 0; i < temples; i++)
                     {
                         healDivisor *= 0.75f;

@@ -48,7 +48,7 @@ public class TownProxy : WorldObject
     public override void WriteXml(XmlWriter writer)
     {
         base.WriteXml(writer);
-        XmlWriterEx.Write(writer, Town.Position);
+        XmlWriterEx.Write(writer, Town != null ? Town.Position : m_townPosition);
         XmlWriterEx.Write(writer, TownSlot);
     }
 }

@@ -70,7 +70,7 @@ using System;
 			if (p0.X < p1.X)
 				return true;
 			else
-				return p0.Y < p1.Y;
+				return p0.X == p1.X && p0.Y < p1.Y;
 		}
 		
 		public static bool operator > (Point p0, Point p1)
@@ -78,7 +78,7 @@ using System;
 			if (p0.X > p1.X)
 				return true;
 			else
-				return p0.Y > p1.Y;
+				return p0.X == p1.X && p0.Y > p1.Y;
 		}
 		
 		public static bool operator == (Point p0, Point p1)

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 public class SaveData
 {
-	public static int Version = 27;
+	public static int Version = 28;
 	
 	public int Fame;
 	public int FameLv;

@@ -47,11 +47,16 @@ public class InnWorldObject : InteractiveWorldObject
 	{
 		base.ReadXml(reader);
 		Recruits = XmlReaderEx.Read<List<Character>>(reader);
+		if (SaveLoadXml.CurrentLoadingVersion >= 28)
+		{
+			m_refreshTimer = XmlReaderEx.Read<int>(reader);
+		}
 	}
 
 	public override void WriteXml(XmlWriter writer)
 	{
 		base.WriteXml(writer);
 		XmlWriterEx.Write(writer, Recruits);
+		XmlWriterEx.Write(writer, m_refreshTimer);
 	}
 }

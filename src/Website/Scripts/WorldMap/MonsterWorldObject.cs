@@ -507,10 +507,13 @@ public class MonsterWorldObject : WorldObject
 			xmlTextWriter.Formatting = Formatting.Indented;
 			xmlTextWriter.IndentChar = ' ';
 			xmlTextWriter.Indentation = 3;
-			xmlTextWriter.Settings?.Indent = true;
-			xmlTextWriter.Settings?.NewLineChars = "\n\r";
-			xmlTextWriter.Settings?.NewLineHandling = NewLineHandling.Replace;
-			xmlTextWriter.Settings?.NewLineOnAttributes = true;
+			if (xmlTextWriter.Settings != null)
+			{
+				xmlTextWriter.Settings.Indent = true;
+				xmlTextWriter.Settings.NewLineChars = "\n\r";
+				xmlTextWriter.Settings.NewLineHandling = NewLineHandling.Replace;
+				xmlTextWriter.Settings.NewLineOnAttributes = true;
+			}
 			m_dungeon.SaveDungeon(xmlTextWriter, saveStateOnly);
 			xmlTextWriter.Flush();
 			byte[] bytes = memoryStream.ToArray();

@@ -121,7 +121,7 @@ public class PathFinder
 		
 		public int CompareTo(OpenCell c)
 		{
-			return cost - c.cost;
+			return cost != c.cost ? cost - c.cost : tile - c.tile;
 		}
 	}
 
