@@ -89,6 +89,20 @@ public class DungeonGeneratorTests
         }
     }
 
+    // Every dead end of a small cave a teleporter: no cell holds two special cells (archways aside), a destination included.
+    [Fact]
+    public void SpecialCellsDoNotShareCells()
+    {
+        DungeonGenerationSettings style = Style(false);
+        style.teleportPercent = 100;
+        for (int seed = 0; seed < 30; seed++)
+        {
+            Map map = Generator.Generate(style, new DungeonMissionSettings { bossFloor = true, bossType = SpecialCellType.Boss }, 1, seed)[0, 0];
+            List<Point> used = map.SpecialCells.Where(c => c.Type != SpecialCellType.Archway).SelectMany(c => new[] { c.Location, c.Location2 }.Distinct()).ToList();
+            Assert.Equal(used.Count, used.Distinct().Count());
+        }
+    }
+
     [Fact]
     public void SameSeedGivesSameDungeon()
     {

@@ -91,7 +91,7 @@ namespace DungeonGenerator
             }
             foreach (Point p in DeadEnds().Where(Free).ToList())
             {
-                if (Chance(m_settings.teleportPercent))
+                if (Chance(m_settings.teleportPercent) && Free(p))
                 {
                     Add(SpecialCellType.Teleporter, p, OpenSide(p), RNG.SelectOne(Corridors().Where(q => q != p && Free(q)).ToList()));
                 }
