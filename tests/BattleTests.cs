@@ -200,6 +200,23 @@ public class BattleTests
         Assert.Empty(Player.Exceptions);
     }
 
+    // A hero's blow floats its number (or Miss) up: solid for its first half second, then fading, never past clear.
+    [Fact]
+    public void BattleTextFadesInItsLastHalfSecond()
+    {
+        Creature ogre = MeetBoss();
+        while (!(BattleManager.Instance.Current is Character))
+        {
+            Player.RunFor(0.1f);
+        }
+        Play.Click("Ogre " + ogre.Stats.HP + "/" + ogre.Stats.MaxHP);
+        Renderer text = ((BattleText)Object.FindObjectsOfType(typeof(BattleText)).Single()).renderer;
+        Player.RunFor(0.2f);
+        Assert.Equal(1f, text.material.color.a);
+        Player.RunFor(0.6f);
+        Assert.InRange(text.material.color.a, 0.1f, 0.9f);
+    }
+
     // A dying monster's death behaviour acts: the boss made a Goblin Shaman dies by a hero's blow and curses a hero.
     [Fact]
     public void DyingShamanCurses()

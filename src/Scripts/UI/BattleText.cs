@@ -18,11 +18,12 @@ public class BattleText : MonoBehaviour
     {
         m_timer -= Time.deltaTime;
         if (m_timer <= 0) {
+            Destroy( renderer.material );
             Destroy( gameObject );
             return;
         }
 
-        float a = (m_timer - FadeStart) / (Lifetime - FadeStart);
+        float a = Mathf.Min( 1f, m_timer / (Lifetime - FadeStart) );
         renderer.material.color = new Color( Color.r, Color.g, Color.b, a );
         transform.localPosition += Velocity * Time.deltaTime;
     }
