@@ -200,21 +200,27 @@ public class BattleTests
         Assert.Empty(Player.Exceptions);
     }
 
-    // A hero's blow floats its number (or Miss) up: solid for its first half second, then fading, never past clear.
+    // At the Good item quality (x1.25) a hero's blow fells the boss: its number floats up solid for its first half second,
+    // then fades, never past clear; the loot carries at most +3, its quality adjusted for the difficulty once.
     [Fact]
-    public void BattleTextFadesInItsLastHalfSecond()
+    public void KillingBlowShowsItsNumberAndLeavesLoot()
     {
         Creature ogre = MeetBoss();
+        Game.Difficulty.ItemQuality = 1.25f;
+        ogre.Stats.HP = 1;
         while (!(BattleManager.Instance.Current is Character))
         {
             Player.RunFor(0.1f);
         }
-        Play.Click("Ogre " + ogre.Stats.HP + "/" + ogre.Stats.MaxHP);
+        Random.seed = 72;   // a roll that gave +4 adjusted twice
+        Player.RunFrame();
+        Play.Click("Ogre 1/" + ogre.Stats.MaxHP);
         Renderer text = ((BattleText)Object.FindObjectsOfType(typeof(BattleText)).Single()).renderer;
         Player.RunFor(0.2f);
         Assert.Equal(1f, text.material.color.a);
         Player.RunFor(0.6f);
         Assert.InRange(text.material.color.a, 0.1f, 0.9f);
+        Assert.InRange(Dungeon.Instance.Treasure.Items.Single().Quality, 0, 3);
     }
 
     // A dying monster's death behaviour acts: the boss made a Goblin Shaman dies by a hero's blow and curses a hero.

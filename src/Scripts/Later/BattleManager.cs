@@ -319,7 +319,7 @@ public class BattleManager : MonoBehaviour
                 MessageLog.AddMessage(c.Name + " reached level " + c.Level, Color.yellow);
             }
         }
-        Item loot = ItemGenerator.GenerateRandomItem(d.Level, Game.Difficulty.AdjustTreasure(MyRandom.Value));
+        Item loot = ItemGenerator.GenerateRandomItem(d.Level, MyRandom.Value);
         d.Treasure.Items.Add(loot);
         MessageLog.AddMessage("The monsters left " + loot.Name);
         m_monster.parent = null;
