@@ -499,7 +499,7 @@ public class MapUI : MonoBehaviour
             foreach (Transform m in monsterParent)
             {
                 var mp = m.GetComponent<GridTransform>().Position;
-                GUI.color = new Color(1f, 0f, 0f, Mathf.Abs(Mathf.Sin(Time.time + mp.X + mp.Y * FlashRate)));
+                GUI.color = new Color(1f, 0f, 0f, Mathf.Abs(Mathf.Sin(Time.time * FlashRate + mp.X + mp.Y)));
                 DrawIcon( m_pointIcon, new Point(mp.X % (mapWidth+1), floors * (mapHeight+1) + mapHeight - mp.Y - 1));
             }
             GUI.color = Color.white;

@@ -249,7 +249,7 @@ public class Dungeon : MonoBehaviour
         go.transform.parent = parent;
         go.transform.position = new Vector3(p.X, 0, p.Y);
         go.AddComponent<GridTransform>().Position = p;
-        return typeof(T) == typeof(Transform) ? (T)(Component)go.transform : go.GetComponent<T>() ?? go.AddComponent<T>();
+        return typeof(T) == typeof(Transform) ? (T)(Component)go.transform : go.GetComponent<T>() != null ? go.GetComponent<T>() : go.AddComponent<T>();
     }
 
     /// <summary>
