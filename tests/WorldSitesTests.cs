@@ -57,15 +57,19 @@ public class WorldSitesTests
         Assert.Empty(Player.Exceptions);
     }
 
-    // A chest stopped on gives gold and an item, a crystal heap gives crystal; both are gone, Ok gives the map back.
+    // A chest stopped on gives gold and an item (its bonus adjusted once for the Good item quality), a crystal heap
+    // gives crystal; both are gone, Ok gives the map back.
     [Fact]
     public void TreasureAndCrystalArePickedUp()
     {
         Play.NewWorld();
         World w = Game.World;
+        Game.Difficulty.ItemQuality = 1.25f;
         TreasureWorldObject chest = (TreasureWorldObject)Play.Place("Treasure");
         int gold = w.Resources.Gold, items = Game.Inventory.Count;
+        Random.seed = 7;    // a roll that gave +4 adjusted twice
         Play.WalkOnto(chest.Position);
+        Assert.InRange(Game.Inventory.Last().Quality, 0, 3);
         Assert.NotNull(Player.Find("A treasure chest.\n\nYou found:", 1));
         Assert.Equal(gold + 100 * (chest.Quality + 1), w.Resources.Gold);
         Assert.Equal(items + 1, Game.Inventory.Count);

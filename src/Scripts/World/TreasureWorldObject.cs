@@ -55,7 +55,7 @@ public class TreasureWorldObject : WorldObject
         else
         {
             m_resources.Gold = 100 * (Quality + 1);
-            m_items.Add(ItemGenerator.GenerateRandomItem(Quality, Game.Difficulty.AdjustTreasure(1f)));
+            m_items.Add(ItemGenerator.GenerateRandomItem(Quality, 1f));
         }
         m_resources = Game.Difficulty.AdjustResources(m_resources);
         Game.World.Resources += m_resources;
