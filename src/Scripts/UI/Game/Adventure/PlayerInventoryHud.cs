@@ -250,9 +250,8 @@ public class PlayerInventoryHud : MonoBehaviour
         Weapon weapon = item as Weapon;
         if(null != weapon)
         {
-            WeaponMasterySkill wms = player.Skills.Find(s => (s is WeaponMasterySkill
+            return player.Skills.Find(s => (s is WeaponMasterySkill
                     && (s as WeaponMasterySkill).Weapon == weapon.WeaponClass)) as WeaponMasterySkill;
-            return wms;
         }
 
         return null;
@@ -814,9 +813,7 @@ public class PlayerInventoryHud : MonoBehaviour
             CreatureResistances resistsSkills = player.ApplySkillsToResistances(resistsEquipment);
             CreatureResistances buffsResists = resistsSkills + player.ModResistances;
 
-            CreatureState attrib = Creature.ApplyAttributesToStats(clamped, clampedAttr);
-
-            CreatureState state = attrib;
+            CreatureState state = Creature.ApplyAttributesToStats(clamped, clampedAttr);
 
             // Reset to start next line
             ly = 2;
