@@ -1225,44 +1225,44 @@ public class PlayerInventoryHud : MonoBehaviour
         float x1 = 4 + offset.xMin;
         float ls = 9, lh = 1;
 
-        Rect rect, rect2;
+        Rect labelRect, valueRect;
         float ly = offset.y;
 
         GUI.color = Color.white;
-        rect = GameUI.Label(x1, ly, string.Format("HP  "));
+        labelRect = GameUI.Label(x1, ly, string.Format("HP  "));
         SetStatColor(0, player.ModStats.MaxHP);
-        rect2 = GameUI.Label(offset.xMax, ly, string.Format("{0,3}/{1,3}", player.Stats.HP, player.Stats.MaxHP), TextAlignment.Right);
-        ToolTipUI.SetToolTip(RectEx.Union(rect, rect2), GetFullHpToolTip(player));
+        valueRect = GameUI.Label(offset.xMax, ly, string.Format("{0,3}/{1,3}", player.Stats.HP, player.Stats.MaxHP), TextAlignment.Right);
+        ToolTipUI.SetToolTip(RectEx.Union(labelRect, valueRect), GetFullHpToolTip(player));
         ly += ls+lh;
 
         GUI.color = Color.white;
-        rect = GameUI.Label(x1, ly, string.Format("MP  "));
+        labelRect = GameUI.Label(x1, ly, string.Format("MP  "));
         SetStatColor(0, player.ModStats.MaxMP);
-        rect2 = GameUI.Label(offset.xMax, ly, string.Format("{0,3}/{1,3}", player.Stats.MP, player.Stats.MaxMP), TextAlignment.Right);
-        ToolTipUI.SetToolTip(RectEx.Union(rect, rect2), GetFullMpToolTip(player));
+        valueRect = GameUI.Label(offset.xMax, ly, string.Format("{0,3}/{1,3}", player.Stats.MP, player.Stats.MaxMP), TextAlignment.Right);
+        ToolTipUI.SetToolTip(RectEx.Union(labelRect, valueRect), GetFullMpToolTip(player));
         ly += (int)(ls * 1.5);
 
         GUI.color = Color.white;
-        rect = GameUI.Label(x1, ly, string.Format("ATK "));
+        labelRect = GameUI.Label(x1, ly, string.Format("ATK "));
         SetStatColor(0, player.ModStats.Attack);
-        rect2 = GameUI.Label(offset.xMax, ly, string.Format("{0,4}", player.Stats.Attack), TextAlignment.Right);
-        ToolTipUI.SetToolTip(RectEx.ShrinkHeight(RectEx.Union(rect, rect2), -2f),
+        valueRect = GameUI.Label(offset.xMax, ly, string.Format("{0,4}", player.Stats.Attack), TextAlignment.Right);
+        ToolTipUI.SetToolTip(RectEx.ShrinkHeight(RectEx.Union(labelRect, valueRect), -2f),
             GetFullAttackToolTip(player));
         ly += ls + lh;
 
         GUI.color = Color.white;
-        rect = GameUI.Label(x1, ly, string.Format("DEF "));
+        labelRect = GameUI.Label(x1, ly, string.Format("DEF "));
         SetStatColor(0, player.ModStats.Defense);
-        rect2 = GameUI.Label(offset.xMax, ly, string.Format("{0,4}", player.Stats.Defense), TextAlignment.Right);
-        ToolTipUI.SetToolTip(RectEx.ShrinkHeight(RectEx.Union(rect, rect2), -2f),
+        valueRect = GameUI.Label(offset.xMax, ly, string.Format("{0,4}", player.Stats.Defense), TextAlignment.Right);
+        ToolTipUI.SetToolTip(RectEx.ShrinkHeight(RectEx.Union(labelRect, valueRect), -2f),
             GetFullDefenseToolTip(player));
         ly += ls + lh;
 
         GUI.color = Color.white;
-        rect = GameUI.Label(x1, ly, string.Format("EVD "));
+        labelRect = GameUI.Label(x1, ly, string.Format("EVD "));
         SetStatColor(0, player.ModStats.Dodge);
-        rect2 = GameUI.Label(offset.xMax, ly, string.Format("{0,4}", player.Stats.Dodge), TextAlignment.Right);
-        ToolTipUI.SetToolTip(RectEx.ShrinkHeight(RectEx.Union(rect, rect2), -2f),
+        valueRect = GameUI.Label(offset.xMax, ly, string.Format("{0,4}", player.Stats.Dodge), TextAlignment.Right);
+        ToolTipUI.SetToolTip(RectEx.ShrinkHeight(RectEx.Union(labelRect, valueRect), -2f),
             GetFullDodgeToolTip(player));
         ly += (int)(ls * 1.5);
     }
@@ -1277,22 +1277,22 @@ public class PlayerInventoryHud : MonoBehaviour
         float x1 = attributeRect.x;
         float ls = 9, lh = 1;
 
-        Rect rect, rect2;
+        Rect labelRect, valueRect;
         float ly = attributeRect.y;
         float x3 = attributeRect.xMax - 48;
 
         for (int i = 0; i < (int)Attribute._End; i++)
         {
             Attribute attr = (Attribute)i;
-            int Attr = player.Attributes.GetAttribute(attr);
+            int attrValue = player.Attributes.GetAttribute(attr);
             int baseAttr = player.BaseAttributes.GetAttribute(attr);
 
             GUI.color = Color.white;
-            rect = GameUI.Label(x1, ly, GetAttributeNameShort(attr));
-            SetStatColor(baseAttr, Attr);
-            rect2 = GameUI.Label(x3, ly, string.Format("{0,2}", Attr.ToString()));
+            labelRect = GameUI.Label(x1, ly, GetAttributeNameShort(attr));
+            SetStatColor(baseAttr, attrValue);
+            valueRect = GameUI.Label(x3, ly, string.Format("{0,2}", attrValue.ToString()));
             GUI.color = Color.white;
-            ToolTipUI.SetToolTip(RectEx.ShrinkHeight(RectEx.Union(rect, rect2), -2f),
+            ToolTipUI.SetToolTip(RectEx.ShrinkHeight(RectEx.Union(labelRect, valueRect), -2f),
                 GetFullAttributeToolTip(player, attr));
             ly += ls + lh;
         }
@@ -1307,7 +1307,7 @@ public class PlayerInventoryHud : MonoBehaviour
         float x1 = resistRect.x;
         float ls = 9, lh = 1;
 
-        Rect rect, rect2;
+        Rect labelRect, valueRect;
         float ly = resistRect.y;
         float x3 = resistRect.xMax - 48;
         for (int i = 0; i < (int)DamageTypes._End; i++)
@@ -1316,11 +1316,11 @@ public class PlayerInventoryHud : MonoBehaviour
             int resist = player.Resistances.GetResistance(dt);
             int baseResist = player.BaseResistances.GetResistance(dt);
             GUI.color = Color.white;
-            rect = GameUI.Label(x1, ly, GetResistanceName(dt));
+            labelRect = GameUI.Label(x1, ly, GetResistanceName(dt));
             SetStatColor(baseResist, resist);
-            rect2 = GameUI.Label(x3, ly, string.Format("{0,2}", resist.ToString()));
+            valueRect = GameUI.Label(x3, ly, string.Format("{0,2}", resist.ToString()));
             GUI.color = Color.white;
-            ToolTipUI.SetToolTip(RectEx.ShrinkHeight(RectEx.Union(rect, rect2), -2f),
+            ToolTipUI.SetToolTip(RectEx.ShrinkHeight(RectEx.Union(labelRect, valueRect), -2f),
                 GetFullResistToolTip(player, dt));
             ly += ls + lh;
         }
