@@ -512,8 +512,8 @@ public class PlayerHud : MonoBehaviour
                 && (null == UIManager.CurrentDialog)
                 && !TurnManager.Instance.Paused && (null == m_inventory.SelectedCharacter))
             {
-                int ButtonCols = 2;
-                int ButtonRows = Buttons.Length / ButtonCols;
+                int ButtonRows = 2;
+                int ButtonCols = Buttons.Length / ButtonRows;
 
                 PlayerController controller = GetComponent<PlayerController>();
 
@@ -547,11 +547,11 @@ public class PlayerHud : MonoBehaviour
                     }
 
                     // We calculate our row here.
-                    int row = i / ButtonRows;
+                    int row = i / ButtonCols;
                     float y = 185 + (row * GameUI.ButtonHeight);
                     float spacing = GameUI.ButtonSpacing * 4;
-                    float x = (320 - ((ButtonRows * GameUI.ButtonWidth) + ((ButtonRows - 1) * spacing))) * 0.5f;
-                    x += (i % ButtonRows) * (GameUI.ButtonWidth + spacing);
+                    float x = (320 - ((ButtonCols * GameUI.ButtonWidth) + ((ButtonCols - 1) * spacing))) * 0.5f;
+                    x += (i % ButtonCols) * (GameUI.ButtonWidth + spacing);
 
                     if (GameUI.Button(x, y, Buttons[i], options))
                     {
