@@ -155,15 +155,15 @@ public class MessageLog : MonoBehaviour
         GUI.color = Color.white;
         if (m_statusMessages != null)
         {
-            float posx = 120f;
+            float posy = 120f;
             if (Game.CurrentMode == GameMode.Adventure && TurnManager.Instance.Mode == TurnManager.TurnModes.Battle)
             {
-                posx = 120f + 64f - LineSpacing * m_statusMessages.Count;
+                posy = 120f + 64f - LineSpacing * m_statusMessages.Count;
             }
             foreach (var msg in m_statusMessages)
             {
-                GameUI.CenteredLabel( 160f, posx, msg.Text);
-                posx += LineSpacing;
+                GameUI.CenteredLabel( 160f, posy, msg.Text);
+                posy += LineSpacing;
             }
         }
     }
