@@ -19,8 +19,7 @@ public class ToolTipUI : MonoBehaviour {
     public bool DebugShowTips;
 
     public static void SetToolTip(Rect area, string msg) {
-        Vector2 mousePos = GameUI.MousePosition;
-        if (area.Contains(mousePos)) {
+        if (area.Contains(GameUI.MousePosition)) {
             // Only restart the timer for a new message or region
             bool sameMessage = Instance.Message == msg
                 && Instance.ToolRegion == GameUI.ToGame(area);
