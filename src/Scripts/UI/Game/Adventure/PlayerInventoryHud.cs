@@ -772,25 +772,25 @@ public class PlayerInventoryHud : MonoBehaviour
 
         float x1 = 4;
         float x2 = 56;
-        float w2 = 24, w3 = 24;
+        float labelHeight = 24, valueOffset = 24;
         float ls = 8, lh = 1, ly = 2, lw = 120, lw2 = 120 + 24 + 4;
 
         GUI.color = Color.white;
-        GameUI.Label(new Rect(x1, ly, lw2, w2), string.Format("ATK  "));
+        GameUI.Label(new Rect(x1, ly, lw2, labelHeight), string.Format("ATK  "));
         SetStatColor(0, player.ModStats.Attack);
-        GameUI.Label(new Rect(x1 + w3, ly, lw2, w2), string.Format("{0,3}", player.Stats.Attack));
+        GameUI.Label(new Rect(x1 + valueOffset, ly, lw2, labelHeight), string.Format("{0,3}", player.Stats.Attack));
         ly += ls + lh;
 
         GUI.color = Color.white;
-        GameUI.Label(new Rect(x1, ly, lw2, w2), string.Format("DEF  "));
+        GameUI.Label(new Rect(x1, ly, lw2, labelHeight), string.Format("DEF  "));
         SetStatColor(0, player.ModStats.Defense);
-        GameUI.Label(new Rect(x1 + w3, ly, lw2, w2), string.Format("{0,3}", player.Stats.Defense));
+        GameUI.Label(new Rect(x1 + valueOffset, ly, lw2, labelHeight), string.Format("{0,3}", player.Stats.Defense));
         ly += ls+lh;
 
         GUI.color = Color.white;
-        GameUI.Label(new Rect(x1, ly, lw2, w2), string.Format("EVD  "));
+        GameUI.Label(new Rect(x1, ly, lw2, labelHeight), string.Format("EVD  "));
         SetStatColor(0, player.ModStats.Dodge);
-        GameUI.Label(new Rect(x1 + w3, ly, lw2, w2), string.Format("{0,3}", player.Stats.Dodge));
+        GameUI.Label(new Rect(x1 + valueOffset, ly, lw2, labelHeight), string.Format("{0,3}", player.Stats.Dodge));
         ly += ls + lh;
         if (null != equipItem)
         {
@@ -822,7 +822,7 @@ public class PlayerInventoryHud : MonoBehaviour
             {
                 GUI.color = Color.white;
                 SetStatColor(player.Stats.Attack, state.Attack);
-                GameUI.Label(new Rect(x2, ly, lw, w2),
+                GameUI.Label(new Rect(x2, ly, lw, labelHeight),
                     (state.Attack - player.Stats.Attack).ToString("+#;-#;0,3"));
             }
             ly += ls + lh;
@@ -831,7 +831,7 @@ public class PlayerInventoryHud : MonoBehaviour
             {
                 GUI.color = Color.white;
                 SetStatColor(player.Stats.Defense, state.Defense);
-                GameUI.Label(new Rect(x2, ly, lw, w2),
+                GameUI.Label(new Rect(x2, ly, lw, labelHeight),
                     (state.Defense - player.Stats.Defense).ToString("+#;-#;0,3"));
             }
             ly += ls + lh;
@@ -840,7 +840,7 @@ public class PlayerInventoryHud : MonoBehaviour
             {
                 GUI.color = Color.white;
                 SetStatColor(player.Stats.Dodge, state.Dodge);
-                GameUI.Label(new Rect(x2, ly, lw, w2),
+                GameUI.Label(new Rect(x2, ly, lw, labelHeight),
                     (state.Dodge - player.Stats.Dodge).ToString("+#;-#;0,3"));
             }
             ly += ls + lh;
@@ -1191,7 +1191,7 @@ public class PlayerInventoryHud : MonoBehaviour
     /// <param name="offset">Bounds to draw the info in.</param>
     public static void DrawPlayerInfo(Character player, Rect offset)
     {
-        float w2 = 24;
+        float labelHeight = 24;
         float x1 = 4 + offset.xMin;
         float lw = 120;
         float ls = 9, lh = 1;
@@ -1199,15 +1199,15 @@ public class PlayerInventoryHud : MonoBehaviour
 
 
 
-        GameUI.Label(new Rect(x1, ly, lw, w2), string.Format("{0}", player.Name));
+        GameUI.Label(new Rect(x1, ly, lw, labelHeight), string.Format("{0}", player.Name));
         ly += ls + lh;
 
-        GameUI.Label(new Rect(x1, ly, lw, w2), string.Format("Lv {0} {1}", player.Level, player.Class.Name));
+        GameUI.Label(new Rect(x1, ly, lw, labelHeight), string.Format("Lv {0} {1}", player.Level, player.Class.Name));
         ly += ls + lh;
 
         if (player.Class.XpModifier > 0)
         {
-            GameUI.Label(new Rect(x1, ly, lw, w2), string.Format("XP  {0,4}/{1,4}", player.XP, player.NextLevelXP));
+            GameUI.Label(new Rect(x1, ly, lw, labelHeight), string.Format("XP  {0,4}/{1,4}", player.XP, player.NextLevelXP));
         }
         ly += (int)(ls * 1.5f);
 
@@ -1427,7 +1427,7 @@ public class PlayerInventoryHud : MonoBehaviour
         {
             GameUI.Setup();
             float x = GameUI.BattleProfileWidth + 4;
-            float w2 = 48;
+            float tabWidth = 48;
 
             for (int i = 0; i < 4; i++)
             {
@@ -1439,7 +1439,7 @@ public class PlayerInventoryHud : MonoBehaviour
                     return;
                 }
 
-                x += GameUI.ButtonSpacing + w2;
+                x += GameUI.ButtonSpacing + tabWidth;
             }
 
             if (m_currentTab == InventoryTab.Inventory)
