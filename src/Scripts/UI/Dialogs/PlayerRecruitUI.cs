@@ -66,24 +66,24 @@ public class PlayerRecruitUI : UIDialog {
     }
     private void DrawStats(Rect statsArea) {
         GameUI.BeginGroup(GUI.skin.box.border.Remove(statsArea));
-        float num = this.StatsPadding;
+        float y = this.StatsPadding;
         float left = this.StatsPadding;
         float x = this.StatsRightColumn;
-        Rect rect = GameUI.Label(left, num, "HP");
-        Rect rect2 = GameUI.Label(x, num, this.SelectedCharacter.Stats.MaxHP.ToString());
-        ToolTipUI.SetToolTip(RectEx.Union(rect, rect2), PlayerInventoryHud.GetHpToolTip());
-        num += this.StatsLineSpacing + this.StatsLineSize;
-        rect = GameUI.Label(left, num, "MP");
-        rect2 = GameUI.Label(x, num, this.SelectedCharacter.Stats.MaxMP.ToString());
-        ToolTipUI.SetToolTip(RectEx.Union(rect, rect2), PlayerInventoryHud.GetMpToolTip());
-        num += this.StatsLineSpacing + this.StatsLineSize;
-        num += 4f;
-        for (int i = 0; i < 6; i++) {
+        Rect nameRect = GameUI.Label(left, y, "HP");
+        Rect valueRect = GameUI.Label(x, y, this.SelectedCharacter.Stats.MaxHP.ToString());
+        ToolTipUI.SetToolTip(RectEx.Union(nameRect, valueRect), PlayerInventoryHud.GetHpToolTip());
+        y += this.StatsLineSpacing + this.StatsLineSize;
+        nameRect = GameUI.Label(left, y, "MP");
+        valueRect = GameUI.Label(x, y, this.SelectedCharacter.Stats.MaxMP.ToString());
+        ToolTipUI.SetToolTip(RectEx.Union(nameRect, valueRect), PlayerInventoryHud.GetMpToolTip());
+        y += this.StatsLineSpacing + this.StatsLineSize;
+        y += 4f;
+        for (int i = 0; i < (int)Attribute._End; i++) {
             Attribute attribute = (Attribute)i;
-            rect = GameUI.Label(left, num, PlayerInventoryHud.GetAttributeNameShort(attribute));
-            rect2 = GameUI.Label(x, num, this.SelectedCharacter.Attributes.GetAttribute(attribute).ToString());
-            ToolTipUI.SetToolTip(RectEx.Union(rect, rect2), PlayerInventoryHud.GetAttributeToolTip(attribute));
-            num += this.StatsLineSpacing + this.StatsLineSize;
+            nameRect = GameUI.Label(left, y, PlayerInventoryHud.GetAttributeNameShort(attribute));
+            valueRect = GameUI.Label(x, y, this.SelectedCharacter.Attributes.GetAttribute(attribute).ToString());
+            ToolTipUI.SetToolTip(RectEx.Union(nameRect, valueRect), PlayerInventoryHud.GetAttributeToolTip(attribute));
+            y += this.StatsLineSpacing + this.StatsLineSize;
         }
         GameUI.EndGroup();
     }
@@ -91,25 +91,25 @@ public class PlayerRecruitUI : UIDialog {
         GUI.Box(this.ProfileArea, string.Empty);
         Rect rect = GUI.skin.box.border.Remove(this.ProfileArea);
         if (this.CharacterChoices.Count > 1) {
-            float num = rect.width / 2f;
-            float num2 = rect.height / 2f;
-            for (int i = 0; i < this.CharacterChoices.Count<Character>(); i++) {
-                Rect rect2 = GameUI.CenterRect((float)GameUI.ProfileWidth, (float)GameUI.ProfileHeight, num, num2);
-                rect2.x += rect.x + num * (float)(i % 2);
-                rect2.y += rect.y + num2 * (float)(i / 2);
+            float cellWidth = rect.width / 2f;
+            float cellHeight = rect.height / 2f;
+            for (int i = 0; i < this.CharacterChoices.Count; i++) {
+                Rect profileRect = GameUI.CenterRect(GameUI.ProfileWidth, GameUI.ProfileHeight, cellWidth, cellHeight);
+                profileRect.x += rect.x + cellWidth * (i % 2);
+                profileRect.y += rect.y + cellHeight * (i / 2);
                 GameUI.ProfileButtonMode profileButtonMode = GameUI.ProfileButtonMode.Normal;
                 if (this.SelectedCharacterIndex != i) {
                     profileButtonMode |= GameUI.ProfileButtonMode.DarkenedFG;
                 }
-                if (GameUI.DrawProfile(this.CharacterChoices[i], rect2.x, rect2.y, profileButtonMode)) {
+                if (GameUI.DrawProfile(this.CharacterChoices[i], profileRect.x, profileRect.y, profileButtonMode)) {
                     this.SelectedCharacterIndex = i;
                 }
             }
         } else {
-            Rect rect3 = GameUI.CenterRect((float)GameUI.ProfileWidth + this.StatsPadding, (float)GameUI.ProfileHeight + this.StatsPadding, this.ProfileArea.width, this.ProfileArea.height);
-            rect3.x += this.ProfileArea.x;
-            rect3.y += this.ProfileArea.y;
-            GameUI.DrawProfile(this.BaseCharacter, rect3.x, rect3.y);
+            Rect profileRect = GameUI.CenterRect(GameUI.ProfileWidth + this.StatsPadding, GameUI.ProfileHeight + this.StatsPadding, this.ProfileArea.width, this.ProfileArea.height);
+            profileRect.x += this.ProfileArea.x;
+            profileRect.y += this.ProfileArea.y;
+            GameUI.DrawProfile(this.BaseCharacter, profileRect.x, profileRect.y);
         }
     }
     private void OnGUI() {
@@ -129,8 +129,8 @@ public class PlayerRecruitUI : UIDialog {
             GameUI.Label(this.DialogArea.center.x, border.Remove(this.DialogArea).y + 2f, this.RecruitMessagePrefix, TextAlignment.Center);
             this.DrawProfile();
         }
-        bool flag = this.Cost <= Game.World.Resources;
-        if (flag) {
+        bool canAfford = this.Cost <= Game.World.Resources;
+        if (canAfford) {
             GUI.contentColor = Color.white;
         } else {
             GUI.contentColor = Color.red;
@@ -140,15 +140,15 @@ public class PlayerRecruitUI : UIDialog {
         }
         GUI.contentColor = Color.white;
         GUI.Box(this.ButtonArea, string.Empty);
-        float num = this.TabX;
-        float num2 = 48f;
+        float tabX = this.TabX;
+        float tabWidth = 48f;
         for (int i = 0; i < 2; i++) {
             PlayerRecruitTabs playerRecruitTabs = (PlayerRecruitTabs)i;
-            if (GameUI.TextButton(new Rect(num, this.TabY, 48f, 16f), playerRecruitTabs.ToString(), playerRecruitTabs != this.m_currentTab)) {
+            if (GameUI.TextButton(new Rect(tabX, this.TabY, 48f, 16f), playerRecruitTabs.ToString(), playerRecruitTabs != this.m_currentTab)) {
                 this.m_currentTab = playerRecruitTabs;
                 return;
             }
-            num += GameUI.ButtonSpacing + num2;
+            tabX += GameUI.ButtonSpacing + tabWidth;
         }
         if (this.m_currentTab == PlayerRecruitTabs.Stats) {
             GUI.Box(this.StatsArea, string.Empty);
@@ -157,7 +157,7 @@ public class PlayerRecruitUI : UIDialog {
             this.m_skillLists[this.SelectedCharacterIndex].Show(this.SkillListArea, this.SkillTextArea);
         }
         Rect rect = GUI.skin.box.border.Remove(this.ButtonArea);
-        if (GameUI.Button(rect.xMax - GameUI.ButtonSpacing - GameUI.ButtonWidth, rect.yMax - GameUI.ButtonSpacing - GameUI.ButtonHeight, GameUI.OkButton, flag)) {
+        if (GameUI.Button(rect.xMax - GameUI.ButtonSpacing - GameUI.ButtonWidth, rect.yMax - GameUI.ButtonSpacing - GameUI.ButtonHeight, GameUI.OkButton, canAfford)) {
             if (this.OnDone != null) {
                 this.OnDone();
             }
