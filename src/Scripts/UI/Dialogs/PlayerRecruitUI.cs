@@ -118,13 +118,7 @@ public class PlayerRecruitUI : UIDialog {
         RectOffset border = GUI.skin.box.border;
         GUI.Box(this.OverviewArea, string.Empty);
         GUI.Box(this.DialogArea, string.Empty);
-        GameUI.Label(border.Remove(this.OverviewArea).x + GameUI.ButtonSpacing, border.Remove(this.OverviewArea).y + 2f, string.Concat(new object[] {
-            this.SelectedCharacter.Name,
-            " is a level ",
-            this.SelectedCharacter.Level,
-            " ",
-            this.SelectedCharacter.ClassName
-        }));
+        GameUI.Label(border.Remove(this.OverviewArea).x + GameUI.ButtonSpacing, border.Remove(this.OverviewArea).y + 2f, this.SelectedCharacter.Name + " is a level " + this.SelectedCharacter.Level + " " + this.SelectedCharacter.ClassName);
         if (this.m_currentTab == PlayerRecruitTabs.Stats) {
             GameUI.Label(this.DialogArea.center.x, border.Remove(this.DialogArea).y + 2f, this.RecruitMessagePrefix, TextAlignment.Center);
             this.DrawProfile();
