@@ -100,7 +100,7 @@ public class EquipPartyUI : UIDialog
 			}
 			else
 				return string.Empty;
-		}, (colun, slot) =>
+		}, (column, slot) =>
 		{
 			EquippableItem item = player.Equipment.GetItem(slot.Slot);
 			TextureAtlasEntry entry;
@@ -180,7 +180,7 @@ public class EquipPartyUI : UIDialog
 	private void DrawInventory(Character player)
 	{
 		if(!CanEquipSelectedItem(player))
-			GameUIEx.DrawListSelectedColor = (Color)(Color.yellow * 0.75f);
+			GameUIEx.DrawListSelectedColor = Color.yellow * 0.75f;
 		
 		GameUIEx.DrawListToolTip = (int iItem) =>
 		{
@@ -274,9 +274,8 @@ public class EquipPartyUI : UIDialog
 
 	private void RemoveEquipment(Creature player, EquipmentSlots slot)
 	{
-		EquippableItem none = null;
 		EquippableItem equipped = player.Equipment.GetItem(slot);
-		player.Equipment.SetItem(slot, none);
+		player.Equipment.SetItem(slot, null);
 		player.UpdateStats();
 		
 		if(equipped != null)
