@@ -274,7 +274,7 @@ public class GameMenuUI : UIDialog
     string url = "http://studio.example/bugs.php?";
 
     url += "version=" + GoogleAnalytics.Instance.AppVersion + " " + Application.platform;
-    url += "&world=" + (int)Game.World.GenerationSettings.Id;
+    url += "&world=" + Game.World.GenerationSettings.Id;
     url += "&worldSize=" + Game.World.GenerationSettings.WorldSize;
 
     if (Game.CurrentMode == GameMode.Adventure)
