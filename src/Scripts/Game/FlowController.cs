@@ -393,8 +393,8 @@ public class FlowController : MonoBehaviour
         GoogleAnalytics.LogEvent("game", LoadGame ? "load" : "new", Game.World.GenerationSettings.Id.ToString());
     }
 
-    public static Coroutine RunCoroutine(IEnumerator firstIterationResult)
+    public static Coroutine RunCoroutine(IEnumerator routine)
     {
-        return Instance.StartCoroutine(firstIterationResult);
+        return Instance.StartCoroutine(routine);
     }
 }
