@@ -46,9 +46,8 @@ public class ResolutionConfigUI : UIDialog {
         GUI.Box(TitleRect, string.Empty);
         GameUI.Label(TitleRect.x + TitleRect.width*0.5f, TitleRect.y + 2f, m_title, TextAlignment.Center);
 
-        var listOptions = GameUIEx.ListOptions.Default;
         GameUIEx.DrawList(
-            listOptions,
+            GameUIEx.ListOptions.Default,
             ListRect,
             Columns,
             (column, r) => r.width + " x " + r.height,
