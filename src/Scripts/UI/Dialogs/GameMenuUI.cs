@@ -192,8 +192,8 @@ public class GameMenuUI : UIDialog
 
     if (Game.CurrentMode == GameMode.Adventure)
     {
-      float b = FlowController.Brightness;
-      RenderSettings.ambientLight = new Color(b, b, b, 1);
+      float brightness = FlowController.Brightness;
+      RenderSettings.ambientLight = new Color(brightness, brightness, brightness, 1);
     }
 
 
