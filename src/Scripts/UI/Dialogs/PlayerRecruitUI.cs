@@ -40,14 +40,14 @@ public class PlayerRecruitUI : UIDialog {
         this.m_skillLists = new List<PlayerSkillList>();
         if (!this.PreventClassChange && this.BaseCharacter.Level == 1 && this.BaseCharacter.Portrait.Parts.Race == "Human" && this.BaseCharacter.Class == ClassManager.Instance.BlankClass) {
             this.RecruitMessagePrefix = "Choose a class for " + this.BaseCharacter.Name + "\n";
-            CharacterClass[] array = new CharacterClass[] {
+            CharacterClass[] classes = new CharacterClass[] {
                 ClassManager.Instance.FindClass("Fighter"),
                 ClassManager.Instance.FindClass("Rogue"),
                 ClassManager.Instance.FindClass("Mage"),
                 ClassManager.Instance.FindClass("Priest")
             };
             for (int i = 0; i < 4; i++) {
-                Character character = Character.CreatePlayer(array[i], this.BaseCharacter.Level, this.BaseCharacter.Skills, this.BaseCharacter.Portrait, null);
+                Character character = Character.CreatePlayer(classes[i], this.BaseCharacter.Level, this.BaseCharacter.Skills, this.BaseCharacter.Portrait, null);
                 character.BaseAttributes = this.BaseCharacter.BaseAttributes.Clone();
                 character.UpdateStats();
                 character.Name = this.BaseCharacter.Name;
