@@ -173,11 +173,11 @@ public class MapUI : MonoBehaviour
         {
             return;
         }
-        var itr = (16 - m_dungeon.Height) * MapIconSpacing / 2f;
-        var itc = (16 - m_dungeon.Width) * MapIconSpacing / 2f;
+        var offsetY = (16 - m_dungeon.Height) * MapIconSpacing / 2f;
+        var offsetX = (16 - m_dungeon.Width) * MapIconSpacing / 2f;
         var icon = MapIcons.Entries[index];
-        var rect = new Rect(itc + MapRect.x + p.X * MapIconSpacing,
-                            itr + MapRect.y + p.Y * MapIconSpacing,
+        var rect = new Rect(offsetX + MapRect.x + p.X * MapIconSpacing,
+                            offsetY + MapRect.y + p.Y * MapIconSpacing,
                             icon.Rect.width,
                             icon.Rect.height);
                 
@@ -205,13 +205,13 @@ public class MapUI : MonoBehaviour
     private void OnGUI()
     {
         GameUI.Setup();
-        Rect backgroundur = GameUI.CenterRect(BackgroundWidth, BackgroundHeight);
-        GUI.DrawTexture(backgroundur, Background);
+        Rect backgroundRect = GameUI.CenterRect(BackgroundWidth, BackgroundHeight);
+        GUI.DrawTexture(backgroundRect, Background);
 
         int mapWidth = m_dungeon.Width;
         int mapHeight = m_dungeon.Height;
         int tower = m_dungeon.WrapTower(m_currentTower, m_currentFloor);
-        int floors = m_currentFloor;
+        int floor = m_currentFloor;
         
         var map = m_currentMap;
 
@@ -228,7 +228,7 @@ public class MapUI : MonoBehaviour
                 {
                     extra += ", ";
                 }
-                extra += "Floor " + (1+floors) + "/" + m_dungeon.NumFloors;
+                extra += "Floor " + (1+floor) + "/" + m_dungeon.NumFloors;
             }
 
             GameUI.Label( 160f, 8f, m_dungeonName, TextAlignment.Center);
@@ -250,7 +250,7 @@ public class MapUI : MonoBehaviour
         int totalMapHeight = m_dungeon.NumFloors * mapHeight + (m_dungeon.NumFloors - 1);
         foreach ( Point p in map.CellLocations)
         {
-            var gp = new Point(tower * (mapWidth+1) + p.X, floors * (mapHeight+1) + mapHeight - p.Y - 1);
+            var gp = new Point(tower * (mapWidth+1) + p.X, floor * (mapHeight+1) + mapHeight - p.Y - 1);
             if (gp.X < 0 || gp.Y < 0)
             {
                 continue;
@@ -391,7 +391,7 @@ public class MapUI : MonoBehaviour
         foreach (var cell in map.SpecialCells)
         {
             var mp = cell.Location;
-            var gp = new Point(tower * (mapWidth + 1) + mp.X, floors * (mapHeight + 1) + mapHeight - mp.Y - 1);
+            var gp = new Point(tower * (mapWidth + 1) + mp.X, floor * (mapHeight + 1) + mapHeight - mp.Y - 1);
 
             if (IsJammed(gp))
             {
@@ -435,7 +435,7 @@ public class MapUI : MonoBehaviour
 
             if (icon != -1)
             {
-                if (m_grid.HasVisited(new Point(tower * (mapWidth + 1) + cell.Location.X, floors * (mapHeight + 1) + mapHeight - cell.Location.Y - 1)))
+                if (m_grid.HasVisited(new Point(tower * (mapWidth + 1) + cell.Location.X, floor * (mapHeight + 1) + mapHeight - cell.Location.Y - 1)))
                 {
                     DrawIcon(icon, cell.Location);
                 }
@@ -489,7 +489,7 @@ public class MapUI : MonoBehaviour
             {
                 GUI.color = new Color(0.25f, 0.75f, 0.25f, 0.75f);
             }
-            DrawIcon(icon, new Point(pp.X % (mapWidth+1), floors * (mapHeight+1) + mapHeight - pp.Y - 1));
+            DrawIcon(icon, new Point(pp.X % (mapWidth+1), floor * (mapHeight+1) + mapHeight - pp.Y - 1));
             GUI.color = Color.white;
         }
 
@@ -500,14 +500,14 @@ public class MapUI : MonoBehaviour
             {
                 var mp = m.GetComponent<GridTransform>().Position;
                 GUI.color = new Color(1f, 0f, 0f, Mathf.Abs(Mathf.Sin(Time.time * FlashRate + mp.X + mp.Y)));
-                DrawIcon( m_pointIcon, new Point(mp.X % (mapWidth+1), floors * (mapHeight+1) + mapHeight - mp.Y - 1));
+                DrawIcon( m_pointIcon, new Point(mp.X % (mapWidth+1), floor * (mapHeight+1) + mapHeight - mp.Y - 1));
             }
             GUI.color = Color.white;
         }
         GUI.color = Color.white;
 
 
-        Rect trect = new Rect(MapRect.x - 20f, MapRect.y - 20f, backgroundur.width, 60f);
+        Rect trect = new Rect(MapRect.x - 20f, MapRect.y - 20f, backgroundRect.width, 60f);
         GameUI.Label( trect, m_missions.GetMissionText());
 
 
@@ -570,7 +570,7 @@ public class MapUI : MonoBehaviour
 
             foreach (Point p in map.CellLocations)
             {
-                var gp = new Point(tower * (mapWidth + 1) + p.X, floors * (mapHeight + 1) + mapHeight - p.Y - 1);
+                var gp = new Point(tower * (mapWidth + 1) + p.X, floor * (mapHeight + 1) + mapHeight - p.Y - 1);
                 if (!m_grid.HasVisited(gp))
                     continue;
                 if (IsJammed(gp))
@@ -578,7 +578,7 @@ public class MapUI : MonoBehaviour
                 explored.Add(p);
 
             }
-            m_exploredMap = new ExploredMap( floors, tower, explored);
+            m_exploredMap = new ExploredMap( floor, tower, explored);
 
         }
         if (m_mode == MapMode.MoveTo)
@@ -589,7 +589,7 @@ public class MapUI : MonoBehaviour
             int dx = (int)(x / MapIconSpacing);
             int dy = (int)(y / MapIconSpacing);
 
-            var start = new Point(PlayerTransform.Position.X % (mapWidth+1), floors * (mapHeight+1) + mapHeight - PlayerTransform.Position.Y - 1);
+            var start = new Point(PlayerTransform.Position.X % (mapWidth+1), floor * (mapHeight+1) + mapHeight - PlayerTransform.Position.Y - 1);
             var end = new Point(dx, dy);
             m_currentPath = m_exploredMap.FindPath(start, end);
 
@@ -625,7 +625,7 @@ public class MapUI : MonoBehaviour
             }
 
         }
-        else if (Time.time - m_openTime > 0.25f && backgroundur.Contains(GameUI.MousePosition) && GameUI.GetMouseButtonUp(0))
+        else if (Time.time - m_openTime > 0.25f && backgroundRect.Contains(GameUI.MousePosition) && GameUI.GetMouseButtonUp(0))
         {
             enabled = false;
         }
