@@ -55,8 +55,7 @@ public class MapUI : MonoBehaviour
             s_iconMapping = new int[4096];
             for (int i = 0; i < s_iconMapping.Length; i++)
             {
-                string name = string.Format("mapicon_{0:0000}", i);
-                s_iconMapping[i] = MapIcons.FindIndex(name);
+                s_iconMapping[i] = MapIcons.FindIndex(string.Format("mapicon_{0:0000}", i));
             }
         }
     }
@@ -507,8 +506,7 @@ public class MapUI : MonoBehaviour
         GUI.color = Color.white;
 
 
-        Rect trect = new Rect(MapRect.x - 20f, MapRect.y - 20f, backgroundRect.width, 60f);
-        GameUI.Label( trect, m_missions.GetMissionText());
+        GameUI.Label( new Rect(MapRect.x - 20f, MapRect.y - 20f, backgroundRect.width, 60f), m_missions.GetMissionText());
 
 
 
@@ -525,14 +523,12 @@ public class MapUI : MonoBehaviour
         {
             if (GameUI.Button(MapRect.xMin - GameUI.ButtonWidth - GameUI.ButtonSpacing, MapRect.center.y - GameUI.ButtonHeight, m_prevTower, m_dungeon.NumTowers > 1))
             {
-                int towerToGo = (m_currentTower - 1 + m_dungeon.NumTowers) % m_dungeon.NumTowers;
-                SetMap(towerToGo, m_currentFloor);
+                SetMap((m_currentTower - 1 + m_dungeon.NumTowers) % m_dungeon.NumTowers, m_currentFloor);
                 return;
             }
             if (GameUI.Button(MapRect.xMax - GameUI.ButtonWidth - GameUI.ButtonSpacing, MapRect.center.y - GameUI.ButtonHeight, m_nextTower, m_dungeon.NumTowers > 1 ))
             {
-                int towerToGo = (m_currentTower + 1) % m_dungeon.NumTowers;
-                SetMap(towerToGo, m_currentFloor);
+                SetMap((m_currentTower + 1) % m_dungeon.NumTowers, m_currentFloor);
                 return;
             }
         }
@@ -541,14 +537,12 @@ public class MapUI : MonoBehaviour
         {
             if (GameUI.Button(MapRect.xMax - GameUI.ButtonWidth - GameUI.ButtonSpacing, MapRect.center.y - GameUI.ButtonHeight * 2f - GameUI.ButtonSpacing, m_nextFloor, m_dungeon.NumFloors > 1 && m_currentFloor < m_dungeon.NumFloors - 1))
             {
-                int floorToGo = (m_currentFloor + 1) % m_dungeon.NumFloors;
-                SetMap(m_currentTower, floorToGo);
+                SetMap(m_currentTower, (m_currentFloor + 1) % m_dungeon.NumFloors);
                 return;
             }
             if (GameUI.Button(MapRect.xMax - GameUI.ButtonWidth - GameUI.ButtonSpacing, MapRect.center.y + GameUI.ButtonSpacing, m_prevFloor, m_dungeon.NumFloors > 1 && m_currentFloor > 0))
             {
-                int floorToGo = (m_currentFloor - 1 + m_dungeon.NumFloors) % m_dungeon.NumFloors;
-                SetMap(m_currentTower, floorToGo);
+                SetMap(m_currentTower, (m_currentFloor - 1 + m_dungeon.NumFloors) % m_dungeon.NumFloors);
                 return;
             }
         }
@@ -590,8 +584,7 @@ public class MapUI : MonoBehaviour
             int dy = (int)(y / MapIconSpacing);
 
             var start = new Point(PlayerTransform.Position.X % (mapWidth+1), floor * (mapHeight+1) + mapHeight - PlayerTransform.Position.Y - 1);
-            var end = new Point(dx, dy);
-            m_currentPath = m_exploredMap.FindPath(start, end);
+            m_currentPath = m_exploredMap.FindPath(start, new Point(dx, dy));
 
             if (m_currentPath != null)
             {
