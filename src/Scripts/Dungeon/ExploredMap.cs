@@ -133,10 +133,10 @@ public class ExploredMap : ITileMap
             return ClosedDoors.ContainsKey(pair);
         });
 
-        Point tptp;
-        if (TeleporterPoints.TryGetValue(p, out tptp))
+        Point destination;
+        if (TeleporterPoints.TryGetValue(p, out destination))
         {
-            pp.Add(tptp);
+            pp.Add(destination);
         }
 
         pp.RemoveAll(delegate(Point np)
