@@ -48,22 +48,22 @@ namespace DungeonGenerator
         public void SetDoor( Direction dir )
         {
             SetWall( dir );
-            Doors |= ( 1 << ( (int) dir & 0x1F ) );
+            Doors |= ( 1 << (int) dir );
         }
 
         public void ClearDoor( Direction dir )
         {
-            Doors &= ~( 1 << ( (int) dir & 0x1F ) );
+            Doors &= ~( 1 << (int) dir );
         }
 
         public void SetWall( Direction dir )
         {
-            Walls |= ( 1 << ( (int)dir & 0x1F ) );
+            Walls |= ( 1 << (int)dir );
         }
 
         public void ClearWall( Direction dir )
         {
-            Walls &= ~( 1 << ( (int)dir & 0x1F ) );
+            Walls &= ~( 1 << (int)dir );
         }
 
         public bool IsSolid
@@ -96,7 +96,7 @@ namespace DungeonGenerator
         public int GetDeadEnd()
         {
             for ( int d=0; d<4; d++ ) {
-                int amask = (1 << (int)d);
+                int amask = (1 << d);
                 if ( Walls == ( ~amask & 15 ) ) {
                     return d;
                 }
