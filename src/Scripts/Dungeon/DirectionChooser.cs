@@ -14,7 +14,7 @@ namespace DungeonGenerator
             } else {
                 Direction = prevDir;
             }
-            m_visited |= ( 1 << ( (int)Direction & 0x1F ) );
+            m_visited |= ( 1 << (int)Direction );
         }
 
         public bool GetNextDirection()
@@ -26,7 +26,7 @@ namespace DungeonGenerator
             do {
                 Direction = (Direction)RNG.Instance.Next(0, 4);
             } while( ( m_visited & ( 1 << (int)Direction )  ) != 0 );
-            m_visited |= ( 1 << ( (int)Direction & 0x1F ) );
+            m_visited |= ( 1 << (int)Direction );
             return true;
         }
     }
