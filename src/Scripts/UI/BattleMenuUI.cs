@@ -60,7 +60,7 @@ public class BattleMenuUI<T> : UIDialog
     {
         int i = m_items.IndexOf(item);
         if (i < 9) {
-            return (KeyCode)( (int)KeyCode.Alpha1 + i);
+            return KeyCode.Alpha1 + i;
         }
         else if (i == 9) {
             return KeyCode.Alpha0;
@@ -83,8 +83,7 @@ public class BattleMenuUI<T> : UIDialog
             return '0';
         }
         else if (i > 9 && i < 36) {
-            char c = (char)( 65 + (i - 10) );
-            return c;
+            return (char)( 65 + (i - 10) );
         }
         else {
             return '\0';
