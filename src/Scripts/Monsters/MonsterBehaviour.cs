@@ -51,8 +51,7 @@ public class MonsterBehaviour : ScriptableObject
             list.AddRange( allies );
             list.AddRange( enemies );
         } else if ( target == SkillTargetingMode.Enemy ) {
-            Creature betarget = BattleManager.SelectDefaultTarget( self, enemies );
-            list.Add( betarget );
+            list.Add( BattleManager.SelectDefaultTarget( self, enemies ) );
         } else if ( (target & SkillTargetingMode.Friend) == SkillTargetingMode.Friend ) {
             if ( (target & SkillTargetingMode.All) == SkillTargetingMode.All) {
                 list.AddRange( allies );
