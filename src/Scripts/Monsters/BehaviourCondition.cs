@@ -79,7 +79,7 @@ public class BehaviourCondition
             case BehaviourConditionRequirement.BattleStage2:
             case BehaviourConditionRequirement.BattleStage3: {
                 int stage = BattleManager.Instance.Stage;
-                int target = (int) What - 10;
+                int target = (int) What - (int) BehaviourConditionRequirement.BattleStage0;
                 return ( stage == target );
             }
 
