@@ -197,13 +197,13 @@ public class BattleSkillUI : BattleMenuUI<Skill>
             // Preview the MP left after the selected skill
             int index = Executor.Party.Members.IndexOf( Executor );
             int row = index/2;
-            float x2 = (index%2) * (320 - GameUI.BattleProfileWidth) + GameUI.BattleProfileOffsetX * (1-(index%2)*2);
-            float y2 = GameUI.BattleProfileHeight * row + GameUI.BattleProfileOffsetY;
+            float profileX = (index%2) * (320 - GameUI.BattleProfileWidth) + GameUI.BattleProfileOffsetX * (1-(index%2)*2);
+            float profileY = GameUI.BattleProfileHeight * row + GameUI.BattleProfileOffsetY;
 
             int oldMp = Executor.Stats.MP;
             Executor.Stats.MP -= m_items[ SelectedItem ].GetMpCost( Executor );
 
-            GameUI.DrawBattleProfile( Executor, x2, y2, true, true, false);
+            GameUI.DrawBattleProfile( Executor, profileX, profileY, true, true, false);
 
             Executor.Stats.MP = oldMp;
         }
