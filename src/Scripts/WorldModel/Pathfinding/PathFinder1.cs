@@ -4,13 +4,13 @@ using System.Diagnostics;
 using System.Collections.Generic;
 
 // Floyd warshall algorithm used on the map.
-public class PathFinder1
+public class FloydWarshallPathFinder
 {
 	private TileMap 	m_map;
 	private int[,] 		m_next;
 	private byte[] 		m_costs;
 	
-	public PathFinder1(TileMap map, byte[] costs)
+	public FloydWarshallPathFinder(TileMap map, byte[] costs)
 	{
 		m_map = map;
 		m_costs = costs;
