@@ -497,21 +497,17 @@ public class WorldUI : MonoBehaviour
 
     public Vector2 WorldToTile(Vector2 pos)
     {
-        Vector2 viewFocus = m_renderer.WorldToTile(pos);
-        return viewFocus;
+        return m_renderer.WorldToTile(pos);
     }
 
     public Vector2 TileToScreen(Point tile)
     {
-        Vector2 viewFocus = m_renderer.TileToScreen(tile);
-        return viewFocus;
+        return m_renderer.TileToScreen(tile);
     }
 
     public bool IsTileInView(Point focus)
     {
-        Vector2 pt = m_renderer.TileToWorld(focus);
-
-        return IsInView(pt);
+        return IsInView(m_renderer.TileToWorld(focus));
     }
 
     public bool IsInView(Vector2 point)
