@@ -901,9 +901,9 @@ public class WorldUI : MonoBehaviour
             bool ignoreClick = false;
 			if (Event.current.isKey && Char.IsDigit(Event.current.character))
 			{
-				int num = ((int)Event.current.character) - 49;
+				int partyIndex = Event.current.character - 49;
 
-                if (num == Game.World.Parties.IndexOf(wp))
+                if (partyIndex == Game.World.Parties.IndexOf(wp))
 				{
 					ignoreClick = true;
 					Event.current.Use();
@@ -968,13 +968,13 @@ public class WorldUI : MonoBehaviour
                 m_multiselectedIcons = new List<ButtonInfo>();
                 foreach (WorldEntity e in m_multiselectedEntities)
                 {
-                    ButtonInfo b = null;
+                    ButtonInfo button = null;
                     if (e is WorldParty)
                     {
                         WorldParty wp = e as WorldParty;
                         if (m_multiselectedParty == wp && m_multiselectedParty.Position != m_multiselectedTile)
                         {
-                            b = GameUI.CreateButtonInfo(string.Empty, "Move Here", GameUI.IconTypes.Move);
+                            button = GameUI.CreateButtonInfo(string.Empty, "Move Here", GameUI.IconTypes.Move);
                         }
                         else
                         {
@@ -990,7 +990,7 @@ public class WorldUI : MonoBehaviour
                             {
                                 name = "View Party";
                             }
-                            b = GameUI.CreateButtonInfo(string.Empty, name, atlas, iconIndex, KeyCommand.None);
+                            button = GameUI.CreateButtonInfo(string.Empty, name, atlas, iconIndex, KeyCommand.None);
                             ++numParties;
                         }
                     }
@@ -1000,9 +1000,9 @@ public class WorldUI : MonoBehaviour
                         AnimatedTextureAtlas atlas = (AnimatedTextureAtlas)m_renderer.TileSet;
                         int animNum = wo.Type.IconAnimations[wo.Icon];
                         TextureAnimationEntry entry = atlas.Animations[animNum];
-                        b = GameUI.CreateButtonInfo(string.Empty, wo.Name, atlas, entry.Frames[0], KeyCommand.None);
+                        button = GameUI.CreateButtonInfo(string.Empty, wo.Name, atlas, entry.Frames[0], KeyCommand.None);
                     }
-                    m_multiselectedIcons.Add(b);
+                    m_multiselectedIcons.Add(button);
                 }
 
                 if (numParties > 1)
@@ -1013,8 +1013,8 @@ public class WorldUI : MonoBehaviour
             }
             Vector2 center = m_renderer.TileCenterToScreen(m_multiselectedTile);
 
-            bool fewParties = m_multiselectedParty != null;
-            if (fewParties && m_multiselectedEntities.Count % 2 == 0)
+            bool hasSelectedParty = m_multiselectedParty != null;
+            if (hasSelectedParty && m_multiselectedEntities.Count % 2 == 0)
             {
                 center.x += GameUI.ButtonWidth * 0.5f;
             }
@@ -1050,7 +1050,7 @@ public class WorldUI : MonoBehaviour
             int idx = 0;
             foreach (WorldEntity e in m_multiselectedEntities)
             {
-                ButtonInfo b = m_multiselectedIcons[idx];
+                ButtonInfo button = m_multiselectedIcons[idx];
                 ++idx;
                 if (e is WorldParty)
                 {
@@ -1058,7 +1058,7 @@ public class WorldUI : MonoBehaviour
                     if(selectParty == null) selectParty = wp;
                     if (m_multiselectedParty == wp && m_multiselectedParty.Position != m_multiselectedTile)
                     {
-                        if (GameUI.Button(x, y, b))
+                        if (GameUI.Button(x, y, button))
                         {
                             Mode = UIMode.PartySelected;
                             m_selectedParty = wp;
@@ -1069,7 +1069,7 @@ public class WorldUI : MonoBehaviour
                     }
                     else
                     {
-                        if (GameUI.Button(x, y, b))
+                        if (GameUI.Button(x, y, button))
                         {
                             bool alreadySelected = (wp == m_multiselectedParty);
                             Mode = UIMode.PartySelected;
@@ -1096,7 +1096,7 @@ public class WorldUI : MonoBehaviour
                 {
                     WorldObject wo = e as WorldObject;
 
-                    if (GameUI.Button(x, y, b))
+                    if (GameUI.Button(x, y, button))
                     {
                         if (wo is Town && (wo as Town).Owned)
                         {
@@ -1140,10 +1140,10 @@ public class WorldUI : MonoBehaviour
 
             for (int i = m_multiselectedEntities.Count; i < m_multiselectedIcons.Count; ++i)
             {
-                ButtonInfo b = m_multiselectedIcons[i];
-                if (b.Name == "Manage Parties")
+                ButtonInfo button = m_multiselectedIcons[i];
+                if (button.Name == "Manage Parties")
                 {
-                    if (GameUI.Button(x, y, b))
+                    if (GameUI.Button(x, y, button))
                     {
                         ManageParties();
                         return;
@@ -1284,44 +1284,44 @@ public class WorldUI : MonoBehaviour
                 if (entities.Count > 0)
                 {
                     WorldEntity e = entities[0];
-                    string s = string.Empty;
+                    string toolTip = string.Empty;
                     if (e is Town)
                     {
                         Town t = e as Town;
-                        s = t.Name;
+                        toolTip = t.Name;
                         if (t is CapturableTown)
                         {
                             CapturableTown cap = t as CapturableTown;
                             TownAllianceLevel level = CapturableTown.GetAllianceLevel(cap.Alliance);
-                            s += "\n Town is " + level;
+                            toolTip += "\n Town is " + level;
                         }
 
                     }
                     else if(e is WorldObject && !(e is TownProxy))
                     {
                         WorldObject wo = e as WorldObject;
-                        s = wo.Name;
+                        toolTip = wo.Name;
                         if (wo is DungeonWorldObject)
                         {
                             DungeonWorldObject d = wo as DungeonWorldObject;
-                            s += d.ToolTipInfo();
+                            toolTip += d.ToolTipInfo();
                             if (!d.Cleared && Mode == UIMode.PartySelected)
                             {
-                                s += "\n Risk: " + d.GetDangerLevel(m_selectedParty.Party);
+                                toolTip += "\n Risk: " + d.GetDangerLevel(m_selectedParty.Party);
                             }
                         }
                         else if (wo is MonsterWorldObject)
                         {
                             MonsterWorldObject m = wo as MonsterWorldObject;
-                            s += "\n Lv " + (m.Level + 1);
+                            toolTip += "\n Lv " + (m.Level + 1);
                             if (Mode == UIMode.PartySelected)
                             {
-                                s += "\n Risk: " + m.GetDangerLevel(m_selectedParty.Party);
+                                toolTip += "\n Risk: " + m.GetDangerLevel(m_selectedParty.Party);
                             }
                         }
                     }
                     Vector2 center = m_renderer.TileCenterToScreen(mouseOverPos);
-                    ToolTipUI.SetToolTip(new Rect(center.x - 16.0f, center.y - 16.0f, 32.0f, 32.0f), s);
+                    ToolTipUI.SetToolTip(new Rect(center.x - 16.0f, center.y - 16.0f, 32.0f, 32.0f), toolTip);
                 }
             }
         }
