@@ -256,12 +256,12 @@ public class WorldUI : MonoBehaviour
         for (int i = 0; i < 4; i++)
         {
             int partyOrder = 3 - i;
-            int j = 3 - i;
+            int choiceIndex = 3 - i;
             PlayerRecruitUI recruitDialog = UIManager.ShowDialog(RecruitDialog) as PlayerRecruitUI;
             recruitDialog.BaseCharacter = Character.CreatePlayer(ClassManager.Instance.BlankClass, 1, null, null, null);
             recruitDialog.Cost = new TownResources();
             recruitDialog.CanRefuse = false;
-            recruitDialog.SelectedCharacterIndex = j;
+            recruitDialog.SelectedCharacterIndex = choiceIndex;
             recruitDialog.OnDone = () =>
                 {
                     recruitDialog.SelectedCharacter.SetStartingEquipment();
