@@ -209,7 +209,7 @@ public class World
         {
             for (int x = 0; x < Width; x++)
             {
-                TileState[x + Width * y] = 0;
+                TileState[x + Width * y] = (byte)WorldTileState.Hidden;
             }
         }
 
@@ -548,7 +548,7 @@ public class World
 
     public bool IsTileVisible(Point p)
     {
-        return TileState[p.X + Width * p.Y] != 0;
+        return TileState[p.X + Width * p.Y] != (byte)WorldTileState.Hidden;
     }
 
     public void RemoveShroud(Point center, int radius, bool owned)
@@ -556,7 +556,7 @@ public class World
         if (Overlay[center] < (owned ? (byte)OverlayTiles.Owned : (byte)OverlayTiles.Visible))
         {
             Overlay[center] = owned ? (byte)OverlayTiles.Owned : (byte)OverlayTiles.Visible;
-            TileState[center.X + Width * center.Y] = 2;
+            TileState[center.X + Width * center.Y] = (byte)WorldTileState.Visible;
         }
 
         if (radius == 0)
@@ -566,7 +566,7 @@ public class World
                 if (Overlay[p] == (byte)OverlayTiles.Hidden)
                 {
                     Overlay[p] = (byte)OverlayTiles.Shrouded;
-                    TileState[p.X + Width * p.Y] = 1;
+                    TileState[p.X + Width * p.Y] = (byte)WorldTileState.Shrouded;
                 }
             }
         }
