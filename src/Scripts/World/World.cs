@@ -440,9 +440,7 @@ public class World
             {
                 TownProxy proxy = wo as TownProxy;
                 proxy.Town.Proxies[proxy.TownSlot - 1] = proxy;
-                AnimatedTextureAtlas worldTextures = FlowController.Instance.WorldTextures;
-                int icon = worldTextures.FindAnimationIndex(proxy.Town.Buildings[proxy.TownSlot].Type.WorldIconName);
-                proxy.WorldIcon = icon;
+                proxy.WorldIcon = FlowController.Instance.WorldTextures.FindAnimationIndex(proxy.Town.Buildings[proxy.TownSlot].Type.WorldIconName);
             }
         }
 
