@@ -101,16 +101,15 @@ public class SaveData
 		{
 			ActiveParties = new List<int>();
 			ActiveParty = -1;
-			foreach (var x in Dungeon.Instance.Players)
+			foreach (var player in Dungeon.Instance.Players)
 			{
-				var p_data = x.GetComponent<PartyComponent>();
-				var party = p_data.Party;
-				var pos = WorldParties.FindIndex(wp => wp.Party == party);
+				var party = player.GetComponent<PartyComponent>().Party;
+				var partyIndex = WorldParties.FindIndex(wp => wp.Party == party);
 				
-				ActiveParties.Add (pos);
-				if (x.GetComponent<PlayerHud>().enabled)
+				ActiveParties.Add (partyIndex);
+				if (player.GetComponent<PlayerHud>().enabled)
 				{
-					ActiveParty = pos;
+					ActiveParty = partyIndex;
 				}
 			}
 			CurrentDungeonPosition = Dungeon.Instance.WorldPosition;
@@ -197,9 +196,7 @@ public class SaveData
 				List<WorldParty> playerInfos = new List<WorldParty>();
 				foreach (var i in ActiveParties )
 				{
-					var pi = WorldParties[i];
-					
-					playerInfos.Add( pi);
+					playerInfos.Add( WorldParties[i]);
 				}
 				WorldUI.Instance.LoadDungeon(playerInfos, ActiveParty, dungeonObject);
 			}
