@@ -197,25 +197,25 @@ public class WorldMapUI : UIDialog
 		Rect rect = GameUI.CenterRect(BackgroundWidth, BackgroundHeight);
 		GUI.DrawTexture(rect, Background);
 
-		Rect textRect = GameUI.CenterRect(MiniMapWidth, MiniMapHeight);
+		Rect mapRect = GameUI.CenterRect(MiniMapWidth, MiniMapHeight);
 		Rect uvRect = ViewToUv(m_viewRect);
 		GUI.color = Color.white;
-		GUI.DrawTextureWithTexCoords(textRect, MiniMap, uvRect);
-		GUI.DrawTextureWithTexCoords(textRect, MiniMapObjects, uvRect, true);
+		GUI.DrawTextureWithTexCoords(mapRect, MiniMap, uvRect);
+		GUI.DrawTextureWithTexCoords(mapRect, MiniMapObjects, uvRect, true);
 		Color oldColor = GUI.color;
 		float alpha = Mathf.Sin(Time.time * (2 * Mathf.PI) * 1.5f) >= 0 ? 1 : 0;
 		alpha *= oldColor.a; // multiply by actual alpha to allow system control
 		Color flash = new Color(oldColor.r, oldColor.g, oldColor.b, alpha);
 		GUI.color = flash;
-		GUI.DrawTextureWithTexCoords(textRect, MiniMapParties, uvRect, true);
+		GUI.DrawTextureWithTexCoords(mapRect, MiniMapParties, uvRect, true);
 		GUI.color = Color.white;
 
-		if (textRect.Contains(GameUI.MousePosition))
+		if (mapRect.Contains(GameUI.MousePosition))
 		{
 			if (Input.GetMouseButtonDown(1))
 			{
 				m_dragging = true;
-				m_dragPos = GameUI.MousePosition - new Vector2(textRect.x, textRect.y);
+				m_dragPos = GameUI.MousePosition - new Vector2(mapRect.x, mapRect.y);
 			}
 		}
 
@@ -223,14 +223,14 @@ public class WorldMapUI : UIDialog
 		{
 			if (Input.GetMouseButton(1))
 			{
-				Vector2 dragPos = GameUI.MousePosition - new Vector2(textRect.x, textRect.y);
+				Vector2 dragPos = GameUI.MousePosition - new Vector2(mapRect.x, mapRect.y);
 				Vector2 delta = m_dragPos - dragPos;
 				m_dragPos = dragPos;
 
 				float dragScale = 4;
 
-				float deltax = -(delta.x / textRect.width) * m_viewRect.width;
-				float deltay = (delta.y / textRect.height) * m_viewRect.height;
+				float deltax = -(delta.x / mapRect.width) * m_viewRect.width;
+				float deltay = (delta.y / mapRect.height) * m_viewRect.height;
 				m_viewRect.x -= deltax * dragScale;
 				m_viewRect.y -= deltay * dragScale;
 				m_viewRect = Clamp(m_viewRect);
@@ -243,7 +243,7 @@ public class WorldMapUI : UIDialog
 
 		float scrollAmount = m_viewRect.width / ViewTileHeight;
 		bool canScrollUp = m_viewRect.yMax < MiniMap.height;
-		if (GameUI.Button(textRect.x + (textRect.width - GameUI.ButtonWidth) / 2, textRect.y - GameUI.ButtonSpacing - 13, m_scrollUp, canScrollUp))
+		if (GameUI.Button(mapRect.x + (mapRect.width - GameUI.ButtonWidth) / 2, mapRect.y - GameUI.ButtonSpacing - 13, m_scrollUp, canScrollUp))
 		{
 			m_viewRect.y += scrollAmount;
 			m_viewRect = Clamp(m_viewRect);
@@ -251,7 +251,7 @@ public class WorldMapUI : UIDialog
 		}
 
 		bool canScrollDown = m_viewRect.y > 0;
-		if (GameUI.Button(textRect.x + (textRect.width - GameUI.ButtonWidth) / 2, textRect.yMax + GameUI.ButtonSpacing, m_scrollDown, canScrollDown))
+		if (GameUI.Button(mapRect.x + (mapRect.width - GameUI.ButtonWidth) / 2, mapRect.yMax + GameUI.ButtonSpacing, m_scrollDown, canScrollDown))
 		{
 			m_viewRect.y -= scrollAmount;
 			m_viewRect = Clamp(m_viewRect);
@@ -259,7 +259,7 @@ public class WorldMapUI : UIDialog
 		}
 
 		bool canScrollRight = m_viewRect.xMax < MiniMap.width;
-		if (GameUI.Button(textRect.xMax + GameUI.ButtonSpacing, textRect.y + (textRect.height - GameUI.ButtonHeight) / 2, m_scrollRight, canScrollRight))
+		if (GameUI.Button(mapRect.xMax + GameUI.ButtonSpacing, mapRect.y + (mapRect.height - GameUI.ButtonHeight) / 2, m_scrollRight, canScrollRight))
 		{
 			m_viewRect.x += scrollAmount;
 			m_viewRect = Clamp(m_viewRect);
@@ -267,7 +267,7 @@ public class WorldMapUI : UIDialog
 		}
 
 		bool canScrollLeft = m_viewRect.x > 0;
-		if (GameUI.Button(textRect.x - GameUI.ButtonSpacing - 13, textRect.y + (textRect.height - GameUI.ButtonHeight) / 2, m_scrollLeft, canScrollLeft))
+		if (GameUI.Button(mapRect.x - GameUI.ButtonSpacing - 13, mapRect.y + (mapRect.height - GameUI.ButtonHeight) / 2, m_scrollLeft, canScrollLeft))
 		{
 			m_viewRect.x -= scrollAmount;
 			m_viewRect = Clamp(m_viewRect);
@@ -275,18 +275,18 @@ public class WorldMapUI : UIDialog
 		}
 
 		bool canZoomIn = m_viewRect.width > 16;
-		if (GameUI.Button(textRect.x + (textRect.width - GameUI.ButtonWidth) / 2 - GameUI.ButtonWidth * 2, textRect.yMax + GameUI.ButtonSpacing, m_zoomIn, canZoomIn))
+		if (GameUI.Button(mapRect.x + (mapRect.width - GameUI.ButtonWidth) / 2 - GameUI.ButtonWidth * 2, mapRect.yMax + GameUI.ButtonSpacing, m_zoomIn, canZoomIn))
 		{
 			ZoomIn();
 		}
 		bool canZoomOut = m_viewRect.width < MiniMap.width;
-		if (GameUI.Button(textRect.x + (textRect.width - GameUI.ButtonWidth) / 2 + GameUI.ButtonWidth * 2, textRect.yMax + GameUI.ButtonSpacing, m_zoomOut, canZoomOut))
+		if (GameUI.Button(mapRect.x + (mapRect.width - GameUI.ButtonWidth) / 2 + GameUI.ButtonWidth * 2, mapRect.yMax + GameUI.ButtonSpacing, m_zoomOut, canZoomOut))
 		{
 			ZoomOut();
 		}
 
 		// Zoom in and out with mouse wheel
-		float scroll = GameUI.GetMouseWheel(textRect);
+		float scroll = GameUI.GetMouseWheel(mapRect);
 		if (canZoomIn && scroll > 0)
 		{
 			ZoomIn();
@@ -296,15 +296,15 @@ public class WorldMapUI : UIDialog
 			ZoomOut();
 		}
 
-		float fx = (GameUI.MousePosition.x - textRect.x + 0.5f) / (textRect.width - 1);
-		float fy = 1 - (GameUI.MousePosition.y - textRect.y + 0.5f) / (textRect.height - 1);// reverse direction
+		float fx = (GameUI.MousePosition.x - mapRect.x + 0.5f) / (mapRect.width - 1);
+		float fy = 1 - (GameUI.MousePosition.y - mapRect.y + 0.5f) / (mapRect.height - 1);// reverse direction
 		float x = m_viewRect.x + fx * m_viewRect.width;
 		float y = MiniMap.height - (m_viewRect.y + fy * m_viewRect.height);
 		Point pos = new Point((int) x / 2, (int) y);
 
-		if (textRect.Contains(GameUI.MousePosition) && GameUI.GetMouseButtonUp(0))
+		if (mapRect.Contains(GameUI.MousePosition) && GameUI.GetMouseButtonUp(0))
 		{
-			if (textRect.Contains(GameUI.MousePosition))
+			if (mapRect.Contains(GameUI.MousePosition))
 			{
 				WorldUI.Instance.SetView(pos);
 			}
