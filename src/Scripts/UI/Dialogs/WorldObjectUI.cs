@@ -59,10 +59,10 @@ public class WorldObjectUI : UIDialog
         GUI.TextArea(TextRect, WorldObject.Description);
         if (ShowIcon)
         {
-            var obj = WorldObject;
+            var wo = WorldObject;
             var tex = WorldObjectTexture;
-            var animation = tex.Animations[obj.Type.IconAnimations[obj.Icon]];
-            int frame = (obj.Position.X + obj.Position.Y + Mathf.FloorToInt(Time.time / animation.FrameRate)) % animation.NumFrames;
+            var animation = tex.Animations[wo.Type.IconAnimations[wo.Icon]];
+            int frame = (wo.Position.X + wo.Position.Y + Mathf.FloorToInt(Time.time / animation.FrameRate)) % animation.NumFrames;
             Rect r = tex.Entries[animation.Frames[frame]].Rect;
             float k = 2.0f;
             GameUI.DrawTextureScale(tex, animation.Frames[frame], IconRect.x - k * r.width / 2, IconRect.y - k * r.height, k);
