@@ -1382,7 +1382,7 @@ public class WorldUI : MonoBehaviour
         Color unownedColor = new Color32(127, 127, 127, 255);
         Color uncleared = new Color32(255, 0, 0, 255);
         Color cleared = new Color32(91, 0, 0, 255);
-        Color monsterColor = unownedColor;
+        Color otherColor = unownedColor;
         Color treasureColor = new Color32(255, 255, 127, 255);
         Color crystalColor = new Color32(127, 255, 255, 255);
 
@@ -1424,7 +1424,7 @@ public class WorldUI : MonoBehaviour
             }
             else
             {
-                image.SetPixel(wo.Position.X * 2 + 1, world.Height - 1 - wo.Position.Y, monsterColor);
+                image.SetPixel(wo.Position.X * 2 + 1, world.Height - 1 - wo.Position.Y, otherColor);
             }
         }
 
