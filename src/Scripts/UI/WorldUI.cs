@@ -256,12 +256,12 @@ public class WorldUI : MonoBehaviour
         for (int i = 0; i < 4; i++)
         {
             int partyOrder = 3 - i;
-            int j = 3 - i;
+            int choiceIndex = 3 - i;
             PlayerRecruitUI recruitDialog = UIManager.ShowDialog(RecruitDialog) as PlayerRecruitUI;
             recruitDialog.BaseCharacter = Character.CreatePlayer(ClassManager.Instance.BlankClass, 1, null, null, null);
             recruitDialog.Cost = new TownResources();
             recruitDialog.CanRefuse = false;
-            recruitDialog.SelectedCharacterIndex = j;
+            recruitDialog.SelectedCharacterIndex = choiceIndex;
             recruitDialog.OnDone = () =>
                 {
                     recruitDialog.SelectedCharacter.SetStartingEquipment();
@@ -497,21 +497,17 @@ public class WorldUI : MonoBehaviour
 
     public Vector2 WorldToTile(Vector2 pos)
     {
-        Vector2 viewFocus = m_renderer.WorldToTile(pos);
-        return viewFocus;
+        return m_renderer.WorldToTile(pos);
     }
 
     public Vector2 TileToScreen(Point tile)
     {
-        Vector2 viewFocus = m_renderer.TileToScreen(tile);
-        return viewFocus;
+        return m_renderer.TileToScreen(tile);
     }
 
     public bool IsTileInView(Point focus)
     {
-        Vector2 pt = m_renderer.TileToWorld(focus);
-
-        return IsInView(pt);
+        return IsInView(m_renderer.TileToWorld(focus));
     }
 
     public bool IsInView(Vector2 point)
@@ -905,9 +901,9 @@ public class WorldUI : MonoBehaviour
             bool ignoreClick = false;
 			if (Event.current.isKey && Char.IsDigit(Event.current.character))
 			{
-				int num = ((int)Event.current.character) - 49;
+				int partyIndex = Event.current.character - 49;
 
-                if (num == Game.World.Parties.IndexOf(wp))
+                if (partyIndex == Game.World.Parties.IndexOf(wp))
 				{
 					ignoreClick = true;
 					Event.current.Use();
@@ -972,13 +968,13 @@ public class WorldUI : MonoBehaviour
                 m_multiselectedIcons = new List<ButtonInfo>();
                 foreach (WorldEntity e in m_multiselectedEntities)
                 {
-                    ButtonInfo b = null;
+                    ButtonInfo button = null;
                     if (e is WorldParty)
                     {
                         WorldParty wp = e as WorldParty;
                         if (m_multiselectedParty == wp && m_multiselectedParty.Position != m_multiselectedTile)
                         {
-                            b = GameUI.CreateButtonInfo(string.Empty, "Move Here", GameUI.IconTypes.Move);
+                            button = GameUI.CreateButtonInfo(string.Empty, "Move Here", GameUI.IconTypes.Move);
                         }
                         else
                         {
@@ -994,7 +990,7 @@ public class WorldUI : MonoBehaviour
                             {
                                 name = "View Party";
                             }
-                            b = GameUI.CreateButtonInfo(string.Empty, name, atlas, iconIndex, KeyCommand.None);
+                            button = GameUI.CreateButtonInfo(string.Empty, name, atlas, iconIndex, KeyCommand.None);
                             ++numParties;
                         }
                     }
@@ -1004,9 +1000,9 @@ public class WorldUI : MonoBehaviour
                         AnimatedTextureAtlas atlas = (AnimatedTextureAtlas)m_renderer.TileSet;
                         int animNum = wo.Type.IconAnimations[wo.Icon];
                         TextureAnimationEntry entry = atlas.Animations[animNum];
-                        b = GameUI.CreateButtonInfo(string.Empty, wo.Name, atlas, entry.Frames[0], KeyCommand.None);
+                        button = GameUI.CreateButtonInfo(string.Empty, wo.Name, atlas, entry.Frames[0], KeyCommand.None);
                     }
-                    m_multiselectedIcons.Add(b);
+                    m_multiselectedIcons.Add(button);
                 }
 
                 if (numParties > 1)
@@ -1017,8 +1013,8 @@ public class WorldUI : MonoBehaviour
             }
             Vector2 center = m_renderer.TileCenterToScreen(m_multiselectedTile);
 
-            bool fewParties = m_multiselectedParty != null;
-            if (fewParties && m_multiselectedEntities.Count % 2 == 0)
+            bool hasSelectedParty = m_multiselectedParty != null;
+            if (hasSelectedParty && m_multiselectedEntities.Count % 2 == 0)
             {
                 center.x += GameUI.ButtonWidth * 0.5f;
             }
@@ -1054,7 +1050,7 @@ public class WorldUI : MonoBehaviour
             int idx = 0;
             foreach (WorldEntity e in m_multiselectedEntities)
             {
-                ButtonInfo b = m_multiselectedIcons[idx];
+                ButtonInfo button = m_multiselectedIcons[idx];
                 ++idx;
                 if (e is WorldParty)
                 {
@@ -1062,7 +1058,7 @@ public class WorldUI : MonoBehaviour
                     if(selectParty == null) selectParty = wp;
                     if (m_multiselectedParty == wp && m_multiselectedParty.Position != m_multiselectedTile)
                     {
-                        if (GameUI.Button(x, y, b))
+                        if (GameUI.Button(x, y, button))
                         {
                             Mode = UIMode.PartySelected;
                             m_selectedParty = wp;
@@ -1073,7 +1069,7 @@ public class WorldUI : MonoBehaviour
                     }
                     else
                     {
-                        if (GameUI.Button(x, y, b))
+                        if (GameUI.Button(x, y, button))
                         {
                             bool alreadySelected = (wp == m_multiselectedParty);
                             Mode = UIMode.PartySelected;
@@ -1100,7 +1096,7 @@ public class WorldUI : MonoBehaviour
                 {
                     WorldObject wo = e as WorldObject;
 
-                    if (GameUI.Button(x, y, b))
+                    if (GameUI.Button(x, y, button))
                     {
                         if (wo is Town && (wo as Town).Owned)
                         {
@@ -1144,10 +1140,10 @@ public class WorldUI : MonoBehaviour
 
             for (int i = m_multiselectedEntities.Count; i < m_multiselectedIcons.Count; ++i)
             {
-                ButtonInfo b = m_multiselectedIcons[i];
-                if (b.Name == "Manage Parties")
+                ButtonInfo button = m_multiselectedIcons[i];
+                if (button.Name == "Manage Parties")
                 {
-                    if (GameUI.Button(x, y, b))
+                    if (GameUI.Button(x, y, button))
                     {
                         ManageParties();
                         return;
@@ -1288,44 +1284,44 @@ public class WorldUI : MonoBehaviour
                 if (entities.Count > 0)
                 {
                     WorldEntity e = entities[0];
-                    string s = string.Empty;
+                    string toolTip = string.Empty;
                     if (e is Town)
                     {
                         Town t = e as Town;
-                        s = t.Name;
+                        toolTip = t.Name;
                         if (t is CapturableTown)
                         {
                             CapturableTown cap = t as CapturableTown;
                             TownAllianceLevel level = CapturableTown.GetAllianceLevel(cap.Alliance);
-                            s += "\n Town is " + level;
+                            toolTip += "\n Town is " + level;
                         }
 
                     }
                     else if(e is WorldObject && !(e is TownProxy))
                     {
                         WorldObject wo = e as WorldObject;
-                        s = wo.Name;
+                        toolTip = wo.Name;
                         if (wo is DungeonWorldObject)
                         {
                             DungeonWorldObject d = wo as DungeonWorldObject;
-                            s += d.ToolTipInfo();
+                            toolTip += d.ToolTipInfo();
                             if (!d.Cleared && Mode == UIMode.PartySelected)
                             {
-                                s += "\n Risk: " + d.GetDangerLevel(m_selectedParty.Party);
+                                toolTip += "\n Risk: " + d.GetDangerLevel(m_selectedParty.Party);
                             }
                         }
                         else if (wo is MonsterWorldObject)
                         {
                             MonsterWorldObject m = wo as MonsterWorldObject;
-                            s += "\n Lv " + (m.Level + 1);
+                            toolTip += "\n Lv " + (m.Level + 1);
                             if (Mode == UIMode.PartySelected)
                             {
-                                s += "\n Risk: " + m.GetDangerLevel(m_selectedParty.Party);
+                                toolTip += "\n Risk: " + m.GetDangerLevel(m_selectedParty.Party);
                             }
                         }
                     }
                     Vector2 center = m_renderer.TileCenterToScreen(mouseOverPos);
-                    ToolTipUI.SetToolTip(new Rect(center.x - 16.0f, center.y - 16.0f, 32.0f, 32.0f), s);
+                    ToolTipUI.SetToolTip(new Rect(center.x - 16.0f, center.y - 16.0f, 32.0f, 32.0f), toolTip);
                 }
             }
         }
@@ -1386,7 +1382,7 @@ public class WorldUI : MonoBehaviour
         Color unownedColor = new Color32(127, 127, 127, 255);
         Color uncleared = new Color32(255, 0, 0, 255);
         Color cleared = new Color32(91, 0, 0, 255);
-        Color monsterColor = unownedColor;
+        Color otherColor = unownedColor;
         Color treasureColor = new Color32(255, 255, 127, 255);
         Color crystalColor = new Color32(127, 255, 255, 255);
 
@@ -1428,7 +1424,7 @@ public class WorldUI : MonoBehaviour
             }
             else
             {
-                image.SetPixel(wo.Position.X * 2 + 1, world.Height - 1 - wo.Position.Y, monsterColor);
+                image.SetPixel(wo.Position.X * 2 + 1, world.Height - 1 - wo.Position.Y, otherColor);
             }
         }
 

@@ -209,7 +209,7 @@ public class World
         {
             for (int x = 0; x < Width; x++)
             {
-                TileState[x + Width * y] = 0;
+                TileState[x + Width * y] = (byte)WorldTileState.Hidden;
             }
         }
 
@@ -440,9 +440,7 @@ public class World
             {
                 TownProxy proxy = wo as TownProxy;
                 proxy.Town.Proxies[proxy.TownSlot - 1] = proxy;
-                AnimatedTextureAtlas worldTextures = FlowController.Instance.WorldTextures;
-                int icon = worldTextures.FindAnimationIndex(proxy.Town.Buildings[proxy.TownSlot].Type.WorldIconName);
-                proxy.WorldIcon = icon;
+                proxy.WorldIcon = FlowController.Instance.WorldTextures.FindAnimationIndex(proxy.Town.Buildings[proxy.TownSlot].Type.WorldIconName);
             }
         }
 
@@ -548,7 +546,7 @@ public class World
 
     public bool IsTileVisible(Point p)
     {
-        return TileState[p.X + Width * p.Y] != 0;
+        return TileState[p.X + Width * p.Y] != (byte)WorldTileState.Hidden;
     }
 
     public void RemoveShroud(Point center, int radius, bool owned)
@@ -556,7 +554,7 @@ public class World
         if (Overlay[center] < (owned ? (byte)OverlayTiles.Owned : (byte)OverlayTiles.Visible))
         {
             Overlay[center] = owned ? (byte)OverlayTiles.Owned : (byte)OverlayTiles.Visible;
-            TileState[center.X + Width * center.Y] = 2;
+            TileState[center.X + Width * center.Y] = (byte)WorldTileState.Visible;
         }
 
         if (radius == 0)
@@ -566,7 +564,7 @@ public class World
                 if (Overlay[p] == (byte)OverlayTiles.Hidden)
                 {
                     Overlay[p] = (byte)OverlayTiles.Shrouded;
-                    TileState[p.X + Width * p.Y] = 1;
+                    TileState[p.X + Width * p.Y] = (byte)WorldTileState.Shrouded;
                 }
             }
         }
