@@ -23,12 +23,11 @@ public class InnWorldObject : InteractiveWorldObject
 	private void SelectHeroes()
 	{
 		Recruits = new List<Character>();
-		int num = UnityEngine.Random.Range(1, 5);
-		for (int i = 0; i < num; i++)
+		int count = UnityEngine.Random.Range(1, 5);
+		for (int i = 0; i < count; i++)
 		{
-			int num2 = MyRandom.Range(Game.FameLv / 2, Game.FameLv + 3) + 1;
-			Character item = Character.CreateRandomPlayer(num2, ClassManager.Instance.BaseClasses);
-			Recruits.Add(item);
+			int level = MyRandom.Range(Game.FameLv / 2, Game.FameLv + 3) + 1;
+			Recruits.Add(Character.CreateRandomPlayer(level, ClassManager.Instance.BaseClasses));
 		}
 	}
 
