@@ -43,11 +43,11 @@ public class InteractiveWorldObject : WorldObject
 		else
 		{
 			Transform transform = Object.Instantiate(Type.UI) as Transform;
-			TabbedWorldUI component = transform.GetComponent<TabbedWorldUI>();
-			component.InteractingParty = party.Party;
-			component.WorldObjectType = Type;
-			component.WorldObject = this;
-			component.OnDone = delegate
+			TabbedWorldUI tabbedUI = transform.GetComponent<TabbedWorldUI>();
+			tabbedUI.InteractingParty = party.Party;
+			tabbedUI.WorldObjectType = Type;
+			tabbedUI.WorldObject = this;
+			tabbedUI.OnDone = delegate
 			{
 				WorldUI.Instance.enabled = true;
 				m_interacting = false;
