@@ -1,6 +1,6 @@
 public class MineWorldObject : DungeonWorldObject
 {
-	private WorldMineType MineType => (WorldMineType)(object)Type;
+	private WorldMineType MineType => (WorldMineType)Type;
 
 	public MineWorldObject()
 	{
@@ -18,8 +18,7 @@ public class MineWorldObject : DungeonWorldObject
 		{
 			return;
 		}
-		WorldMineType val = (WorldMineType)(object)Type;
-		switch (val.MineType)
+		switch (MineType.MineType)
 		{
 		case MineResource.Gold:
 		{
