@@ -23,26 +23,26 @@ public class StoreWorldObject : InteractiveWorldObject
 
 	private Item GenerateItem(int i)
 	{
-		int num = Random.Range(1, Mathf.Max(1, i));
-		float num2 = (float)i * 0.1f + (float)Game.FameLv * 0.1f;
+		int level = Random.Range(1, Mathf.Max(1, i));
+		float quality = i * 0.1f + Game.FameLv * 0.1f;
 		switch (StoreType.ItemType)
 		{
 		case StoreItemType.Armor:
-			return ItemGenerator.GenerateRandomArmor(num, num2);
+			return ItemGenerator.GenerateRandomArmor(level, quality);
 		case StoreItemType.Weapon:
-			return ItemGenerator.GenerateRandomWeapon(num, num2);
+			return ItemGenerator.GenerateRandomWeapon(level, quality);
 		case StoreItemType.Accessories:
-			return ItemGenerator.GenerateRandomAccessory(num, num2);
+			return ItemGenerator.GenerateRandomAccessory(level, quality);
 		default:
-			return ItemGenerator.GenerateRandomItem(num, num2);
+			return ItemGenerator.GenerateRandomItem(level, quality);
 		}
 	}
 
 	private void SelectItems()
 	{
 		Inventory = new List<Item>();
-		int num = Random.Range(3, 9);
-		for (int i = 0; i < num; i++)
+		int count = Random.Range(3, 9);
+		for (int i = 0; i < count; i++)
 		{
 			Inventory.Add(GenerateItem(i));
 		}
@@ -63,15 +63,13 @@ public class StoreWorldObject : InteractiveWorldObject
 	{
 		base.ReadXml(reader);
 		m_refreshTimer = XmlReaderEx.Read<int>(reader);
-		List<string> source = XmlReaderEx.Read<List<string>>(reader);
-		Inventory = source.ConvertAll((string item) => ItemGenerator.DeserializeItem(item));
+		Inventory = XmlReaderEx.Read<List<string>>(reader).ConvertAll((string item) => ItemGenerator.DeserializeItem(item));
 	}
 
 	public override void WriteXml(XmlWriter writer)
 	{
 		base.WriteXml(writer);
 		XmlWriterEx.Write(writer, m_refreshTimer);
-		List<string> list = Inventory.ConvertAll((Item item) => ItemGenerator.SerializeItem(item));
-		XmlWriterEx.Write(writer, list);
+		XmlWriterEx.Write(writer, Inventory.ConvertAll((Item item) => ItemGenerator.SerializeItem(item)));
 	}
 }
