@@ -38,7 +38,7 @@ public class MonsterWorldObject : WorldObject
 	{
 		get
 		{
-			return ((WorldMonsterType)(object)Type).DungeonStyle;
+			return ((WorldMonsterType)Type).DungeonStyle;
 		}
 	}
 
@@ -60,31 +60,31 @@ public class MonsterWorldObject : WorldObject
 
 	public string GetDangerLevel(Party party)
 	{
-		int e = party.ActiveMembers.Sum((Creature c) => c.TotalLevel) / party.NumActiveMembers;
-		return GetDangerLevel(Level, e);
+		int partyLevel = party.ActiveMembers.Sum((Creature c) => c.TotalLevel) / party.NumActiveMembers;
+		return GetDangerLevel(Level, partyLevel);
 	}
 
 	public string GetDangerLevel(int level, int partyLevel)
 	{
-		int num = level - partyLevel;
-		num += NumTowers;
-		if (num < 0)
+		int danger = level - partyLevel;
+		danger += NumTowers;
+		if (danger < 0)
 		{
 			return "Low";
 		}
-		if (num == 0)
+		if (danger == 0)
 		{
 			return "Moderate";
 		}
-		if (num <= 1)
+		if (danger <= 1)
 		{
 			return "High";
 		}
-		if (num <= 2)
+		if (danger <= 2)
 		{
 			return "Challenging";
 		}
-		if (num <= 4)
+		if (danger <= 4)
 		{
 			return "Deadly";
 		}
@@ -96,8 +96,7 @@ public class MonsterWorldObject : WorldObject
 		m_enoughHeroes = true;
 		if (NumTowers > 1)
 		{
-			List<WorldParty> list = Game.World.FindParties(Position);
-			if (list.Count < NumTowers)
+			if (Game.World.FindParties(Position).Count < NumTowers)
 			{
 				m_enoughHeroes = false;
 			}
@@ -151,44 +150,43 @@ public class MonsterWorldObject : WorldObject
 		};
 		if (InteractingParty != null && m_enoughHeroes)
 		{
-			ButtonInfo[] buttons = new ButtonInfo[2]
+			worldObjectUI.Buttons = new ButtonInfo[2]
 			{
 				GameUI.CancelButton,
 				GameUI.OkButton
 			};
-			worldObjectUI.Buttons = buttons;
 		}
 		m_interacting = true;
 	}
 
 	protected virtual void SelectPartyAndEnterDungeon()
 	{
-		List<WorldParty> list;
+		List<WorldParty> parties;
 		if (NumTowers > 1)
 		{
-			list = Game.World.FindParties(Position);
-			if (!list.Contains(InteractingParty))
+			parties = Game.World.FindParties(Position);
+			if (!parties.Contains(InteractingParty))
 			{
-				list[0] = InteractingParty;
+				parties[0] = InteractingParty;
 			}
 		}
 		else
 		{
-			list = new List<WorldParty>();
-			list.Add(InteractingParty);
+			parties = new List<WorldParty>();
+			parties.Add(InteractingParty);
 		}
-		EnterDungeon(list);
+		EnterDungeon(parties);
 	}
 
 	private void BuildDungeon(int level)
 	{
-		Dungeon component = GameObject.Find("Dungeon").GetComponent<Dungeon>();
-		component.Seed = (int)(Position.X * 5463458053L + Position.Y * 5915587277L + level);
-		component.Level = level;
-		component.Style = ((WorldMonsterType)(object)Type).DungeonStyle;
-		component.Mission = ((WorldMonsterType)(object)Type).DungeonStyle.DefaultMission;
-		component.WorldPosition = new Point(-1, -1);
-		m_dungeon = component;
+		Dungeon dungeon = GameObject.Find("Dungeon").GetComponent<Dungeon>();
+		dungeon.Seed = (int)(Position.X * 5463458053L + Position.Y * 5915587277L + level);
+		dungeon.Level = level;
+		dungeon.Style = ((WorldMonsterType)Type).DungeonStyle;
+		dungeon.Mission = ((WorldMonsterType)Type).DungeonStyle.DefaultMission;
+		dungeon.WorldPosition = new Point(-1, -1);
+		m_dungeon = dungeon;
 		if (m_dungeonState == null)
 		{
 			m_dungeon.BuildDungeon(NumTowers);
@@ -197,15 +195,14 @@ public class MonsterWorldObject : WorldObject
 		{
 			using (StringReader input = new StringReader(m_dungeonState))
 			{
-				XmlTextReader xmlTextReader = new XmlTextReader(input);
-				if (!component.LoadDungeon(xmlTextReader))
+				if (!dungeon.LoadDungeon(new XmlTextReader(input)))
 				{
 					Debug.LogWarning("Dungeon failed to load, reset!");
-					component.BuildDungeon(NumTowers);
+					dungeon.BuildDungeon(NumTowers);
 				}
 			}
 		}
-		m_dungeon = component;
+		m_dungeon = dungeon;
 	}
 
 	private void EnterDungeon(List<WorldParty> parties)
@@ -217,21 +214,21 @@ public class MonsterWorldObject : WorldObject
 			m_dungeon.Players[i].GetComponent<PlayerHud>().Party = parties[i].Party;
 			m_dungeon.Players[i].GetComponent<PartyComponent>().Party = parties[i].Party;
 		}
-		MissionManager component = GameObject.Find("AdventureManager").GetComponent<MissionManager>();
-		component.CurrentMission = MissionType.ClearMini;
+		MissionManager missionManager = GameObject.Find("AdventureManager").GetComponent<MissionManager>();
+		missionManager.CurrentMission = MissionType.ClearMini;
 		if (DungeonStyle.DefaultMission.Mission == MissionType.KillCreature)
 		{
-			component.CurrentMission = MissionType.KillCreature;
-			component.ExitOnCompletion = true;
+			missionManager.CurrentMission = MissionType.KillCreature;
+			missionManager.ExitOnCompletion = true;
 		}
-		TurnManager component2 = GameObject.Find("AdventureManager").GetComponent<TurnManager>();
-		component2.AdventureType = AdventureType.SoloDungeonWorld;
-		component2.OnEndAdventure = ExitDungeon;
+		TurnManager turnManager = GameObject.Find("AdventureManager").GetComponent<TurnManager>();
+		turnManager.AdventureType = AdventureType.SoloDungeonWorld;
+		turnManager.OnEndAdventure = ExitDungeon;
 		Game.SetMode(GameMode.Adventure);
 		foreach (Transform player in m_dungeon.Players)
 		{
-			bool enabled = (object)player.GetComponent<PartyComponent>().Party == (object)parties[0].Party;
-			((Behaviour)player.GetComponent<PlayerHud>()).enabled = enabled;
+			bool enabled = player.GetComponent<PartyComponent>().Party == parties[0].Party;
+			player.GetComponent<PlayerHud>().enabled = enabled;
 		}
 	}
 
@@ -266,8 +263,8 @@ public class MonsterWorldObject : WorldObject
 			}
 			SaveDungeonState(true);
 		}
-		MissionManager component = GameObject.Find("AdventureManager").GetComponent<MissionManager>();
-		component.CurrentMission = MissionType.Clear;
+		MissionManager missionManager = GameObject.Find("AdventureManager").GetComponent<MissionManager>();
+		missionManager.CurrentMission = MissionType.Clear;
 		m_dungeon.DestroyDungeon();
 		m_dungeon = null;
 		m_interacting = false;
@@ -313,27 +310,26 @@ public class MonsterWorldObject : WorldObject
 
 	private void Move()
 	{
-		List<Point> list = Game.World.Terrain.Neighbours(Position);
-		bool waterTravel = WaterTravel || ((WorldMonsterType)(object)Type).WaterTravel;
+		List<Point> neighbours = Game.World.Terrain.Neighbours(Position);
+		bool waterTravel = WaterTravel || ((WorldMonsterType)Type).WaterTravel;
 		if (!waterTravel)
 		{
-			list.RemoveAll((Point np) => Game.World.Terrain[np] == 0);
+			neighbours.RemoveAll((Point np) => Game.World.Terrain[np] == (byte)TerrainType.Water);
 		}
-		if (list.Count() > 0)
+		if (neighbours.Count() > 0)
 		{
 			Point newpos;
-			if (MyRandom.Value < 0.5f && ((WorldMonsterType)(object)Type).AttackTowns)
+			if (MyRandom.Value < 0.5f && ((WorldMonsterType)Type).AttackTowns)
 			{
-				Town closestTown = Game.World.Towns.Cast<Town>().Where((Town t) => t.Owned).OrderBy((Town t) => Position.Distance(t.Position))
+				Town closestTown = Game.World.Towns.Where((Town t) => t.Owned).OrderBy((Town t) => Position.Distance(t.Position))
 					.First();
-				newpos = list.OrderBy((Point n) => n.Distance(closestTown.Position)).First();
+				newpos = neighbours.OrderBy((Point n) => n.Distance(closestTown.Position)).First();
 			}
 			else
 			{
-				newpos = list.FromArray();
+				newpos = neighbours.FromArray();
 			}
-			WorldObject worldObject = Game.World.FindObject(newpos);
-			if (worldObject == null)
+			if (Game.World.FindObject(newpos) == null)
 			{
 				Game.World.ObjectLayer[Position.X, Position.Y] = null;
 				Position = newpos;
@@ -344,14 +340,13 @@ public class MonsterWorldObject : WorldObject
 
 	private void AttackCheck()
 	{
-		if (!((WorldMonsterType)(object)Type).AttackTowns)
+		if (!((WorldMonsterType)Type).AttackTowns)
 		{
 			return;
 		}
-		List<Point> list = Game.World.Terrain.Neighbours(Position);
-		foreach (Point item in list)
+		foreach (Point neighbour in Game.World.Terrain.Neighbours(Position))
 		{
-			WorldObject worldObject = Game.World.FindObject(item);
+			WorldObject worldObject = Game.World.FindObject(neighbour);
 			if (worldObject != null)
 			{
 				if (worldObject.Type.BaseType == WorldObjectBaseType.Town || worldObject.Type.BaseType == WorldObjectBaseType.TownProxy || worldObject.Type.BaseType == WorldObjectBaseType.Outpost)
@@ -383,64 +378,61 @@ public class MonsterWorldObject : WorldObject
 		m_target = wo.Position;
 		m_counter = 6;
 		Town town = wo as Town;
-		int num = town.Buildings.Sum((Building b) => (!(b is BuildingGuardTower)) ? 0 : (b.Level + 1));
-		m_counter += num * 4;
+		int towerLevels = town.Buildings.Sum((Building b) => (!(b is BuildingGuardTower)) ? 0 : (b.Level + 1));
+		m_counter += towerLevels * 4;
 		Game.World.Events.Add(new NotificationWorldEvent(Position, WorldNotificationType.Alert, "You are under attack!"));
 	}
 
 	private void EndAttack()
 	{
-		WorldObject worldObject = Game.World.FindObject(m_target);
-		Town town = worldObject as Town;
+		Town town = Game.World.FindObject(m_target) as Town;
 		if (town is CapturableTown)
 		{
-			int amount = -Level * 2 - 10;
-			((CapturableTown)town).AdjustAlliance(amount);
+			((CapturableTown)town).AdjustAlliance(-Level * 2 - 10);
 		}
-		bool flag = false;
-		float num = 0.5f;
+		bool buildingHit = false;
+		float hitChance = 0.5f;
 		foreach (Building building in town.Buildings)
 		{
 			if (building is BuildingGuardTower)
 			{
 				if (building.Level >= 1)
 				{
-					num = 0f;
+					hitChance = 0f;
 				}
 				else
 				{
-					num = 0.25f;
+					hitChance = 0.25f;
 				}
 			}
 		}
-		if (MyRandom.Value < num)
+		if (MyRandom.Value < hitChance)
 		{
-			Building building2 = town.Buildings.FromArray();
-			if (building2 != null && town.Buildings.IndexOf(building2) > 0 && !(building2 is BuildingEmpty))
+			Building chosen = town.Buildings.FromArray();
+			if (chosen != null && town.Buildings.IndexOf(chosen) > 0 && !(chosen is BuildingEmpty))
 			{
-				flag = true;
-				if (building2.Level > 0)
+				buildingHit = true;
+				if (chosen.Level > 0)
 				{
-					building2.Level--;
-					MessageLog.AddMessage(building2.Type.Name + " was damaged", Color.red);
+					chosen.Level--;
+					MessageLog.AddMessage(chosen.Type.Name + " was damaged", Color.red);
 				}
 				else
 				{
-					MessageLog.AddMessage(building2.Type.Name + " was destroyed", Color.red);
-					town.DestroyBuilding(building2);
+					MessageLog.AddMessage(chosen.Type.Name + " was destroyed", Color.red);
+					town.DestroyBuilding(chosen);
 				}
 			}
 		}
-		if (!flag)
+		if (!buildingHit)
 		{
-			int num2 = MyRandom.Range(4, 8);
-			int num3 = Game.World.Resources.Gold / num2;
-			Game.World.Resources.Gold -= num3;
+			int divisor = MyRandom.Range(4, 8);
+			int stolen = Game.World.Resources.Gold / divisor;
+			Game.World.Resources.Gold -= stolen;
 			Game.World.Resources.Gold = Mathf.Max(0, Game.World.Resources.Gold);
-			MessageLog.AddMessage("Monsters have taken " + num3 + " gold", Color.red);
+			MessageLog.AddMessage("Monsters have taken " + stolen + " gold", Color.red);
 		}
-		WorldObject worldObject2 = Game.World.FindObject(Creator);
-		DungeonWorldObject dungeonWorldObject = worldObject2 as DungeonWorldObject;
+		DungeonWorldObject dungeonWorldObject = Game.World.FindObject(Creator) as DungeonWorldObject;
 		if (dungeonWorldObject != null)
 		{
 			dungeonWorldObject.SpawnCount--;
@@ -464,8 +456,8 @@ public class MonsterWorldObject : WorldObject
 		if (SaveLoadXml.CurrentLoadingVersion >= 23)
 		{
 			NumTowers = XmlReaderEx.Read<int>(reader);
-			bool flag = XmlReaderEx.Read<bool>(reader);
-			if (flag)
+			bool hasDungeonState = XmlReaderEx.Read<bool>(reader);
+			if (hasDungeonState)
 			{
 				m_dungeonState = reader.ReadContentAsString();
 			}
@@ -491,9 +483,9 @@ public class MonsterWorldObject : WorldObject
 		XmlWriterEx.Write(writer, m_target);
 		XmlWriterEx.Write(writer, Agression);
 		XmlWriterEx.Write(writer, NumTowers);
-		bool flag = m_dungeonState != null;
-		XmlWriterEx.Write(writer, flag);
-		if (flag)
+		bool hasDungeonState = m_dungeonState != null;
+		XmlWriterEx.Write(writer, hasDungeonState);
+		if (hasDungeonState)
 		{
 			writer.WriteCData(m_dungeonState);
 		}
@@ -516,9 +508,7 @@ public class MonsterWorldObject : WorldObject
 			}
 			m_dungeon.SaveDungeon(xmlTextWriter, saveStateOnly);
 			xmlTextWriter.Flush();
-			byte[] bytes = memoryStream.ToArray();
-			string dungeonState = Encoding.UTF8.GetString(bytes);
-			m_dungeonState = dungeonState;
+			m_dungeonState = Encoding.UTF8.GetString(memoryStream.ToArray());
 		}
 	}
 }
