@@ -46,8 +46,7 @@ public class QuestWorldObject : WorldObject
 				HandleQuestReply(result);
 			}
 		};
-		bool interacting = party != null;
-		worldObjectUI.Buttons = GetMissionOptions(interacting);
+		worldObjectUI.Buttons = GetMissionOptions(party != null);
 		m_interacting = true;
 	}
 
@@ -55,7 +54,7 @@ public class QuestWorldObject : WorldObject
 
 	private string GetMissionText(bool interacting)
 	{
-		WorldQuestType worldQuestType = (WorldQuestType)(object)Type;
+		WorldQuestType worldQuestType = (WorldQuestType)Type;
 		switch (m_state)
 		{
 		case QuestState.Idle:
@@ -99,27 +98,27 @@ public class QuestWorldObject : WorldObject
 
 	private void HandleQuestReply(string result)
 	{
-		WorldQuestType worldQuestType = (WorldQuestType)(object)Type;
+		WorldQuestType worldQuestType = (WorldQuestType)Type;
 		if (m_state == QuestState.HasMission)
 		{
 			if ("Ok" == result)
 			{
 				m_state = QuestState.HasQuest;
-				float num = InteractingParty.Party.ActiveMembers.Sum((Creature c) => c.TotalLevel);
-				float b = Mathf.Max(1f, InteractingParty.Party.NumActiveMembers);
-				int num2 = Mathf.CeilToInt(num / b);
-				UnityEngine.Debug.Log("AVG PARTY LEVEL " + num2);
-				int num3 = Mathf.Clamp((num2 - 1) / 2, 0, 4);
-				int distFromCenter = 4 + num3 * (int)Mathf.Sqrt(Game.World.Width / 10);
+				float totalLevel = InteractingParty.Party.ActiveMembers.Sum((Creature c) => c.TotalLevel);
+				float members = Mathf.Max(1f, InteractingParty.Party.NumActiveMembers);
+				int partyLevel = Mathf.CeilToInt(totalLevel / members);
+				UnityEngine.Debug.Log("AVG PARTY LEVEL " + partyLevel);
+				int tier = Mathf.Clamp((partyLevel - 1) / 2, 0, 4);
+				int distFromCenter = 4 + tier * (int)Mathf.Sqrt(Game.World.Width / 10);
 				Point pos = Game.World.FindEmptyTile(Position, distFromCenter);
 				DungeonWorldObject dungeonWorldObject = (DungeonWorldObject)Game.World.AddObject(WorldObject.CreateObject(worldQuestType.DungeonType, pos));
-				dungeonWorldObject.Level = Mathf.Max(0, num2);
+				dungeonWorldObject.Level = Mathf.Max(0, partyLevel);
 				dungeonWorldObject.DestroyOnExit = true;
 				QuestManager.CreateQuest(QuestType.CreateQuest(worldQuestType.QuestType, Position, pos));
-				m_rewardResources = worldQuestType.Contents[num3];
+				m_rewardResources = worldQuestType.Contents[tier];
 				m_rewardResources = Game.Difficulty.AdjustResources(m_rewardResources);
 				m_rewardItems = new List<Item>();
-				m_rewardItems.Add(ItemGenerator.GenerateRandomItem(num3, 1.5f));
+				m_rewardItems.Add(ItemGenerator.GenerateRandomItem(tier, 1.5f));
 			}
 		}
 		else if (m_state == QuestState.Completed)
@@ -179,8 +178,7 @@ public class QuestWorldObject : WorldObject
 		m_state = XmlReaderEx.Read<QuestState>(reader);
 		m_questTimer = XmlReaderEx.Read<int>(reader);
 		m_rewardResources = XmlReaderEx.Read<TownResources>(reader);
-		List<string> source = XmlReaderEx.Read<List<string>>(reader);
-		m_rewardItems = source.ConvertAll((string item) => ItemGenerator.DeserializeItem(item));
+		m_rewardItems = XmlReaderEx.Read<List<string>>(reader).ConvertAll((string item) => ItemGenerator.DeserializeItem(item));
 	}
 
 	public override void WriteXml(XmlWriter writer)
@@ -189,7 +187,6 @@ public class QuestWorldObject : WorldObject
 		XmlWriterEx.Write(writer, m_state);
 		XmlWriterEx.Write(writer, m_questTimer);
 		XmlWriterEx.Write(writer, m_rewardResources);
-		List<string> list = m_rewardItems.ConvertAll((Item item) => ItemGenerator.SerializeItem(item));
-		XmlWriterEx.Write(writer, list);
+		XmlWriterEx.Write(writer, m_rewardItems.ConvertAll((Item item) => ItemGenerator.SerializeItem(item)));
 	}
 }
