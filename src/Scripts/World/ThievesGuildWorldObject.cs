@@ -33,10 +33,10 @@ public class ThievesGuildWorldObject : InteractiveWorldObject
 		{
 			MultiStageQuest multiStageQuest = q as MultiStageQuest;
 			Point end = multiStageQuest.Stages.Last().End;
-			int i = multiStageQuest.Stages.Count - 1;
+			int lastStage = multiStageQuest.Stages.Count - 1;
 			MessageLog.AddMessage("You found the treasure!");
-			int pos = (!(MyRandom.Value < 0.333f)) ? i : 0;
-			Game.World.AddObject(new TreasureWorldObject(WorldObjectType.FindType("Treasure"), end, pos));
+			int quality = (!(MyRandom.Value < 0.333f)) ? lastStage : 0;
+			Game.World.AddObject(new TreasureWorldObject(WorldObjectType.FindType("Treasure"), end, quality));
 		}
 	}
 }
