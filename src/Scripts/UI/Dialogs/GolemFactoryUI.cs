@@ -113,7 +113,7 @@ public class GolemFactoryUI : BuildingDialogUI
 			var settings = PortraitManager.Instance.CreateSettings("Golem");
 
 			Character = Character.CreatePlayer(BaseClass, 1, null, settings);
-			for (int i = 0; i < 6; ++i)
+			for (int i = 0; i < (int)Attribute._End; ++i)
 			{
 				Character.BaseAttributes.SetAttribute((Attribute)i, 1);
 			}
@@ -307,7 +307,7 @@ public class GolemFactoryUI : BuildingDialogUI
 		Character character;
 		if (IsEditMode)
 		{
-			if ((int)Character.Level < level)
+			if (Character.Level < level)
 			{
 				Character.LevelUp(null);
 			}
@@ -380,11 +380,11 @@ public class GolemFactoryUI : BuildingDialogUI
 			int maxDisplayed = numVertical * numHorizontal;
 			bool leftEnabled = m_firstHero > 0;
 			bool rightEnabled = m_firstHero + maxDisplayed < m_golemList.Count;
-			if (GameUI.Button(GameUI.ButtonSpacing, extents.y + 12, m_scrollLeft, leftEnabled ? 0 : GameUI.ButtonOptions.Disabled))
+			if (GameUI.Button(GameUI.ButtonSpacing, extents.y + 12, m_scrollLeft, leftEnabled ? GameUI.ButtonOptions.Normal : GameUI.ButtonOptions.Disabled))
 			{
 				m_firstHero -= maxDisplayed;
 			}
-			if (GameUI.Button(320 - GameUI.ButtonWidth - GameUI.ButtonSpacing, extents.y + 12, m_scrollRight, rightEnabled ? 0 : GameUI.ButtonOptions.Disabled))
+			if (GameUI.Button(320 - GameUI.ButtonWidth - GameUI.ButtonSpacing, extents.y + 12, m_scrollRight, rightEnabled ? GameUI.ButtonOptions.Normal : GameUI.ButtonOptions.Disabled))
 			{
 				m_firstHero += maxDisplayed;
 			}
@@ -505,7 +505,7 @@ public class GolemFactoryUI : BuildingDialogUI
 			if (!IsEditMode)
 			{
 				var town = Game.World.Towns.First();
-				var index = town.Heroes.IndexOf((Character)null);
+				var index = town.Heroes.IndexOf(null);
 				if (index != -1)
 				{
 					town.Heroes[index] = Character;
