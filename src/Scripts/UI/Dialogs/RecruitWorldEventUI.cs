@@ -70,10 +70,10 @@ public class RecruitWorldEventUI : WorldEventUI
 				character.SetStartingEquipment();
 				
 				// Try to add at a null hole in the array first
-				int index2;
-				if((index2 = town.Heroes.IndexOf(null)) != -1)
+				int emptySlot;
+				if((emptySlot = town.Heroes.IndexOf(null)) != -1)
 				{
-					town.Heroes[index2] = character;
+					town.Heroes[emptySlot] = character;
 				}
 				else
 				{
