@@ -35,13 +35,13 @@ public class TreasureTab : BuildingTab
         Quest quest = QuestType.CreateQuest(TreasureHuntQuest, m_worldObject.Position, m_worldObject.Position);
         MultiStageQuest multiStage = quest as MultiStageQuest;
 
-        int num = 1 + quality * 2;
+        int stages = 1 + quality * 2;
         int radius = 4 + MyRandom.Range(quality, 3 * quality);
 
         Point nextPos = startPos;
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < stages; i++)
         {
-            Point p = Game.World.FindEmptyTile(nextPos, radius, i + 1 < num);
+            Point p = Game.World.FindEmptyTile(nextPos, radius, i + 1 < stages);
             Quest q = QuestType.CreateQuest(GoToQuest, startPos, p);
             nextPos = p;
             multiStage.Stages.Add(q);
