@@ -29,10 +29,10 @@ public class WorldInfoTab : BuildingTab
         GUI.TextArea(TabRegion, m_type.Description);
 
         //Draw the icon at 2x
-            WorldObject obj = WorldObject;
+            WorldObject wo = WorldObject;
             AnimatedTextureAtlas atlas = m_iconAtlas;
-            TextureAnimationEntry entry = atlas.Animations[ obj.Type.IconAnimations[obj.Icon] ];
-            int entryFrame = (obj.Position.X + obj.Position.Y + Mathf.FloorToInt(Time.time / entry.FrameRate)) % entry.NumFrames;
+            TextureAnimationEntry entry = atlas.Animations[ wo.Type.IconAnimations[wo.Icon] ];
+            int entryFrame = (wo.Position.X + wo.Position.Y + Mathf.FloorToInt(Time.time / entry.FrameRate)) % entry.NumFrames;
             Rect source = atlas.Entries[entry.Frames[entryFrame]].Rect;
             float scale = 2.0f;
             GameUI.DrawTextureScale(atlas, entry.Frames[entryFrame],
