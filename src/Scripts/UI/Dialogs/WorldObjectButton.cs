@@ -38,14 +38,14 @@ internal class WorldObjectButton
 
     void SetButtonImage()
     {
-        WorldObject obj = Selected;
+        WorldObject wo = Selected;
         AnimatedTextureAtlas atlas = FlowController.Instance.WorldTextures;
-        TextureAnimationEntry entry = atlas.Animations[obj.Type.IconAnimations[obj.Icon]];
+        TextureAnimationEntry entry = atlas.Animations[wo.Type.IconAnimations[wo.Icon]];
         m_button.AtlasEntry = entry.Frames[0];
         m_button.ToolInfo = Selected.Name;
-        if (obj is DungeonWorldObject)
+        if (wo is DungeonWorldObject)
         {
-			var dungeonInfo = obj as DungeonWorldObject;
+			var dungeonInfo = wo as DungeonWorldObject;
             m_button.ToolInfo += dungeonInfo.ToolTipInfo();
         }
     }
