@@ -18,9 +18,9 @@ public class QuestWorldEventUI : WorldEventUI
 		int dungeonDistance = 2 + level + MyRandom.Range(0, 8);
 		
 		IEnumerable<Town> owned = Game.World.Towns.Where(t => t.Owned);
-		Point town = RandomEx.FromArray(owned.ToArray()).Position;
+		Point townPos = RandomEx.FromArray(owned.ToArray()).Position;
 		
-		Point dungeonPlace = Game.World.FindEmptyTile(town, dungeonDistance);
+		Point dungeonPlace = Game.World.FindEmptyTile(townPos, dungeonDistance);
 		DungeonWorldObject wo = (DungeonWorldObject)Game.World.AddObject(WorldObject.CreateObject(dungeonType, dungeonPlace));
 		wo.Level = level;
 		wo.Mission = mission;
