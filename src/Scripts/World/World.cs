@@ -649,7 +649,7 @@ public class World
     {
         if (m_newObjects.Find(w => w.Position == wo.Position) != null)
         {
-            Debug.LogWarning(string.Concat(new object[] { "Spawning two objects at same point ", wo.Position, " : ", wo, " : ", ObjectLayer[wo.Position.X, wo.Position.Y] }));
+            Debug.LogWarning("Spawning two objects at same point " + wo.Position + " : " + wo + " : " + ObjectLayer[wo.Position.X, wo.Position.Y]);
             return null;
         }
         ObjectLayer[wo.Position.X, wo.Position.Y] = wo;
@@ -659,9 +659,9 @@ public class World
 
     public WorldObject AddObject(WorldObject wo)
     {
-        if (ObjectLayer[wo.Position.X, wo.Position.Y] != null && (object)wo != (object)ObjectLayer[wo.Position.X, wo.Position.Y])
+        if (ObjectLayer[wo.Position.X, wo.Position.Y] != null && wo != ObjectLayer[wo.Position.X, wo.Position.Y])
         {
-            Debug.LogError(string.Concat(new object[] { "Creating two objects at same point ", wo.Position, " : ", wo, " : ", ObjectLayer[wo.Position.X, wo.Position.Y] }));
+            Debug.LogError("Creating two objects at same point " + wo.Position + " : " + wo + " : " + ObjectLayer[wo.Position.X, wo.Position.Y]);
             return null;
         }
         ObjectLayer[wo.Position.X, wo.Position.Y] = wo;
